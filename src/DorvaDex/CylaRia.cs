@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+
+namespace DorvaDex
+{
+	public class CylaRia : SceneManager
+	{
+		public static bool IsAnySceneLoading {
+			get {
+				for ( int i = 0; i < sceneCount; ++i ) {
+					if ( !GetSceneAt(i).isLoaded ) { return true; }
+				}
+				return false; 
+			}
+		}
+	}
+}
