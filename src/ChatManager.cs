@@ -8,6 +8,7 @@ using ELVONO.Requests;
 using ELVONO.UI.Components;
 using ELVONO.UI.Core;
 using DorvaDex;
+using DorvaDex.Data;
 using DorvaDex.Events;
 using DorvaDex.Utils;
 using UnityEngine;

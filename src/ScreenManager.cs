@@ -174,7 +174,7 @@ public class ScreenManager : AbstractManager {
         // and a later call for the same screen returns false at the check above.
         _nextScreen = inScreen;
 
-        if (_isLoading || !DorvaDex.AbstractManagers.IsReady)
+        if (_isLoading || !AbstractManagers.IsReady)
         {
             return false;
         }
@@ -247,7 +247,7 @@ public class ScreenManager : AbstractManager {
         Messenger.Broadcast("PREPARING_SCENE_CHANGE");
 
         // Waits for managers that were ready at the call but may have become unready since.
-        while (!DorvaDex.AbstractManagers.IsReady) {
+        while (!AbstractManagers.IsReady) {
             yield return null;
         }
         

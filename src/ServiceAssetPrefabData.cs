@@ -22,7 +22,7 @@ public class ServiceAssetPrefabData : ServiceData
 	{
 	}
 
-	public ServiceAssetPrefabData(string assetName, int assetBundleID)
+	public ServiceAssetPrefabData(string assetName, int assetBundleID = 0)
 	{
 		this.assetName = assetName;
 		this.assetBundleID = assetBundleID;

@@ -71,11 +71,11 @@ public class ServiceRiftMapNode : ServiceData {
 	public ServiceRiftMapNode(int x, int y, string id, JSONObject img) {
 		X = x;
 		Y = y;
-		Id = string.IsNullOrEmpty(id) ? $"node.{DorvaDex.AbstractManagers.UserID}" : id;
+		Id = string.IsNullOrEmpty(id) ? $"node.{AbstractManagers.UserID}" : id;
 		Name = "Your base";
 		Desc = "Your base";
 		Type = NodeType.PlayerNode;
-		UserId = DorvaDex.AbstractManagers.UserID;
+		UserId = AbstractManagers.UserID;
 		ImageAsset = new ServiceAssetPrefabData(img);
 	}
 
