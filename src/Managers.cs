@@ -36,6 +36,19 @@ public class Managers : AbstractManagers {
 	public static GoToManager GoTo { get { return Get<GoToManager>(); } }
 	public static GuideManager Guide { get { return Get<GuideManager>(); } }
 	public static TutorialManager Tutorial { get { return Get<TutorialManager>(); } }
+	public static AudioManager Audio { get { return Get<AudioManager>(); } }
+	public static MissionManager Missions { get { return Get<MissionManager>(); } }
+	public static DeckManager Deck { get { return Get<DeckManager>(); } }
+	public static RiftMapManager RiftMap { get { return Get<RiftMapManager>(); } }
+	public static CombatManager Combat { get { return Get<CombatManager>(); } }
+	public static MapManager Map { get { return Get<MapManager>(); } }
+	public static ArenaManager Arena { get { return Get<ArenaManager>(); } }
+	public static MailboxManager Mailbox { get { return Get<MailboxManager>(); } }
+	public static SafesManager Safes { get { return Get<SafesManager>(); } }
+	public static AuthenticationManager Authentication { get { return Get<AuthenticationManager>(); } }
+	public static PurchaseManager Purchase { get { return Get<PurchaseManager>(); } }
+	public static LeaderboardsManager Leaderboards { get { return Get<LeaderboardsManager>(); } }
+	public static ClientObjectManager ClientObject { get { return Get<ClientObjectManager>(); } }
 
 	/// <summary>
 	/// The manager component of type T: on the Managers object or its children, else anywhere in
