@@ -64,7 +64,7 @@ public class AssignWorkerElement : MonoBehaviour, IDataElement
         }
 
         // A HeroAssignment task for this unit means training is already running.
-        Task = Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, unitID1: Unit.UnitID);
+        Task = Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: Unit.UnitID);
 
         // The cost shown is the MasteryLevels entry indexed by the current mastery.
         CostPanel.Populate(Managers.Card.MasteryLevels[Unit.Mastery]);

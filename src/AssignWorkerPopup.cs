@@ -127,7 +127,7 @@ public class AssignWorkerPopup : MonoBehaviour, IPopulateFromCell
         if (Managers.Task.IsHeroAssigned())
         {
             int unitID = Managers.Task.GetAllTasks(ServiceTaskData.TaskType.HeroAssignment)[0].TaskID2;
-            Managers.Task.SpeedUp(Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, unitID1: unitID));
+            Managers.Task.SpeedUp(Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: unitID));
             return;
         }
 

@@ -226,9 +226,17 @@ public class BattleController : MonoBehaviour, IEscapeButtonHandler {
 		IFieldEntity card = GetCardFromCombatUID(uid);
 		if (card == null) { return; }
 
-		// The tapped uid can resolve to a panel rather than a slot, and this cast assumes it is a
-		// slot.
-		CombatFieldSlot slot = (CombatFieldSlot)GetCardFromCombatUID(uid);
+		// While a manual attack target is being chosen, a tap on a candidate picks it.
+		CombatPanel panel = card as CombatPanel;
+		if (panel != null) {
+			panel.OnTappedAsTarget();
+			return;
+		}
+		CombatFieldSlot slot = (CombatFieldSlot)card;
+		if (slot.IsTargetable) {
+			slot.OnTapped();
+			return;
+		}
 		ShowCardTooltip(slot);
 	}
 

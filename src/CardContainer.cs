@@ -52,7 +52,7 @@ public class CardContainer : MonoBehaviour, IDataElement
         }
 
         // With ShowTask on, Unit.UnitID is read even when data was null.
-        Task = ShowTask ? Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, unitID1: Unit.UnitID) : null;
+        Task = ShowTask ? Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: Unit.UnitID) : null;
 
         if(Task != null)
         {

@@ -67,7 +67,7 @@ public class CardShardReward : MonoBehaviour, IDataElement
         cardData = Managers.Deck.GetCardFromID(shardData.UnitID);
         if (cardData)
         {
-            rankCost = Managers.Card.GetRankCost(cardData.Rank);
+            rankCost = Managers.Card.GetRankCost(cardData.Rank + 1);
         }
 
         if (barRoot)

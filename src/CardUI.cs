@@ -166,10 +166,10 @@ public class CardUI : CardVisual
 			}
 		}
 
-		if (cardFrame != null)
-			cardFrame.sprite = frames[Mathf.Clamp(CardData.Rank - 1, 0, frames.Length)];
-		if (cardBG != null)
-			cardBG.sprite = BGs[Mathf.Clamp(CardData.Rank - 1, 0, frames.Length)];
+		if (cardFrame != null && frames.Length > 0)
+			cardFrame.sprite = frames[Mathf.Clamp(CardData.Rank - 1, 0, frames.Length - 1)];
+		if (cardBG != null && BGs.Length > 0)
+			cardBG.sprite = BGs[Mathf.Clamp(CardData.Rank - 1, 0, BGs.Length - 1)];
 
 		//Hide when this card is unaquired.
 		if (HiddenWhenUnaquiredObjects != null)

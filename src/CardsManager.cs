@@ -243,7 +243,7 @@ public class CardsManager : AbstractManager {
 		}
 	}
 
-	public void LoadHeroModel(GameObject image, int cardID, Action<Transform> OnLoaded) {
+	public void LoadHeroModel(GameObject image, int cardID, Action<Transform> OnLoaded = null) {
 		LoadHeroModel(image, GetCard(cardID), OnLoaded, false);
 	}
 
@@ -289,7 +289,7 @@ public class CardsManager : AbstractManager {
 			AudioClip sfx = null;
 
 			switch (type) {
-				case CardSFXType.Intro: {
+				case CardSFXType.Play: {
 						sfx = character.IntroSFX;
 						break;
 					}
@@ -399,10 +399,10 @@ public class CardsManager : AbstractManager {
 			return _xpCost.Find(x => x.LevelID == 1).XPReq;
 		}
 
-		// Level entries are looked up by LevelID, so the highest usable ID is Count - 1; any
-		// higher next level reuses that last entry's cost.
-		if (nextLevel > _xpCost.Count - 1) {
-			nextLevel = _xpCost.Count - 1;
+		// Level entries are looked up by LevelID, numbered from 1, so the highest ID is Count; any
+		// higher next level reuses that last entry's cost, as GetXPReqForLevels does.
+		if (nextLevel > _xpCost.Count) {
+			nextLevel = _xpCost.Count;
 		}
 
 		// Find matches LevelID rather than list position, so an ID missing from the data makes
@@ -547,7 +547,7 @@ public class CardsManager : AbstractManager {
 	public class ServiceRankCostData : ServiceData {
 		public readonly int RankID;
 		public readonly int Shards;
-		public List<ServiceUserItemData> Items;
+		public List<ServiceUserItemData> Items = new List<ServiceUserItemData>();
 
 		public ServiceRankCostData() { }
 
@@ -583,6 +583,14 @@ public class CardsManager : AbstractManager {
 		public override IServiceData Create(JSONObject json) {
 			return new ServiceXPCostData(json);
 		}
+	}
+
+	public enum Rarity {
+		Common = 1,
+		Rare,
+		Epic,
+		Legendary,
+		Mythic
 	}
 
 	public enum CardPortraitStyle {

@@ -59,6 +59,7 @@ public class ChatScrollView : MonoBehaviour
             ELVONOEvents.OnChatMessageAction -= OnChatMessageAction;
             ELVONOEvents.OnRoomHistoryUpdate -= OnRoomHistoryUpdate;
             Messenger.RemoveListener("CHAT_ROOM_INF_UPDATED", ShowChatView);
+            viewOn = false;
         }
     }
 
@@ -165,7 +166,7 @@ public class ChatScrollView : MonoBehaviour
         // Shows a grey placeholder when there is no history or no chat messages in it.
         if(actionList == null || messageFound == false)
         {
-            this.ClearMessages(FormatUtils.FormatStringWithEmphasis(DorvaDex.AbstractManagers.Localization.Lookup("[No Messages Found.]"), "#8A8A8A"));
+            this.ClearMessages(FormatUtils.FormatStringWithEmphasis(DorvaDex.AbstractManagers.Localization.Lookup("[No Messages Found.]"), "#8A8A8A", false));
         }
 
         this.contentScrollRect.verticalNormalizedPosition = 0;

@@ -39,9 +39,9 @@ public class CombatAI : AbstractCombatAI
             {
                 if (!emptyCardSlots.Contains(NextSlotToPlayTo))
                 {
-                    // Draws from the combat's own random sequence; the argument is Count - 1, so
-                    // it is treated as the highest index allowed.
-                    int random = panel.Controller.CombatData.GetNextRandom(emptyCardSlots.Count - 1);
+                    // Draws from the combat's own random sequence; the bound is exclusive, so any
+                    // empty slot can be picked.
+                    int random = panel.Controller.CombatData.GetNextRandom(emptyCardSlots.Count);
                     NextSlotToPlayTo = emptyCardSlots[random];
                     // Writes the new slot back into the play map so later readers see where the
                     // card actually went.

@@ -55,7 +55,7 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
     // animations
     public bool AnimationTriggered { get; set; }            // flag to know when an animation broadcasts an effect should be applied to unit
 
-    SkillInstanceTracker IFieldEntity.Tracker => statusTracker;
+    public SkillInstanceTracker Tracker => statusTracker;
     
     ///// PRIVATE STATUFF /////
     private SkillInstanceTracker statusTracker;
@@ -377,6 +377,8 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
             TargetReticle.SetActive(true);
         }
     }
+
+    public bool IsTargetable => callback != null;
 
     public void RemoveTargetable()
     {

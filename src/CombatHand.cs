@@ -32,7 +32,7 @@ public class CombatHand : MonoBehaviour
     void OnEnable()
     {
         Messenger<int>.AddListener("COMBAT_CARD_PLAY_CARD_STARTED", CardSelected);
-        Messenger<TacticsCombatFieldSlot>.RemoveListener("COMBAT_FIELD_SLOT_TAPPED", FieldSlotSelected);
+        Messenger<TacticsCombatFieldSlot>.AddListener("COMBAT_FIELD_SLOT_TAPPED", FieldSlotSelected);
     }
 
     void OnDisable()
@@ -138,7 +138,7 @@ public class CombatHand : MonoBehaviour
 
         // The UID is read before the callback runs, since the callback may change or clear the
         // card's data.
-        int? cardUid = card?.CardData?.UnitID;
+        int? cardUid = card?.CardData?.CombatUID;
 
         if (setSelectedUID != null)
         {

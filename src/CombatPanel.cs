@@ -203,8 +203,8 @@ public class CombatPanel : MonoBehaviour, IFieldEntity
 	{
 		if (HealthLabel) {
 
-			// Health is an int, so the red markup shows only at zero or below.
-			HealthLabel.text = ((Health > 0.25f) ? Health.ToString() : "<color=#ff0000>" + Health.ToString() + "</color>") + " / " + StartingHealth.ToString();
+			// The count turns red at a quarter of the starting health or less.
+			HealthLabel.text = (((float)Health / StartingHealth > 0.25f) ? Health.ToString() : "<color=#ff0000>" + Health.ToString() + "</color>") + " / " + StartingHealth.ToString();
 		}
 		if (HealthBar)
         {

@@ -113,7 +113,8 @@ public class ServiceCombatData : ServiceData
 	{
 		SpeedBased = 0, /* Matches up cards next to each other, faster one goes first*/
 		SimultaneaousAttacks, /* Cards next to each other all attack each other at the same time*/
-		AlternateByPosition /* Cards attack each other regardless of speed, starts with the first unit of the player with the lower index */
+		AlternateByPosition, /* Cards attack each other regardless of speed, starts with the first unit of the player with the lower index */
+		SimpleInteraction /* No turn order: the trigger passes run no unit actions */
 	}
 
     /// <summary>
@@ -179,13 +180,14 @@ public class ServiceCombatData : ServiceData
         if (json.HasField("enemy_avatar_data"))
         {
             this.EnemyChampion = Newtonsoft.Json.JsonConvert.DeserializeObject<ServiceChampionData>(json.GetField("enemy_avatar_data").baseString);
-            // The opponent deck must have a Commander. Without enemy_avatar_data the avatar is
-            // cleared to null so an earlier battle's avatar is not reused.
-            Managers.Champion.SetOpponentAvatar(this.OpponentDeck.Commander.CombatUID, this.EnemyChampion);
+            // Stored under the enemy commander, which is where BattleCommander looks it up. Without
+            // enemy_avatar_data the avatar is cleared to null so an earlier battle's avatar is not
+            // reused.
+            Managers.Champion.SetOpponentAvatar(this.EnemyDeck.Commander.CombatUID, this.EnemyChampion);
         }
         else
         {
-            Managers.Champion.SetOpponentAvatar(this.OpponentDeck.Commander.CombatUID, null);
+            Managers.Champion.SetOpponentAvatar(this.EnemyDeck.Commander.CombatUID, null);
         }
     }
 

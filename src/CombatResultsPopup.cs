@@ -266,12 +266,12 @@ public class CombatResultsPopup : MonoBehaviour
         {
             // Text is localized first, then the bracketed words in the string are given green
             // emphasis.
-            MainText.text = FormatUtils.FormatStringWithEmphasis(Managers.Localization.Lookup(title), "green");
+            MainText.text = FormatUtils.FormatStringWithEmphasis(Managers.Localization.Lookup(title), "green", true);
         }
 
         if (BodyText)
         {
-            BodyText.text = FormatUtils.FormatStringWithEmphasis(Managers.Localization.Lookup(body), "green");
+            BodyText.text = FormatUtils.FormatStringWithEmphasis(Managers.Localization.Lookup(body), "green", true);
         }
 
     }

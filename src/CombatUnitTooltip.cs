@@ -118,7 +118,7 @@ public class CombatUnitTooltip : MonoBehaviour {
         if (SkillLabel) {
             // The unit itself counts as one toward its affinity, hence the 1 plus the number of
             // matching units.
-            SkillLabel.text = entity.CardData.GetSkillText(true, affinityCount: 1 + CombatUtils.GetMatchingCombatAffinityCountFor(entity));
+            SkillLabel.text = entity.CardData.GetSkillText(true, multiplier: 1 + CombatUtils.GetMatchingCombatAffinityCountFor(entity));
         }
 
         if (SurgePanel) {
@@ -176,9 +176,9 @@ public class CombatUnitTooltip : MonoBehaviour {
             SpeedLabel.text = cardData.Definition.Speed.ToString();
         }
         int affinityCount = entity ? 1 + CombatUtils.GetMatchingCombatAffinityCountFor(cardData, entity) : 1;
-        SkillLabel.text = cardData.GetSkillText(true, affinityCount: affinityCount);
+        SkillLabel.text = cardData.GetSkillText(true, false, multiplier: affinityCount);
         if(cardData.HasTeamUpSkill()) {
-            SurgeSkillLabel.text = cardData.GetSkillText(team: true);
+            SurgeSkillLabel.text = cardData.GetSkillText(false, true);
             SurgePanel.SetActive(true);
         }
         else {

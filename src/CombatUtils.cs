@@ -229,7 +229,7 @@ public static class CombatUtils
                     !statusesApplied.Contains(actionEffect.StatusDefinition.StatusID))
                 {
                     statusesApplied.Add(actionEffect.StatusDefinition.StatusID); //Only do each unique vicarious status once
-                    GetCombatActionTargetEffectsForVicariousAttack(action, actionEffect.StatusDefinition);
+                    actionEffects.AddRange(GetCombatActionTargetEffectsForVicariousAttack(action, actionEffect.StatusDefinition));
                 }
             });
         }
@@ -473,8 +473,7 @@ public static class CombatUtils
                 break;
             case CombatTargetRow.back:
             {
-                // This keeps every row except 1, so row 0 stays in as well.
-                slotScope = slotScope.FindAll(slot => slot.RowID != 1);
+                slotScope = slotScope.FindAll(slot => slot.RowID == ServiceCombatData.NUM_COLUMNS - 1);
             }
                 break;
             case CombatTargetRow.frontmost:

@@ -184,7 +184,7 @@ public class DataListFilter : MonoBehaviour
 
         foreach (var serviceCard in sortingList)
         {
-            var taskData = Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, unitId: serviceCard.UnitID);
+            var taskData = Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: serviceCard.UnitID);
             if(taskData != null)
             {
                 // TaskID2 is matched against UnitID further down, so it has to hold a unit id.

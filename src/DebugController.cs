@@ -184,6 +184,8 @@ public class DebugController : ZaldatraBehaviourSingleton<DebugController> {
 				PlayerPrefs.SetString("saved_accounts", userToSave);
 				PlayerPrefs.Save();
 			}
+			// The next start signs in with this account.
+			Managers.Authentication.SaveCredentials(userId, password);
 			UnityEngine.Application.Quit();
 		}
 	} //ChangeInfoAndQuit

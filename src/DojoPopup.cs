@@ -6,6 +6,7 @@ using TMPro;
 /// Shows the name and description of hideout building 1, filled once in Start, so changes to that
 /// building while open are not shown.
 /// </summary>
+[BuildingPopup]
 public class DojoPopup : MonoBehaviour
 {
 	public TextMeshProUGUI title;

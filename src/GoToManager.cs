@@ -115,7 +115,7 @@ public class GoToManager : AbstractManager
 				{
 					action = () =>
 					{
-						List<ServiceHideoutCellData> cells = Managers.Hideout.GetAllCells((c) => c.BuildingID == 4);
+						List<ServiceHideoutCellData> cells = Managers.Hideout.GetAllCells((c) => c.BuildingID == ServiceHideoutBuildingDefinition.VEHICLE_YARD_BUILDING_ID);
 						ServiceHideoutCellData cell = cells != null && cells.Count > 0 ? cells[0] : null;
 						if (cell)
 						{

@@ -74,10 +74,10 @@ public class GuideManager : AbstractManager
 		GuidePopup popup = ResourcePopup.StaticLoadAndOpenPopup<GuidePopup>();
 		if (popup) {
 			// The popup is populated before scrolling; scrolling runs only when the ID matches a
-			// loaded guide and is started on this manager, not on the popup.
+			// loaded guide or category and is started on this manager, not on the popup.
 			popup.Populate();
 			var guide = allGuides.Find ((g) => g.id == guideId);
-			if (guide) {
+			if (guide || categories.Exists((c) => c.id == guideId)) {
 				StartCoroutine(popup.ScrollToId(guideId));
 			}
 		}

@@ -75,7 +75,7 @@ public class GuidePopup : MonoBehaviour
 		// An ID that matches nothing leaves the scroll position as it is.
 		if( targetTransform != null )
 		{
-			scrollRect.ScrollToTransform( targetTransform, scrollTime: 0.5f, easingType: iTween.EaseType.easeOutQuad, hideTime: 0.5f, endWaitTime: 0.5f );
+			scrollRect.ScrollToTransform( targetTransform, 0.5f, iTween.EaseType.easeOutQuad, 0.5f, 0.5f );
 		}
 	}
 }

@@ -22,14 +22,13 @@ public class GuildCreationPopup : MonoBehaviour
 	public void OnGuildNameSet(string name)
 	{
 		guildName = name;
-		// A name made only of spaces keeps the button off. CreateGuild itself only checks
-		// IsNullOrEmpty, so it would still pass a spaces-only name.
+		// A name made only of spaces keeps the button off; CreateGuild refuses it too.
 		CreateGroup.interactable = !string.IsNullOrWhiteSpace(guildName);
 	}
 
 	public void CreateGuild()
 	{
-		if(!string.IsNullOrEmpty(guildName))
+		if(!string.IsNullOrWhiteSpace(guildName))
 		{
 			Managers.Guild.CreateGuild(guildName);
 		}

@@ -97,12 +97,12 @@ public class GuildManagementPopup : MonoBehaviour
         MinimumLevel.Value = Managers.Guild.GuildData.MinRating;
         MinimumStrength.MinValue = 100;
         MinimumStrength.MaxValue = Managers.User.GetMaxUnitPower();
-        MinimumStrength.Value = Managers.Guild.GuildData.TotalRating;
+        MinimumStrength.Value = Managers.Guild.GuildData.MinStrength;
 
         // The slider callbacks are called directly so the stored thresholds match the values
         // shown, even if setting Value raises no event.
         OnMinimumLevelSliderChanged(Managers.Guild.GuildData.MinRating);
-        OnMinimumStrengthSliderChanged(Managers.Guild.GuildData.MinRating);
+        OnMinimumStrengthSliderChanged(Managers.Guild.GuildData.MinStrength);
 
         // Stored as an int so the Next and Prev buttons can step it with modulo arithmetic.
         status = (int)Managers.Guild.GuildData.RecruitmentStatus;

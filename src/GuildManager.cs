@@ -185,7 +185,7 @@ public class GuildManager : AbstractManager
 
         json.FieldValue("recruiting_guilds", ref RecruitingGuilds);
         json.FieldValue("guild_invites", ref GuildInvites);
-        if(json.FieldValue("guild", ref GuildData, GuildData)) { Messenger<ServiceGuildData>.Broadcast("UPDATED_DATA_GUILD", GuildData); }
+        if(json.FieldValue("guild", ref GuildData, GuildData)) { playersGuildRankData = null; Messenger<ServiceGuildData>.Broadcast("UPDATED_DATA_GUILD", GuildData); }
 
         json.FieldValue("membership_bonus", ref MembershipBonusList);
     }
@@ -258,7 +258,7 @@ public class GuildManager : AbstractManager
 
     public void DeleteGuildInvite(string guildID, Action callback)
     {
-        StartCoroutine(ServerAPI.RevokeGuildInvite(guildID, new APICallback((json) =>
+        StartCoroutine(ServerAPI.DeclineGuildInvite(guildID, new APICallback((json) =>
         {
             callback();
         })));

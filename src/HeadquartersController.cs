@@ -50,17 +50,17 @@ public class HeadquartersController : DorvaDex.SynapseBehaviourSingleton<Headqua
         if (Managers.RiftMap.PlayerCells != null)
         {
             interactable = false;
-            foreach (ServiceHideoutCellData node in Managers.RiftMap.PlayerCells)
+            foreach (ServiceHideoutCellData n in Managers.RiftMap.PlayerCells)
             {
                 // Cell IDs are keys, so a duplicate ID throws here.
-                interactablePoints.Add(node.CellID.ToString(), node);
+                interactablePoints.Add(n.CellID.ToString(), n);
             }
         }
         else
         {
-            foreach (ServiceHideoutCellData node in Managers.Hideout.Cells)
+            foreach (ServiceHideoutCellData n in Managers.Hideout.Cells)
             {
-                interactablePoints.Add(node.CellID.ToString(), node);
+                interactablePoints.Add(n.CellID.ToString(), n);
             }
         }
 

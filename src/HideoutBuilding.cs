@@ -391,8 +391,8 @@ public class HideoutBuilding : MonoBehaviour, INodeScript, IHideoutSelectable, I
         long itemCur = Managers.Inventory.GetNumUserItem(itemID);
 
         // A claim is cut to the free space in the inventory; for example 80 generated, 950 held
-        // and a cap of 1000 yields 50, and a negative result becomes 0.
-        if (itemCur + itemGen > itemMax)
+        // and a cap of 1000 yields 50, and a negative result becomes 0. A cap of -1 means none.
+        if (itemMax >= 0 && itemCur + itemGen > itemMax)
         {
             itemGen = itemMax - itemCur;
             if (itemGen < 0)

@@ -25,7 +25,7 @@ public class HideoutSpaceArtDefinition : ScriptableObject
 	public Transform GetPrefabFor(int level, BuildingSizeCategory size)
 	{
 
-		var validLevels = levels.FindAll((BuildingLevelDefinition l) => { return (l.size == BuildingSizeCategory.none || l.size == size) && l.level <= level; });
+		var validLevels = levels.FindAll((BuildingLevelDefinition l) => { return (l.size == BuildingSizeCategory.None || l.size == size) && l.level <= level; });
 
 		// Levels 1, 3, 5 asked for level 4 gives 3.
 		int highestFoundLevel = 0;

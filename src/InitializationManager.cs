@@ -43,7 +43,19 @@ public class InitializationManager : AbstractManager
 
 		// Load data from server
 		_lastLocalUpdateTime = Time.realtimeSinceStartup;
-		StartCoroutine(ServerAPI.InitGame(OnStartupComplete));
+		StartCoroutine(InitGameWhenSignedIn());
+	}
+
+	/// <summary>
+	/// "init" carries the player's credentials, so it waits until the authentication manager has them.
+	/// </summary>
+	IEnumerator InitGameWhenSignedIn()
+	{
+		while (!Managers.Authentication.IsSignedIn)
+		{
+			yield return null;
+		}
+		yield return StartCoroutine(ServerAPI.InitGame(OnStartupComplete));
 	}
 
 	public override void Shutdown()

@@ -78,9 +78,9 @@ public class InventoryManager : AbstractManager
 		if (! overflowCapacity)
 		{
 			// A negative capacity means unlimited; otherwise the amount added is capped at the
-			// free space, so a full store adds 0, or less than 0 if already over capacity.
+			// free space, so a full store, or one already over capacity, adds 0.
 			long userCapacity = Managers.User.GetResourceCapacity(itemDef.ItemID);
-			numAdded = (userCapacity >= 0) ? (long)Mathf.Min(quantity, userCapacity - userItem.Quantity) : quantity;
+			numAdded = (userCapacity >= 0) ? Math.Max(0L, Math.Min(quantity, userCapacity - userItem.Quantity)) : quantity;
 		}
 			
         // GetUserItem never returns null, so the first branch never runs.

@@ -107,7 +107,7 @@ public class ItemElement : MonoBehaviour, IDataElement
             AddResourceButton.SetActive(insufficient && item.ItemID != 5);
         }
 
-        UtilitiesUI.MakeInfoToolTip(gameObject, item);
+        UtilitiesUI.MakeInfoToolTip(gameObject, item, 0.3f);
     }
 
     public void SetUseCallback(Action<int> callback)

@@ -47,7 +47,7 @@ public class ItemInvElement : MonoBehaviour, IDataElement
             Icon.Populate(itemDef);
         }
 
-        UtilitiesUI.MakeInfoToolTip(gameObject, itemDef);
+        UtilitiesUI.MakeInfoToolTip(gameObject, itemDef, 0.3f);
     }
     #endregion
 }

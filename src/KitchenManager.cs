@@ -7,6 +7,7 @@ using UnityEngine;
 public class KitchenManager : AbstractManager
 {
     public const int BRICK_OVEN_COUNT = 4;
+    public const string RECIPE_DATA_PATH = "Kitchen/Recipes";
 
     List<KitchenRecipe> _recipes = new List<KitchenRecipe>();
     List<KitchenOvenData> _ovens = new List<KitchenOvenData>();
@@ -66,8 +67,16 @@ public class KitchenManager : AbstractManager
         base.AppendSaveData(saveData);
     }
 
+    /// <summary>
+    /// The recipes ship with the game as the text asset RECIPE_DATA_PATH: {"recipe_data":[...]}.
+    /// </summary>
     public void LoadRecipeData()
     {
+        TextAsset asset = Resources.Load<TextAsset>(RECIPE_DATA_PATH);
+        if (asset != null && !string.IsNullOrEmpty(asset.text))
+        {
+            new JSONObject(asset.text).FieldValue("recipe_data", ref _recipes);
+        }
     }
 
     public KitchenRecipe GetRecipe(int id)

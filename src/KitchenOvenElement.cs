@@ -96,7 +96,7 @@ public class KitchenOvenElement : MonoBehaviour, IDataElement {
 			if (CookingTimerGroup) { CookingTimerGroup.SetActive (false); }
 
 			if (cookTimerAltTextLabel) {
-				cookTimerAltTextLabel.text = ovenData.LevelLock <= 0
+				cookTimerAltTextLabel.text = ovenData.LevelLock <= Managers.User.GetLevel()
 					? "Select a recipe to cook."
 							: string.Format ("Unlock oven at level {0}", ovenData.LevelLock);
 			}		
@@ -116,13 +116,13 @@ public class KitchenOvenElement : MonoBehaviour, IDataElement {
 			// Item ID 0 is passed when no recipe is set, so an empty oven reads "Empty Oven" as
 			// long as that lookup gives null.
 			var item = Managers.Inventory.GetItem (recipe == null ? 0 : recipe.ItemID);
-			recipeName.text = ovenData.LevelLock <= 0 
+			recipeName.text = ovenData.LevelLock <= Managers.User.GetLevel() 
 				? (item == null ? "Empty Oven" : item.Name)
 				: "Locked Oven";
 		}
 		if (button) {
 			// Only locked ovens are disabled; empty and cooking ovens both stay tappable.
-			button.interactable = ovenData.LevelLock <= 0;
+			button.interactable = ovenData.LevelLock <= Managers.User.GetLevel();
 		}
 
 	

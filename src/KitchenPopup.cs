@@ -7,6 +7,7 @@ using DorvaDex.AbstractManagers;
 /// <summary>
 /// Lists every kitchen oven, one element per oven.
 /// </summary>
+[BuildingPopup]
 public class KitchenPopup : MonoBehaviour {
 
 	#region Static Methods and Properties

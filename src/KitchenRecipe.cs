@@ -13,11 +13,15 @@ public class KitchenRecipe : ServiceData
 
     public KitchenRecipe() {}
 
-	/// <summary>
-	/// The JSON constructor sets no fields, so every recipe created from JSON keeps default values.
-	/// </summary>
 	public KitchenRecipe(JSONObject json)
 	{
+		RequiredItems = new List<ServiceUserItemData>();
+		json.FieldValue("name", out Name);
+		json.FieldValue("recipe_id", out RecipeID);
+		json.FieldValue("item_id", out ItemID);
+		json.FieldValue("cook_time", out CookTime);
+		json.FieldValue("cook_level", out CookLevel);
+		json.FieldValue("required_items", ref RequiredItems);
 	}
 
 

@@ -65,7 +65,7 @@ public class LeaderboardElement : MonoBehaviour, IDataElement
             BG.sprite = NotSelectedBGSprite;
         }
 
-        UtilitiesUI.MakeInfoToolTip(this.gameObject, this.LeaderboardData);
+        UtilitiesUI.MakeInfoToolTip(this.gameObject, this.LeaderboardData, 0.3f);
     }
 
     public void OnSelected(bool s)

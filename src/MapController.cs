@@ -168,8 +168,11 @@ public class MapController : MonoBehaviour
 		battleID = Managers.Display.ScreenParams.ContainsKey("select_battle_id") ? Managers.Display.ScreenParams["select_battle_id"] as string : null;
 		ServiceMissionDefinition battle = Managers.Missions.GetBattle(battleID);
 
+		// Without a battle, the world picked last (also by the older MapSelection picker) is shown.
 		if (battle != null)
 			worldID = battle.WorldID;
+		else if (worldID <= 0)
+			worldID = Managers.Map.SelectedMapID;
 
 		// A worldID of zero or below means no world is known yet, so the world picker scene is
 		// loaded instead of a map.
@@ -226,8 +229,11 @@ public class MapController : MonoBehaviour
 		if (mapData.Scene.assetBundleID != 0)
 			DorvaDex.AbstractManagers.AssetBundles.loadBundle(mapData.Scene.assetBundleID, true);
 
-		yield return SceneManager.LoadSceneAsync(mapData.Scene.assetName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
+		// A world already showing (SelectWorld on the map screen) is repopulated, not loaded again.
+		if (!SceneManager.GetSceneByName(mapData.Scene.assetName).isLoaded)
+			yield return SceneManager.LoadSceneAsync(mapData.Scene.assetName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
 
+		interactablePoints.Clear();
 		if (Hideout)
 			interactablePoints.Add(Hideout.LocationID, new ServiceHideoutPOIData(true));
 

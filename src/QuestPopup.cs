@@ -46,7 +46,7 @@ public class QuestPopup : MonoBehaviour
 		{
 			// The XP slot hides when the reward is zero but is still populated.
 			XPReward.gameObject.SetActive( element.QuestData.XPReward != 0 );
-			XPReward.Populate( new ServiceUserItemData( ServiceItemData.ITEM_ID_USER_XP, element.QuestData.XPReward ) );
+			XPReward.Populate( new ServiceUserItemData( ServiceItemDefinition.PlayerXPID, element.QuestData.XPReward ) );
 		}
 
 		if ( RewardsList )
@@ -196,9 +196,8 @@ public class QuestPopup : MonoBehaviour
 			RewardsList.Populate( new List<ServiceUserItemData>() );
 		}
 
-		// Elements[0] is indexed without a count check, so an empty tab depends on DataList
-		// keeping an element there.
-		if (QuestGroupsList != null && (QuestGroupsList.Elements[0] as QuestGroupElement) != null)
+		// An empty tab has no group to select.
+		if (QuestGroupsList != null && QuestGroupsList.Elements.Count > 0 && (QuestGroupsList.Elements[0] as QuestGroupElement) != null)
 		{
 			OnQuestSelected((QuestGroupsList.Elements[0] as QuestGroupElement).GetSelectableElement());
 		}

@@ -195,6 +195,7 @@ public class RealtimeBattleController : MonoBehaviour, IEscapeButtonHandler
 			if( currGroup != null )
 			{
 				currGroup.TrackEntity(cardData);
+				EnemyPanel.SetOnField(cardData.CombatUID);
 			}
 		}
 
@@ -230,8 +231,12 @@ public class RealtimeBattleController : MonoBehaviour, IEscapeButtonHandler
 		//need to grab card data
 		ServiceCombatCardData cardData = this.GetCardDataFromCombatUID(uid);
 
-		//track the played entity
-		this.playerSpawnGroup.TrackEntity(cardData);
+		//track the played entity; the enemy's units enter at their own spawn group
+		EntitySpawnGroup group = isPlayer ? this.playerSpawnGroup : (this.SpawnGroups.ContainsKey(cardData.SpawnGroup) ? this.SpawnGroups[cardData.SpawnGroup] : null);
+		if (group != null)
+		{
+			group.TrackEntity(cardData);
+		}
 	}
 
 	public RealtimeBattleEntity CreateEntity(ServiceCombatCardData cardData)

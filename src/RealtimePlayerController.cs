@@ -54,6 +54,7 @@ public class RealtimePlayerController : MonoBehaviour {
 
     protected Dictionary<CombatCardStatus, List<int>> cards = new Dictionary<CombatCardStatus, List<int>>();
     protected bool _isPlayer;
+    protected bool _isAI;
 
     public CombatHand Hand {
         get { return _hand;  }
@@ -97,15 +98,33 @@ public class RealtimePlayerController : MonoBehaviour {
 
     /// <summary>
     /// Adds MANA_PER_SECOND per second of timeDelta, e.g. 4 seconds adds 2 mana, and clamps the
-    /// result to STARTING_MANA.
+    /// result to STARTING_MANA. An AI side then plays the first card of its hand as soon as it has
+    /// the mana a human player would need.
     /// </summary>
     public void UpdateMana(float timeDelta) {
         mana += MANA_PER_SECOND * timeDelta;
         if(mana > STARTING_MANA) {
             mana = STARTING_MANA;
         }
+        if (_isAI && mana > PLAY_UNIT_MANA && cards[CombatCardStatus.Drawn].Count > 0 && !Controller.IsMatchComplete) {
+            mana -= PLAY_UNIT_MANA;
+            Controller.PlayCard(cards[CombatCardStatus.Drawn][0]);
+        }
         if (manaBar != null) {
             manaBar.SetMana(mana);
+        }
+    }
+
+    /// <summary>
+    /// Counts a card that entered the field without being played from the hand (the enemy's
+    /// starting units) as played, so it is not played again while it lives.
+    /// </summary>
+    public void SetOnField(int uid) {
+        cards[CombatCardStatus.InDeck].Remove(uid);
+        if (cards[CombatCardStatus.Drawn].Contains(uid)) {
+            PlayCard(uid);
+        } else if (!cards[CombatCardStatus.Played].Contains(uid)) {
+            cards[CombatCardStatus.Played].Add(uid);
         }
     }
 
@@ -119,6 +138,7 @@ public class RealtimePlayerController : MonoBehaviour {
     /// </summary>
     public void Setup(bool isPlayer, bool isAI, ReadOnlyCollection<int> cardUIDs, int health, ServiceCombatCardData commanderData) {
         this._isPlayer = isPlayer;
+        this._isAI = isAI;
 
         this.mana = STARTING_MANA;
         if (manaBar != null) {

@@ -40,7 +40,7 @@ public class RiftMapNodeLabel : MonoBehaviour {
 	/// </summary>
 	public void Populate(ServiceRiftMapNode nodeData) {
 		_node = nodeData;
-		if (_node.GameobjectName != null) {
+		if (!string.IsNullOrEmpty(_node.GameobjectName)) {
 			gameObject.name = _node.GameobjectName;
 		}
 

@@ -101,7 +101,7 @@ public class RiftMapPath : MonoBehaviour {
 
 	public void Recall() {
 		path.ReturnToBase(true);
-		Populate(path);
+		Populate(path, false);
 	}
 
 	private Vector3 GetShipStart() {

@@ -132,18 +132,18 @@ public class ScreenManager : AbstractManager {
 
     #region API Response
     /// <summary>
-    /// Any reply carrying "result_message" opens a popup, even when the list is empty; the text is
-    /// only filled in for a non-empty list, one line per entry.
+    /// A reply carrying a non-empty "result_message" list opens a popup showing it, one line per
+    /// entry.
     /// </summary>
     public override void OnAPIResponse(DorvaDex.Data.JSONObject json) {
         base.OnAPIResponse(json);
 
         if (json.HasField("result_message")) {
-            MessagePopup popup = ResourcePopup.StaticLoadAndOpenPopup<MessagePopup>();
             List<string> strList = null;
             json.FieldValue("result_message", ref strList);
 
-            if (strList != null && strList.Count > 0) {
+            MessagePopup popup = strList != null && strList.Count > 0 ? ResourcePopup.StaticLoadAndOpenPopup<MessagePopup>() : null;
+            if (popup) {
                 StringBuilder builder = new StringBuilder();
                 // update message
                 foreach (string s in strList) {

@@ -46,9 +46,11 @@ public class ServerAPI : SynapseBehaviourSingleton<ServerAPI>
 	/// </summary>
 	private static IEnumerator callAPI(string apiName, Hashtable args, APICallback callback)
 	{
-		// The indexer overwrites any "platform" value already in args, so the value from
-		// GetPlatform is the one sent.
-		args["platform"] = ServerAPI.GetPlatform();
+		// A platform the caller set (the purchase verifications) is kept.
+		if (!args.ContainsKey("platform"))
+		{
+			args["platform"] = ServerAPI.GetPlatform();
+		}
 		JSONObject tutorialAnalyticsData = Managers.Tutorial.GetTutorialAnalyticsPayload();
 		if (tutorialAnalyticsData != null)
 		{
@@ -413,7 +415,6 @@ public class ServerAPI : SynapseBehaviourSingleton<ServerAPI>
 	public static IEnumerator VerifyPurchaseIOS(int storeItemID, string receiptData, APICallback callback)
 	{
 		Hashtable args = new Hashtable();
-		// The platform is fixed per method, and callAPI then sets "platform" again.
 		args.Add("platform", "iOS");
 		args.Add("store_item_id", storeItemID);
 		args.Add("receipt_data", receiptData);
@@ -693,6 +694,13 @@ public class ServerAPI : SynapseBehaviourSingleton<ServerAPI>
 		Hashtable args = new Hashtable();
 		args.Add("guild_id", guildID);
 		return ServerAPI.callAPI("acceptGuildInvite", args, callback);
+	}
+
+	public static IEnumerator DeclineGuildInvite(string guildID, APICallback callback = null)
+	{
+		Hashtable args = new Hashtable();
+		args.Add("guild_id", guildID);
+		return ServerAPI.callAPI("declineGuildInvite", args, callback);
 	}
 
 	public static IEnumerator RevokeGuildInvite(string userID, APICallback callback = null)

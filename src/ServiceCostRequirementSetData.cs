@@ -395,7 +395,7 @@ public class ServiceCostRequirementSetData : ServiceData
 
 		if(unmetItemReq != null)
 		{
-			PurchaseResourcesPopup popup = PurchaseResourcesPopup.StaticLoadAndOpenPopup<PurchaseResourcesPopup>();
+			PurchaseResourcesPopup popup = ResourcePopup.StaticLoadAndOpenPopup<PurchaseResourcesPopup>();
 			if (popup != null) {
 				ServiceUserItemData userItem = Managers.Inventory.GetUserItem(unmetItemReq.ItemID);
 				List<ServiceUserItemData> list = new List<ServiceUserItemData>();

@@ -21,6 +21,7 @@ public class ServiceGuildData : DorvaDex.Data.ServiceData
     public readonly int TotalRating = 0;
     public readonly int GuildPoints = 0;
     public readonly int MinRating = 0;
+    public readonly int MinStrength = 0;
     public readonly string ChatRoomID = null;
 
     public readonly GuildManager.RecruitmentStatus RecruitmentStatus = GuildManager.RecruitmentStatus.Open;
@@ -58,6 +59,7 @@ public class ServiceGuildData : DorvaDex.Data.ServiceData
         json.FieldValue("total_rating", out TotalRating, 0);
         json.FieldValue("guild_points", out GuildPoints,  0);
         json.FieldValue("min_rating", out MinRating, 0);
+        json.FieldValue("min_strength", out MinStrength, 0);
         json.FieldValue("chat_room_id", out ChatRoomID, string.Empty);
         json.FieldValueEnum("recruitment_status", ref RecruitmentStatus, GuildManager.RecruitmentStatus.Open);
 

@@ -73,6 +73,7 @@ public class ServiceHideoutBuildingDefinition : ServiceData
 
 	public const int EMPTY_LOT_ID = 0;
 	public const int LOCKED_LOT_ID = -1;
+	public enum BuildingTypeID { EMPTY = EMPTY_LOT_ID }
 
 	public const int MASTERY_BUILDING_ID = 201;
 	public const int VEHICLE_YARD_BUILDING_ID = 301;

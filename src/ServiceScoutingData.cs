@@ -39,6 +39,14 @@ public class ServiceScoutingData : ServiceData
 
 	public ServiceScoutingData(JSONObject json)
 	{
+		json.FieldValue("location_id", out LocationID, string.Empty);
+		json.FieldValue("poi_id", out POIID, 0);
+		json.FieldValue("start_time", out StartTime, 0L);
+		json.FieldValue("arrival_delay", out ArrivalDelay, 0L);
+		json.FieldValue("duration", out Duration, 0L);
+		json.FieldValue("return_delay", out ReturnDelay, 0L);
+		if (json.HasField("model_asset"))
+			json.FieldValue("model_asset", out ModelPrefab);
 	}
 
 	/// <summary>

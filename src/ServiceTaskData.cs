@@ -70,7 +70,7 @@ public class ServiceTaskData : ServiceData
 	public string Title {
 		get {
 			switch (Category) {
-				// Construction titles come from TaskID2, but SetSprite reads TaskID1 as a cell ID.
+				// Construction tasks name the building being built in TaskID2; TaskID1 is the cell.
 				case TaskType.Construction: {
 					ServiceHideoutBuildingDefinition building = Managers.Hideout.GetBuilding(TaskID2);
 					return DorvaDex.AbstractManagers.Localization.Lookup(building.Name);
@@ -113,8 +113,7 @@ public class ServiceTaskData : ServiceData
 
 		switch (Category) {
 			case TaskType.Construction: {
-				ServiceHideoutCellData cell = Managers.Hideout.GetCell(TaskID1);
-				ServiceHideoutBuildingDefinition building = Managers.Hideout.GetBuilding(cell.BuildingID);
+				ServiceHideoutBuildingDefinition building = Managers.Hideout.GetBuilding(TaskID2);
 
 				// The image is set asynchronously, so a reused Image can receive a late sprite
 				// from an earlier task.
@@ -172,8 +171,7 @@ public class ServiceTaskData : ServiceData
 
 		switch (Category) {
 			case TaskType.Construction: {
-				ServiceHideoutCellData cell = Managers.Hideout.GetCell(TaskID1);
-				ServiceHideoutBuildingDefinition building = Managers.Hideout.GetBuilding(cell.BuildingID);
+				ServiceHideoutBuildingDefinition building = Managers.Hideout.GetBuilding(TaskID2);
 
 				AssetUtils.Load<HideoutSpaceArtDefinition>(building.PrefabData, def => {
 					image.Populate(def.buildingIcon);

@@ -176,10 +176,17 @@ public class SettingsPopup : MonoBehaviour
 
     public void OnDeleteAccountTapped()
     {
-        // Wipes every PlayerPrefs key, including manual targeting and any audio settings stored
-        // there, before the restart.
-        PlayerPrefs.DeleteAll();
-        Managers.RestartGame();
+        ConfirmPopup popup = ResourcePopup.StaticLoadAndOpenPopup<ConfirmPopup>();
+        if (popup)
+        {
+            popup.PopulateConfirmation("Delete this account and start again?", () =>
+            {
+                // Wipes every PlayerPrefs key, including the account, manual targeting and the
+                // audio settings, before the restart.
+                PlayerPrefs.DeleteAll();
+                Managers.RestartGame();
+            });
+        }
     }
 
     public void OnToggleTargetingTapped()

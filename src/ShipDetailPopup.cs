@@ -159,6 +159,7 @@ public class ShipDetailPopup : MonoBehaviour
 
         // The model loads before the name reset, and tempName is overwritten here, so an unsent
         // edit is lost when switching ships.
+        ArtSlot.DestroyChildren();
         Managers.Vehicle.LoadModel(shipDef.Prefab, ArtSlot, true);
         tempName = userShipData.Name;
         RefreshName();
@@ -190,6 +191,7 @@ public class ShipDetailPopup : MonoBehaviour
         }
 
         ServiceVehicleDefinition shipDef = Managers.Vehicle.GetVehicle(1);
+        ArtSlot.DestroyChildren();
         Managers.Vehicle.LoadModel(shipDef.Prefab, ArtSlot, true);
         RandomizeName();
     }

@@ -174,6 +174,7 @@ public class SpeedUpPopup : MonoBehaviour
     /// </summary>
     public void RefreshTask()
     {
+        if (task == null) return;
         task = Managers.Task.GetTask((t) => {
             return t.TaskIndex == task.TaskIndex;
             });

@@ -19,7 +19,7 @@ public class StoreManager : AbstractManager
     private double resourseCostBase = 0.1f;
     private double resourseCostCoef = 0.5f;
 
-    private List<int> _allowedRandomHeroes;	// cached list of unit IDs that can be acquired via random card pack drops
+    private List<int> _allowedRandomHeroes = new List<int>();	// cached list of unit IDs that can be acquired via random card pack drops
     private List<ServiceStoreItemData> _storeItems;	// Cached store items
     private List<ServiceStoreCategoryData> _storeCategories; // Cached store categories
 
@@ -51,11 +51,10 @@ public class StoreManager : AbstractManager
     {
         base.OnAPIResponse(json);
 
-        // Reset on every response, so a response without config_data leaves no random heroes to
-        // pick from.
-        _allowedRandomHeroes = new List<int>();
         JSONObject configJson;
         if (json.TryGetField("config_data", out configJson)) {
+            // Reset only when new config arrives, so other replies keep the random heroes.
+            _allowedRandomHeroes = new List<int>();
             // Random card picks come only from this list, so an empty list makes GetRandomCardID
             // throw.
             configJson.Path("store_heroes").FieldValue("hero", ref _allowedRandomHeroes);
@@ -197,7 +196,7 @@ public class StoreManager : AbstractManager
             Managers.Purchase.Purchase(storeItem.ID, storeItem.ProductID);
         } else if (storeItem.Cost.Type == ServiceStoreItemCostData.TYPE_TIME) {
             Managers.Display.StartLoading();
-            StartCoroutine(ServerAPI.BuyStoreItem(storeItem.ID, onCompleted: (JSONObject json) => {
+            StartCoroutine(ServerAPI.BuyStoreItem(storeItem.ID, callback: (JSONObject json) => {
                 Managers.Display.StopLoading();
             }));
         } else {
@@ -230,7 +229,7 @@ public class StoreManager : AbstractManager
     public void PurchaseGemStoreItem(ServiceStoreItemData storeItem) {
         RemoveItemCost(storeItem);
         Managers.Display.StartLoading();
-        StartCoroutine(ServerAPI.BuyStoreItem(storeItem.ID, onCompleted: (JSONObject json) => {
+        StartCoroutine(ServerAPI.BuyStoreItem(storeItem.ID, callback: (JSONObject json) => {
             Managers.Display.StopLoading();
         }));
     }

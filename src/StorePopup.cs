@@ -49,8 +49,8 @@ public class StorePopup : MonoBehaviour
     void Refresh() {
         StoreSections.Populate(Managers.Store.StoreCategories);
         ItemData = Managers.Store.GetItemsForCategory(CategorySelected);
-        // Without RememberStoreTab every refresh jumps back to category 1, the featured tab.
-        OnTabSelected(rememberStoreTab ? CategorySelected : 1, true);
+        // The selected tab is kept; category 1, the featured tab, is the first one shown.
+        OnTabSelected(rememberStoreTab || CategorySelected > 0 ? CategorySelected : 1, true);
         gemElement.Populate(Managers.Inventory.GetItem(4));
     }
 

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using DorvaDex;
 using DorvaDex.Data;
 
+[BuildingPopup]
 public class SuperComputerPopup : MonoBehaviour
 {
     public TMPro.TextMeshProUGUI title;

@@ -230,8 +230,6 @@ public class TacticsBattleController : MonoBehaviour, IEscapeButtonHandler {
 				yield return null;
 			}
 
-			// DoTurnStart also increments currentRound, so together with the increment below the
-			// round goes up by 2 for each turn.
 			DoTurnStart();
 
 			yield return StartCoroutine(DoTurnUpkeep());
@@ -258,7 +256,6 @@ public class TacticsBattleController : MonoBehaviour, IEscapeButtonHandler {
 	}
 
 	protected void DoTurnStart() {
-		currentRound++;
 		CurrentTurnPlayer.HandlePhaseStart();
 	}
 

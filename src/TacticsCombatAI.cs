@@ -77,7 +77,6 @@ public class TacticsCombatAI {
 
 			if (selectedAction.moveSlot != null && selectedAction.moveSlot != entity.FieldSlot) {
 				entity.MoveToSlot(selectedAction.moveSlot);
-				entity.LockInMove();
 			}
 
 			if (selectedAction.attackSlot != null) {
@@ -90,9 +89,11 @@ public class TacticsCombatAI {
 
 			if (bestMoveSlot != null) {
 				entity.MoveToSlot(bestMoveSlot);
-				entity.LockInMove();
 			}
 		}
+
+		// As for the player's units, the turn ends (EndTurn skills) after the unit has acted.
+		entity.LockInMove();
 	}
 
 	private TacticsCombatFieldSlot GetBestMoveSlot(TacticsCombatEntity entity) {

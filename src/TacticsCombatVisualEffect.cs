@@ -91,6 +91,9 @@ public class TacticsCombatVisualEffect : MonoBehaviour {
     }
 
     private IEnumerator PlayTargetEffect(TacticsCombatEntity target) {
+        if (effectData == null || effectData.targetEffects == null) {
+            yield break;
+        }
         CombatStatus skillEffect = action.SkillEffect;
         // Only visuals whose StatusIndex matches the action's status are spawned, but the wait
         // below still runs for every entry, matching or not.

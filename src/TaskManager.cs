@@ -89,7 +89,7 @@ public class TaskManager : AbstractManager {
         return _tasks.Find(predicate);
     }
 
-    public List<ServiceTaskData> GetAllTasks(ServiceTaskData.TaskType? category, int? id1 = null, int? id2 = null)
+    public List<ServiceTaskData> GetAllTasks(ServiceTaskData.TaskType? category = null, int? id1 = null, int? id2 = null)
     {
         return _tasks.FindAll(task =>
         {

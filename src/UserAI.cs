@@ -62,10 +62,11 @@ public class UserAI : AbstractCombatAI
     }
 
     /// <summary>
-    /// Only clears the card; the base class's play event is not raised here.
+    /// Records the play (the base class reads the card) before clearing the card.
     /// </summary>
     public override void CardPlayed()
     {
+        base.CardPlayed();
         NextCardToPlay = null;
     }
 

@@ -6,8 +6,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// One row in the yard list, filled from a VehicleYardSlotData; Locked and Buildable slots have no
-/// user vehicle behind them, so userVehicleData stays unset for those.
+/// One row in the yard list, filled from a VehicleYardSlotData; Locked, Buildable and construction
+/// slots have no user vehicle behind them, so userVehicleData is null for those.
 /// </summary>
 public class UserVehicleElement : MonoBehaviour, IDataElement
 {
@@ -43,11 +43,11 @@ public class UserVehicleElement : MonoBehaviour, IDataElement
       yardSlotData = data as VehicleYardSlotData;
 
       // Only slots that hold a real vehicle look one up by ID; Buildable and Locked slots carry ID
-      // 0.
-      if (yardSlotData.State != VehicleYardSlotData.VehicleYardSlotState.Buildable
-          && yardSlotData.State != VehicleYardSlotData.VehicleYardSlotState.Locked)
+      // 0, and so does a ship still under construction (Tasked), which has no vehicle yet.
+      userVehicleData = yardSlotData.State != VehicleYardSlotData.VehicleYardSlotState.Buildable
+          && yardSlotData.State != VehicleYardSlotData.VehicleYardSlotState.Locked ? Managers.Vehicle.GetUserVehicle(yardSlotData.ID) : null;
+      if (userVehicleData != null)
       {
-         userVehicleData = Managers.Vehicle.GetUserVehicle(yardSlotData.ID);
          ServiceVehicleLevelDefinition vehicleLevel = Managers.Vehicle.GetVehicleLevel(userVehicleData.Level);
 
          ChargeLabel.text = Managers.Vehicle.GetCurrentCharge(userVehicleData) + "/" + vehicleLevel.ChargeCap;

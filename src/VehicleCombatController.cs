@@ -150,9 +150,8 @@ public class VehicleCombatController : MonoBehaviour
             StartCoroutine(CreateTurn(turnData));
         }
 
-        // With the ints 8 and 6 this returns a value from 7 to 8, inclusive of the 6-side bound
-        // reversal; the first cut comes after about that many seconds.
-        CameraCutTimer = UnityEngine.Random.Range(8, 6); 
+        // The first cut comes after 6 or 7 seconds.
+        CameraCutTimer = UnityEngine.Random.Range(6, 8); 
     }
 
     private IEnumerator CreateTurn(ServiceVehicleBattleData turnData) {
@@ -168,18 +167,21 @@ public class VehicleCombatController : MonoBehaviour
             yield return null;
         }
 
-        // equipmentArtAsset is shared by all turns, so the action below uses whatever the callback
-        // has set by then, which may come from another turn.
+        // The action starts once this turn's equipment art has loaded, with that art.
+        bool isPlayerTurn = turnData.UserID == PlayerUserData.UserID;
         Managers.Vehicle.LoadEquipment(equip, delegate (EquipmentArtAsset equipment) {
             equipmentArtAsset = equipment;
+            if (isPlayerTurn) {
+                StartCoroutine(PlayerShip.DoAction(EnemyShip.transform, equipment, turnData));
+            } else {
+                StartCoroutine(EnemyShip.DoAction(PlayerShip.transform, equipment, turnData));
+            }
         });
 
         string log;
-        if (turnData.UserID == PlayerUserData.UserID) {
-            StartCoroutine(PlayerShip.DoAction(EnemyShip.transform, equipmentArtAsset, turnData));
+        if (isPlayerTurn) {
             log = "<color=\"green\">" + PlayerVehicleData.Name + "</color> hit <color=\"orange\">" + EnemyVehicleData.Name + "</color> for <color=\"red\">" + turnData.Damage + "</color> using <color=\"yellow\">" + equip.Name + "</color>";
         } else {
-            StartCoroutine(EnemyShip.DoAction(PlayerShip.transform, equipmentArtAsset, turnData));
             log = "<color=\"orange\">" + EnemyVehicleData.Name + "</color> hit <color=\"green\">" + PlayerVehicleData.Name + "</color> for <color=\"red\">" + turnData.Damage + "</color> using <color=\"yellow\">" + equip.Name + "</color>";
         }
         CombatLogItem logItem = AssetUtils.CreateChild<CombatLogItem>(LogRoot, LogTemplate, true);

@@ -45,7 +45,7 @@ public class VehicleInfoPopup : MonoBehaviour
         // Skips the countdown when there is no path data or no vehicle.
         if(pathData?.Vehicle)
         {
-            timeLabel.text = FormatUtils.TimeDigital(pathData.Vehicle.ArrivalTime - AbstractManagers.GameTime.seconds);
+            timeLabel.text = FormatUtils.TimeDigital(pathData.EndTime - AbstractManagers.GameTime.seconds);
         }
 
         // Closes once the path end time has passed; a late popup closes on its first frame.
@@ -75,7 +75,7 @@ public class VehicleInfoPopup : MonoBehaviour
 
         shipNameLabel.text = vehicleData.Name;
         destinationLabel.text = AbstractManagers.Localization.Lookup($"Destination: {pathData.Destination}");
-        timeLabel.text = FormatUtils.TimeDigital(pathData.Vehicle.ArrivalTime - AbstractManagers.GameTime.seconds);
+        timeLabel.text = FormatUtils.TimeDigital(pathData.EndTime - AbstractManagers.GameTime.seconds);
 
         if (ButtonGroup == null)
         {

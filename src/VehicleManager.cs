@@ -67,9 +67,10 @@ public class VehicleManager : AbstractManager
                 waitingForResponse = true;
                 StartCoroutine(ServerAPI.GetVehicleStatusUpdate((response) =>
                 {
-                    // Only trips that have ended and are on their return leg are dropped; an ended
-                    // outbound trip stays in the list and keeps triggering status requests.
+                    // Trips that have ended on their return leg are dropped; an ended outbound
+                    // trip turns home here too, for when no rift map is showing it.
                     userVehiclePaths.RemoveAll(p => p.EndTime <= AbstractManagers.GameTime.seconds && p.IsReturning);
+                    userVehiclePaths.FindAll(p => p.EndTime <= AbstractManagers.GameTime.seconds).ForEach(p => p.ReturnToBase(false));
                     waitingForResponse = false;
                 }));
             }
@@ -102,20 +103,21 @@ public class VehicleManager : AbstractManager
 		if(json.TryGetField("vehicle_data", out target))
 		{
 			json.FieldValue<ServiceVehicleDefinition> ("vehicle_data", ref vehicleDefinitions);
-			// target is reused here, so after this line it points at the shipyard block rather
-			// than at vehicle_data.
-			if(target.TryGetField("current_shipyard_data", out target))
-			{
-				target.FieldValue ("vehicles_buildable", out vehiclesBuildable, 0);
-				// When the field is absent, the current value is kept as the default (5 at start)
-				// rather than being reset.
-				target.FieldValue ("vehicles_max_buildable", out totalVehiclesBuildable, totalVehiclesBuildable);
-				target.FieldValue ("vehicle_max_level", out vehicleMaxLevel, 0);
-				// The equipment depot is keyed by EquipmentID; GetNumEquipmentInInventory reads
-				// charge from this map.
-				target.FieldValue<int, ServiceUserVehicleEquipmentData> ("equipment_depot", ref equipmentInventoryMap, equipment => equipment.EquipmentID);
-				Messenger.Broadcast("UPDATED_DATA_EQUIPMENT");
-			}
+		}
+
+		// The shipyard block sits beside vehicle_data at the top level, since vehicle_data is a
+		// list of hulls.
+		if(json.TryGetField("current_shipyard_data", out target))
+		{
+			target.FieldValue ("vehicles_buildable", out vehiclesBuildable, 0);
+			// When the field is absent, the current value is kept as the default (5 at start)
+			// rather than being reset.
+			target.FieldValue ("vehicles_max_buildable", out totalVehiclesBuildable, totalVehiclesBuildable);
+			target.FieldValue ("vehicle_max_level", out vehicleMaxLevel, 0);
+			// The equipment depot is keyed by EquipmentID; GetNumEquipmentInInventory reads
+			// charge from this map.
+			target.FieldValue<int, ServiceUserVehicleEquipmentData> ("equipment_depot", ref equipmentInventoryMap, equipment => equipment.EquipmentID);
+			Messenger.Broadcast("UPDATED_DATA_EQUIPMENT");
 		}
 	}
 

@@ -127,14 +127,14 @@ public class VehicleYardPopup : MonoBehaviour
          List<ServiceHideoutCellData> cellData = Managers.Hideout.GetAllCells(cell => cell.BuildingID == 301);
          ServiceHideoutCellData vehicleYardCellData = cellData.IsNullOrEmpty()? null : cellData[0];
 
-         if (vehicleYardFullDef)
+         if (vehicleYardFullDef && vehicleYardCellData)
          {
             ServiceBuildingUpgradeDefinition vehicleUpgradeDef = null;
                
             // Each building level from the current one up adds one Locked slot whenever it allows
             // more vehicles than the slots counted so far. The loop index is shown as the unlock
             // level.
-            for (int i = vehicleYardCellData.Level; i < vehicleYardFullDef.MaxLevel; i++)
+            for (int i = vehicleYardCellData.Level; i <= vehicleYardFullDef.MaxLevel; i++)
             {
                vehicleUpgradeDef = vehicleYardFullDef.GetLevel(i);
 

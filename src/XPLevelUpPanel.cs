@@ -484,12 +484,7 @@ public class XPLevelUpPanel : MonoBehaviour
 	public void OnMinusButtonPressed()
 	{
 		var originalValue = (int) desiredLevelSlider.value;
-		int desiredValue = originalValue;
-		// sometimes we don't land perfectly
-		do
-		{
-			StartCoroutine(LerpSliderToValue(desiredValue--));
-		} while ((int) desiredLevelSlider.value == originalValue && desiredValue > 0);
+		StartCoroutine(LerpSliderToValue(originalValue - 1));
 	}
 	#endregion
 	
@@ -570,11 +565,11 @@ public class XPLevelUpPanel : MonoBehaviour
 
 	/// <summary>
 	/// Converts a cumulative XP total back into a level, XP within that level and the requirement
-	/// for it, counting levels from 0.
+	/// for it, counting levels from 1 like GetCurrentXPTotalPlusListValue.
 	/// </summary>
 	void CalculateTweenValues(int total)
 	{
-		tweenLevel = 0;
+		tweenLevel = 1;
 		tweenXPReq = Managers.Card.GetXPReqForLevel(tweenLevel);
 		tweenXP = total;
 
@@ -828,7 +823,7 @@ public class XPLevelUpPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Upper bound is the sum of the requirements for levels 0 through the max level, matching the
+	/// Upper bound is the sum of the requirements for levels 1 through the max level, matching the
 	/// counting in CalculateTweenValues.
 	/// </summary>
 	void CapTotalXPValue(ref int total)
@@ -836,7 +831,7 @@ public class XPLevelUpPanel : MonoBehaviour
 		var maxLevel = Managers.User.GetMaxHeroLevel();
 
 		int sum = 0;
-		for (var i = 0; i <= maxLevel; i++)
+		for (var i = 1; i <= maxLevel; i++)
 		{
 			sum += Managers.Card.GetXPReqForLevel(i);
 		}

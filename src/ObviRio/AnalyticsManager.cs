@@ -71,12 +71,15 @@ public class AnalyticsManager : AbstractManager {
 	}
 
 	private void OnApplicationPause(bool pause) {
-		if (pause && _status != TManagerStatus.STARTED) {
+		if (pause && _status == TManagerStatus.STARTED) {
 			OnApplicationQuit();
 		}
     }
 
 	private void OnApplicationQuit() {
+		if (analyticsData == null) {
+			return;
+		}
 		StartCoroutine(ServerAPI.RecordSessionEnd(analyticsData.SessionID));
 	}
 	#endregion

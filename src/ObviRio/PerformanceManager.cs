@@ -205,7 +205,7 @@ public class PerformanceManager : AbstractManager {
 	}
 
 	private void Update() {
-		float frameTime = (Time.deltaTime / Time.timeScale) * 1000.0f;
+		float frameTime = Time.unscaledDeltaTime * 1000.0f;
 		frameTimes[frameTimesIndex] = frameTime;
 
 		frameTimesIndex = (frameTimesIndex + 1) % frameTimes.Length;
@@ -255,7 +255,7 @@ public class PerformanceManager : AbstractManager {
 	private void OnApplicationPause(bool pause) {
 		if (!pause) {
 			BeginReporting("full_session");
-		} else if (_status != TManagerStatus.STARTED) {
+		} else if (_status == TManagerStatus.STARTED) {
 			OnApplicationQuit();
 		}
 	}
@@ -364,8 +364,8 @@ public class PerformanceManager : AbstractManager {
 		data.duration += Time.realtimeSinceStartup - data.beginTime;
 
 		var batteryLevel = this.BatteryLevel;
-		float drain = batteryLevel - data.batteryLevelBegin;
-		// If our battery drain is positive, then the player must have charged the battery.
+		float drain = data.batteryLevelBegin - batteryLevel;
+		// If our battery drain is negative, then the player must have charged the battery.
 		// We don't want to record that.
 		if (drain > 0f) {
 			data.totalBatteryDrain += drain;

@@ -112,7 +112,7 @@ public class TutorialManager : AbstractManager {
                 }
 			} else if (Managers.Display?.ScreenParams?.ContainsKey("battle_id") == true) {
 				ServiceMissionDefinition mission = Managers.Missions.GetBattle(Managers.Display.ScreenParams["battle_id"]);
-				if (mission.TutorialID > 0 && !mission.IsCompleted) {
+				if (mission != null && mission.TutorialID > 0 && !mission.IsCompleted) {
                     activeTutorial = GetTutorialByID(mission.TutorialID);
                     if (activeTutorial == null) return;
                     if (ActiveTutorialSpeechIndex < activeTutorial.DialogueLines.Count) {

@@ -99,18 +99,18 @@ namespace ELVONO.UI.Components
                     // Days is the whole-day count; Hours and Minutes are remainders, and seconds
                     // are dropped. 27 h 5 min 40 s gives "[1d 3h 5m ago]".
                     string strSinceLastMessage = string.Format("[{0}d {1}h {2}m ago]", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes);
-                    string strTimeWithColor = FormatUtils.FormatStringWithEmphasis(strSinceLastMessage, "#D5AF92");
+                    string strTimeWithColor = FormatUtils.FormatStringWithEmphasis(strSinceLastMessage, "#D5AF92", false);
 
                     string strNameWithColor;
                     // Own messages show "[You]" instead of the nick.
                     if (model.IsSelfAction)
                     {
-                        strNameWithColor = FormatUtils.FormatStringWithEmphasis("[You]", "#1FE2EB");
+                        strNameWithColor = FormatUtils.FormatStringWithEmphasis("[You]", "#1FE2EB", false);
                     }
                     else
                     {
                         string nameDisplay = string.Format("[{0}]", model.Nick);
-                        strNameWithColor = FormatUtils.FormatStringWithEmphasis(nameDisplay, "#FF8889");
+                        strNameWithColor = FormatUtils.FormatStringWithEmphasis(nameDisplay, "#FF8889", false);
                     }
 
                     titleLabel.text = string.Format("{0}: {1}", strNameWithColor, strTimeWithColor);
@@ -221,7 +221,7 @@ namespace ELVONO.UI.Components
             {
                 FIZZSDKWrapper.TranslateMessageRequest(_chatMessageAction, (request, action, error) =>
                 {
-                    if (error != null)
+                    if (error == null)
                     {
                         _model = action;
                         LoadChatMessageAction();

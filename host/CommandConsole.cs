@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Host {
+	/// <summary>
+	/// The player's hands: commands read from standard input, one a line, carried out between frames.
+	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
+	/// button wired to it does), `show` prints the loaded scenes, the open popups and the text their text
+	/// components show, `quit` ends.
+	/// </summary>
+	public static class CommandConsole {
+		static readonly ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+
+		public static void ListenToStandardInput() {
+			new System.Threading.Thread(() => {
+				string line;
+				while ((line = Console.In.ReadLine()) != null) {
+					lines.Enqueue(line);
+				}
+				lines.Enqueue("quit");
+			}) { IsBackground = true }.Start();
+		}
+
+		/// <summary>Carries out the commands that have arrived.</summary>
+		public static void RunPending() {
+			string line;
+			while (lines.TryDequeue(out line)) {
+				Console.WriteLine(Run(line));
+			}
+		}
+
+		/// <summary>Carries out one command and returns what it prints.</summary>
+		public static string Run(string line) {
+			line = line.Trim();
+			if (line.Length == 0) {
+				return "";
+			}
+			if (line == "quit") {
+				Application.Quit();
+				return "> quit";
+			}
+			if (line == "show") {
+				return Show();
+			}
+			string[] words = line.Split(' ', 2);
+			int dot = words[0].LastIndexOf('.');
+			if (dot <= 0) {
+				return "> unknown command: " + line;
+			}
+			string typeName = words[0].Substring(0, dot);
+			string methodName = words[0].Substring(dot + 1);
+			string[] args = words.Length > 1 ? SplitArgs(words[1]) : new string[0];
+			return "> " + Call(typeName, methodName, args);
+		}
+
+		static string Call(string typeName, string methodName, string[] args) {
+			Type type = FindType(typeName);
+			if (type == null) {
+				return "no type " + typeName;
+			}
+			Object target = Object.FindObjectOfType(type);
+			if (target == null) {
+				return "no live " + typeName;
+			}
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance)) {
+				ParameterInfo[] ps = method.GetParameters();
+				if (method.Name != methodName || ps.Length < args.Length || ps.Skip(args.Length).Any(p => !p.IsOptional)) {
+					continue;
+				}
+				object[] values = new object[ps.Length];
+				bool fits = true;
+				for (int i = 0; i < ps.Length && fits; i++) {
+					if (i < args.Length) {
+						fits = TryConvert(args[i], ps[i].ParameterType, out values[i]);
+					} else {
+						values[i] = ps[i].DefaultValue;
+					}
+				}
+				if (!fits) {
+					continue;
+				}
+				object result = method.Invoke(target, values);
+				if (result is System.Collections.IEnumerator routine && target is MonoBehaviour behaviour) {
+					behaviour.StartCoroutine(routine);
+				}
+				return typeName + "." + methodName + (result != null ? " = " + result : "");
+			}
+			return "no public " + typeName + "." + methodName + " taking " + args.Length + " argument(s)";
+		}
+
+		static Type FindType(string name) {
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
+				foreach (Type type in SafeTypes(assembly)) {
+					if ((type.FullName == name || type.Name == name) && typeof(Object).IsAssignableFrom(type)) {
+						return type;
+					}
+				}
+			}
+			return null;
+		}
+
+		static IEnumerable<Type> SafeTypes(Assembly assembly) {
+			try {
+				return assembly.GetTypes();
+			} catch (ReflectionTypeLoadException e) {
+				return e.Types.Where(t => t != null);
+			}
+		}
+
+		static bool TryConvert(string text, Type type, out object value) {
+			value = null;
+			try {
+				if (type == typeof(string)) {
+					value = text;
+				} else if (type.IsEnum) {
+					value = Enum.Parse(type, text, true);
+				} else if (type == typeof(bool) || type.IsPrimitive || type == typeof(decimal)) {
+					value = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+				} else {
+					return false;
+				}
+				return true;
+			} catch (Exception) {
+				return false;
+			}
+		}
+
+		static string[] SplitArgs(string text) {
+			List<string> args = new List<string>();
+			StringBuilder current = new StringBuilder();
+			bool quoted = false;
+			foreach (char c in text) {
+				if (c == '"') {
+					quoted = !quoted;
+				} else if (c == ' ' && !quoted) {
+					if (current.Length > 0) {
+						args.Add(current.ToString());
+						current.Clear();
+					}
+				} else {
+					current.Append(c);
+				}
+			}
+			if (current.Length > 0) {
+				args.Add(current.ToString());
+			}
+			return args.ToArray();
+		}
+
+		/// <summary>The loaded scenes, the open popups and the text their text components show.</summary>
+		public static string Show() {
+			StringBuilder text = new StringBuilder();
+			text.Append("scenes:");
+			for (int i = 0; i < SceneManager.sceneCount; i++) {
+				text.Append(' ').Append(SceneManager.GetSceneAt(i).name);
+			}
+			text.AppendLine();
+			if (AbstractManagers.Popup != null) {
+				AbstractManagers.Popup.ForEachPopupInList(popup => {
+					text.Append("popup ").AppendLine(popup.name);
+					foreach (TMP_Text label in popup.GetComponentsInChildren<TMP_Text>()) {
+						if (!string.IsNullOrEmpty(label.text)) {
+							text.Append("  ").Append(label.name).Append(": ").AppendLine(label.text);
+						}
+					}
+				});
+			}
+			return text.ToString().TrimEnd();
+		}
+	}
+}
