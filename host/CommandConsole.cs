@@ -14,7 +14,7 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does), `show` prints the loaded scenes, the open popups and the text their text
+	/// button wired to it does), `type TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
 	/// components show, `quit` ends.
 	/// </summary>
 	public static class CommandConsole {
@@ -26,7 +26,6 @@ namespace Host {
 				while ((line = Console.In.ReadLine()) != null) {
 					lines.Enqueue(line);
 				}
-				lines.Enqueue("quit");
 			}) { IsBackground = true }.Start();
 		}
 
@@ -50,6 +49,9 @@ namespace Host {
 			}
 			if (line == "show") {
 				return Show();
+			}
+			if (line.StartsWith("type ")) {
+				return Type(line.Substring(5));
 			}
 			string[] words = line.Split(' ', 2);
 			int dot = words[0].LastIndexOf('.');
@@ -154,6 +156,16 @@ namespace Host {
 				args.Add(current.ToString());
 			}
 			return args.ToArray();
+		}
+
+		/// <summary>Types the text into the first active input field, as a player's keyboard does.</summary>
+		static string Type(string text) {
+			TMP_InputField field = Object.FindObjectOfType<TMP_InputField>();
+			if (field == null) {
+				return "> no input field";
+			}
+			field.text = text;
+			return "> typed into " + field.name;
 		}
 
 		/// <summary>The loaded scenes, the open popups and the text their text components show.</summary>

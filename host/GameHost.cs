@@ -1,15 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Object = UnityEngine.Object;
 
 namespace Host {
 	/// <summary>
 	/// What the game's scenes and prefabs hold: the host declares them to the engine stand-in, as Unity's
-	/// scene and prefab files would.
+	/// scene and prefab files would. Fields the scene data would fill and the blank fill can't (templates,
+	/// links between objects of a scene) are set here.
 	/// </summary>
-	public static class GameHost {
+	public static partial class GameHost {
 		public const string FirstScene = "Main";
 
 		static bool declared;
+
+		/// <summary>The folder of the data files that ship with the game (data/ of the project, copied beside the program).</summary>
+		public static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "data");
 
 		public static void Declare() {
 			if (declared) {
@@ -17,13 +27,116 @@ namespace Host {
 			}
 			declared = true;
 			EngineLoop.DeclareScene(FirstScene, BuildFirstScene);
+			EngineLoop.DeclareScene("SplashScreen", () => Root("Splash", typeof(Canvas), typeof(InitLoadingBar)));
+			EngineLoop.DeclareScene("DialogueScene", () => Root("Dialogue", typeof(DialogueController)));
+			EngineLoop.DeclareScene("IntroScene", BuildIntroScene);
+			DeclarePopups();
+			DeclareTextAsset("Localization", "localization.json");
+			DeclareHideout();
+			DeclareCards();
+			DeclareMap();
+			DeclareCombat();
+			DeclareSocial();
+			DeclareMeta();
+		}
+
+		// Each area of the game declares its scenes, prefabs and assets in its own file.
+		static partial void DeclareHideout();
+		static partial void DeclareCards();
+		static partial void DeclareMap();
+		static partial void DeclareCombat();
+		static partial void DeclareSocial();
+		static partial void DeclareMeta();
+
+		/// <summary>A root object with the given components.</summary>
+		public static GameObject Root(string name, params Type[] components) {
+			GameObject go = new GameObject(name);
+			foreach (Type type in components) {
+				go.AddComponent(type);
+			}
+			return go;
+		}
+
+		public static GameObject Child(GameObject parent, string name, params Type[] components) {
+			GameObject go = Root(name, components);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		static void BuildFirstScene() {
-			GameObject camera = new GameObject("Main Camera");
-			camera.AddComponent<Camera>();
-			GameObject events = new GameObject("EventSystem");
-			events.AddComponent<EventSystem>();
+			List<Type> managers = GameTypes().Where(t => typeof(AbstractManager).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+			managers.Insert(0, typeof(Managers));
+			managers.Add(typeof(DorvaDex.PopupManager));
+			GameObject root = Root("Managers", managers.ToArray());
+			GameObject popupParent = Child(root, "PopupCanvas", typeof(Canvas));
+			Startup startup = Root("Startup").AddComponent<Startup>();
+			startup.GlobalManagers = root.GetComponent<Managers>();
+			startup.PopupParent = popupParent.transform;
+			Root("Main Camera", typeof(Camera));
+			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));
+			Root("AssetSingleton", typeof(AssetSingleton));
+			DeclareChampionArt(root.GetComponent<ChampionManager>());
+		}
+
+		/// <summary>The champion's parts: blank models (missing art), the colour palettes.</summary>
+		static void DeclareChampionArt(ChampionManager champion) {
+			CharacterArtDefinition art = ScriptableObject.CreateInstance<CharacterArtDefinition>();
+			art.Prefab = Template("Champion", typeof(ChampionVisual)).transform;
+			champion.ChampionArtDef = art;
+			champion.BodyPrefabs = new List<GameObject>();
+			champion.HeadPrefabs = new List<GameObject>();
+			champion.HairPrefabs = new List<GameObject>();
+			champion.WeaponPrefabs = new List<GameObject>();
+			for (int i = 1; i <= 3; i++) {
+				GameObject body = Template("Body " + i, typeof(Animator));
+				Child(body, "HeadPoint");
+				Child(body, "WeaponPoint");
+				champion.BodyPrefabs.Add(body);
+				champion.HeadPrefabs.Add(Template("Head " + i, typeof(MeshRenderer)));
+				champion.HairPrefabs.Add(Template("Hair " + i, typeof(MeshRenderer)));
+				champion.WeaponPrefabs.Add(Template("Weapon " + i, typeof(MeshRenderer)));
+			}
+			Color[] palette = { Color.black, new Color(0.45f, 0.3f, 0.15f), new Color(0.9f, 0.75f, 0.5f), Color.blue, Color.green };
+			champion.EyeColors = new List<Color>(palette);
+			champion.HairColors = new List<Color>(palette);
+			champion.SkinColors = new List<Color>(palette);
+			champion.WeaponColors = new List<Color>(palette);
+		}
+
+		/// <summary>A prefab (not in any scene) with the given components: a model or a template the scene data would hold.</summary>
+		public static GameObject Template(string name, params Type[] components) {
+			string path = "Host/" + name;
+			EngineLoop.DeclarePrefab(path, components);
+			return Resources.Load<GameObject>(path);
+		}
+
+		static void BuildIntroScene() {
+			GameObject root = Root("Intro", typeof(Canvas), typeof(IntroCutsceneController));
+			Animator animator = Child(root, "animator", typeof(Animator)).GetComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController("start", "crystal", "kraken", "servants", "help", "end", "exit");
+			EngineLoop.SetField(root.GetComponent<IntroCutsceneController>(), "animator", animator);
+		}
+
+		/// <summary>Every popup class (a component with a static ResourcePath) is the prefab of that name.</summary>
+		static void DeclarePopups() {
+			foreach (Type type in GameTypes()) {
+				PropertyInfo path = type.GetProperty("ResourcePath", BindingFlags.Public | BindingFlags.Static);
+				if (path == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
+					continue;
+				}
+				string name = path.GetValue(null) as string;
+				if (!string.IsNullOrEmpty(name)) {
+					EngineLoop.DeclarePrefab(name, typeof(RectTransform), typeof(DorvaDex.SynapsePopup), type);
+				}
+			}
+		}
+
+		public static void DeclareTextAsset(string path, string file) {
+			EngineLoop.DeclareAsset(path, () => new TextAsset(File.ReadAllText(Path.Combine(DataFolder, file))));
+		}
+
+		static IEnumerable<Type> GameTypes() {
+			return typeof(Managers).Assembly.GetTypes();
 		}
 	}
 }

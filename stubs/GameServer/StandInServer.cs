@@ -1,6 +1,7 @@
 // Stand-in for the game's server (not available here): a plain HTTP server on this machine that answers
-// each API call with the reply document its data file holds for that call name, {"result": true} when
-// it holds none. It keeps no game rules; it stamps each reply with its clock ("time", Unix seconds) and
+// each API call with the reply document its data files hold for that call name, {"result": true} when
+// they hold none. The data files (data/*.json, one per area of the game) each map call names to reply
+// documents; the documents of one call name are merged. It keeps no game rules; it stamps each reply with its clock ("time", Unix seconds) and
 // logs each call with its arguments.
 using System;
 using System.Collections.Generic;
@@ -12,7 +13,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer {
 	public sealed class StandInServer : IDisposable {
-		public static readonly string DefaultDataFile = Path.Combine(AppContext.BaseDirectory, "data.json");
+		public static readonly string DefaultDataFolder = Path.Combine(AppContext.BaseDirectory, "data");
 
 		readonly HttpListener listener = new HttpListener();
 		readonly JObject replies;
@@ -27,30 +28,39 @@ namespace GameServer {
 
 		public string Url { get; }
 
-		StandInServer(string url, string dataFile) {
+		StandInServer(string url, string dataFolder) {
 			Url = url;
-			replies = JObject.Parse(File.ReadAllText(dataFile ?? DefaultDataFile));
+			replies = new JObject();
+			foreach (string file in Directory.GetFiles(dataFolder ?? DefaultDataFolder, "*.json")) {
+				foreach (JProperty call in JObject.Parse(File.ReadAllText(file)).Properties()) {
+					if (replies[call.Name] is JObject reply) {
+						reply.Merge(call.Value);
+					} else {
+						replies[call.Name] = call.Value;
+					}
+				}
+			}
 			listener.Prefixes.Add(url);
 			listener.Start();
 			new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 		}
 
 		/// <summary>Starts a server at the url ("http://127.0.0.1:PORT/"), or returns null when something already answers there.</summary>
-		public static StandInServer StartUnlessRunning(string url, string dataFile = null) {
+		public static StandInServer StartUnlessRunning(string url, string dataFolder = null) {
 			try {
-				return new StandInServer(url, dataFile);
+				return new StandInServer(url, dataFolder);
 			} catch (HttpListenerException) {
 				return null;
 			}
 		}
 
 		/// <summary>Starts a server on a free port of this machine.</summary>
-		public static StandInServer StartOnFreePort(string dataFile = null) {
+		public static StandInServer StartOnFreePort(string dataFolder = null) {
 			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			return new StandInServer("http://127.0.0.1:" + port + "/", dataFile);
+			return new StandInServer("http://127.0.0.1:" + port + "/", dataFolder);
 		}
 
 		/// <summary>Replaces the reply document of a call name.</summary>

@@ -142,8 +142,14 @@ namespace UnityEngine {
 
 		static string Normalize(string path) => (path ?? "").Replace('\\', '/').Trim();
 
+		static readonly Dictionary<string, Func<string, Object>> s_folders = new Dictionary<string, Func<string, Object>>(StringComparer.OrdinalIgnoreCase);
+
 		internal static void Declare(string path, Func<Object> build) {
 			s_declared[Normalize(path)] = new Entry { build = build };
+		}
+
+		internal static void DeclareFolder(string folder, Func<string, Object> build) {
+			s_folders[Normalize(folder).TrimEnd('/') + "/"] = build;
 		}
 
 		internal static string[] Names() => new List<string>(s_declared.Keys).ToArray();
@@ -164,6 +170,13 @@ namespace UnityEngine {
 
 		static Object Get(string path) {
 			if (!s_declared.TryGetValue(path, out Entry e)) {
+				foreach (KeyValuePair<string, Func<string, Object>> folder in s_folders) {
+					if (path.StartsWith(folder.Key, StringComparison.OrdinalIgnoreCase)) {
+						string name = path.Substring(folder.Key.Length);
+						Declare(path, () => folder.Value(name));
+						return Get(path);
+					}
+				}
 				return null;
 			}
 			if (!e.asset) {

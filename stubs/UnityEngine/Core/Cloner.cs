@@ -265,6 +265,8 @@ namespace UnityEngine {
 					return null;
 				}
 				GameObject child = NewChild(owner, name);
+				// A game script on a blank child starts inactive: it wakes only when the game shows it.
+				child.m_activeSelf = ft.Assembly == s_engine;
 				Component c = ft == typeof(Transform) ? child.transform
 					: ft == typeof(RectTransform) ? Engine.MakeRect(child) : child.AddComponent(ft);
 				var inner = new HashSet<Type>(chain) { ft };

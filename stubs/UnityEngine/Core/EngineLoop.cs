@@ -87,6 +87,9 @@ namespace UnityEngine {
 
 		public static void DeclareAsset(string path, Func<Object> build) => Assets.Declare(path, build);
 
+		/// <summary>Every asset under the folder: build gets the rest of the path.</summary>
+		public static void DeclareAssetFolder(string folder, Func<string, Object> build) => Assets.DeclareFolder(folder, build);
+
 		public static void DeclarePrefab(string path, params Type[] components) {
 			string name = path.Replace('\\', '/');
 			name = name.Substring(name.LastIndexOf('/') + 1);

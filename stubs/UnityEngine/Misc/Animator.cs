@@ -36,6 +36,8 @@ namespace UnityEngine {
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		string state = "";
+		RuntimeAnimatorController controller;
+		int stateIndex;
 		float stateTime;
 		float stateStart;
 
@@ -50,8 +52,23 @@ namespace UnityEngine {
 			return bools.TryGetValue(name, out var v) && v;
 		}
 
+		/// <summary>Stand-in: a controller declared with a state list moves to the next state on each trigger.</summary>
+		public RuntimeAnimatorController runtimeAnimatorController {
+			get { return controller; }
+			set {
+				controller = value;
+				stateIndex = 0;
+				if (value != null && value.states.Length > 0) {
+					Play(value.states[0]);
+				}
+			}
+		}
+
 		public void SetTrigger(string name) {
 			bools[name] = true;
+			if (controller != null && stateIndex + 1 < controller.states.Length) {
+				Play(controller.states[++stateIndex]);
+			}
 		}
 
 		public void ResetTrigger(string name) {
@@ -124,6 +141,15 @@ namespace UnityEngine {
 
 		public static int StringToHash(string name) {
 			return name == null ? 0 : name.GetHashCode();
+		}
+	}
+
+	/// <summary>Stand-in for Unity's animator controller asset: only its ordered list of states.</summary>
+	public class RuntimeAnimatorController : Object {
+		internal readonly string[] states;
+
+		public RuntimeAnimatorController(params string[] states) {
+			this.states = states ?? new string[0];
 		}
 	}
 }
