@@ -33,18 +33,24 @@ namespace Host {
 			DeclarePopups();
 			DeclareTextAsset("Localization", "localization.json");
 			DeclareHideout();
+			DeclareHideoutRooms();
 			DeclareCards();
 			DeclareMap();
+			DeclareRift();
 			DeclareCombat();
+			DeclareStore();
 			DeclareSocial();
 			DeclareMeta();
 		}
 
 		// Each area of the game declares its scenes, prefabs and assets in its own file.
 		static partial void DeclareHideout();
+		static partial void DeclareHideoutRooms();
 		static partial void DeclareCards();
 		static partial void DeclareMap();
+		static partial void DeclareRift();
 		static partial void DeclareCombat();
+		static partial void DeclareStore();
 		static partial void DeclareSocial();
 		static partial void DeclareMeta();
 
