@@ -14,7 +14,7 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does), `type TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
+	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `type TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
 	/// components show, `quit` ends.
 	/// </summary>
 	public static class CommandConsole {
@@ -65,13 +65,19 @@ namespace Host {
 		}
 
 		static string Call(string typeName, string methodName, string[] args) {
+			string selector = null;
+			int colon = typeName.IndexOf(':');
+			if (colon > 0) {
+				selector = typeName.Substring(colon + 1);
+				typeName = typeName.Substring(0, colon);
+			}
 			Type type = FindType(typeName);
 			if (type == null) {
 				return "no type " + typeName;
 			}
-			Object target = Object.FindObjectOfType(type);
+			Object target = Find(type, selector);
 			if (target == null) {
-				return "no live " + typeName;
+				return "no live " + typeName + (selector != null ? ":" + selector : "");
 			}
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance)) {
 				ParameterInfo[] ps = method.GetParameters();
@@ -97,6 +103,28 @@ namespace Host {
 				return typeName + "." + methodName + (result != null ? " = " + result : "");
 			}
 			return "no public " + typeName + "." + methodName + " taking " + args.Length + " argument(s)";
+		}
+
+		/// <summary>
+		/// The live object of the type; with a selector, the one whose text shows it (e.g. a list row
+		/// `MenuItemElement:Guide`), or the Nth one (`Safe:2`, from 0).
+		/// </summary>
+		static Object Find(Type type, string selector) {
+			if (selector == null) {
+				return Object.FindObjectOfType(type);
+			}
+			Object[] live = Object.FindObjectsOfType(type);
+			int index;
+			if (int.TryParse(selector, out index)) {
+				return index >= 0 && index < live.Length ? live[index] : null;
+			}
+			foreach (Object candidate in live) {
+				Component component = candidate as Component;
+				if (component != null && component.GetComponentsInChildren<TMP_Text>().Any(label => label.text != null && label.text.Contains(selector))) {
+					return candidate;
+				}
+			}
+			return null;
 		}
 
 		static Type FindType(string name) {

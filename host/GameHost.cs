@@ -28,7 +28,7 @@ namespace Host {
 			declared = true;
 			EngineLoop.DeclareScene(FirstScene, BuildFirstScene);
 			EngineLoop.DeclareScene("SplashScreen", () => Root("Splash", typeof(Canvas), typeof(InitLoadingBar)));
-			EngineLoop.DeclareScene("DialogueScene", () => Root("Dialogue", typeof(DialogueController)));
+			EngineLoop.DeclareScene("DialogueScene", () => Root("Dialogue", typeof(Canvas), typeof(DialogueController)));
 			EngineLoop.DeclareScene("IntroScene", BuildIntroScene);
 			DeclarePopups();
 			DeclareTextAsset("Localization", "localization.json");
@@ -126,15 +126,45 @@ namespace Host {
 		/// <summary>Every popup class (a component with a static ResourcePath) is the prefab of that name.</summary>
 		static void DeclarePopups() {
 			foreach (Type type in GameTypes()) {
-				PropertyInfo path = type.GetProperty("ResourcePath", BindingFlags.Public | BindingFlags.Static);
-				if (path == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
-					continue;
-				}
-				string name = path.GetValue(null) as string;
-				if (!string.IsNullOrEmpty(name)) {
-					EngineLoop.DeclarePrefab(name, typeof(RectTransform), typeof(DorvaDex.SynapsePopup), type);
+				if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && PopupPath(type) != null) {
+					DeclarePopup(type, null);
 				}
 			}
+		}
+
+		static string PopupPath(Type type) {
+			PropertyInfo path = type.GetProperty("ResourcePath", BindingFlags.Public | BindingFlags.Static);
+			string name = path == null ? null : path.GetValue(null) as string;
+			return string.IsNullOrEmpty(name) ? null : name;
+		}
+
+		static void DeclarePopup(Type type, Action<Component> setup) {
+			EngineLoop.DeclareAsset(PopupPath(type), () => {
+				GameObject go = new GameObject(PopupPath(type), typeof(RectTransform));
+				go.AddComponent<DorvaDex.SynapsePopup>();
+				Component popup = go.AddComponent(type);
+				if (setup != null) {
+					setup(popup);
+				}
+				return go;
+			});
+		}
+
+		/// <summary>Declares the popup's prefab with what its prefab data holds beyond the blank fill (list templates...).</summary>
+		public static void Popup<T>(Action<T> setup) where T : Component {
+			DeclarePopup(typeof(T), popup => setup((T)popup));
+		}
+
+		/// <summary>
+		/// Gives the owner's DataList field a list whose element template carries the given components;
+		/// returns the template, to set up its own fields.
+		/// </summary>
+		public static GameObject List(Component owner, string field, params Type[] element) {
+			GameObject list = Child(owner.gameObject, field, typeof(RectTransform), typeof(DataList));
+			GameObject template = Child(list, "template", new[] { typeof(RectTransform) }.Concat(element).ToArray());
+			EngineLoop.SetField(list.GetComponent<DataList>(), "template", template.transform);
+			EngineLoop.SetField(owner, field, list.GetComponent<DataList>());
+			return template;
 		}
 
 		public static void DeclareTextAsset(string path, string file) {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using Host;
@@ -14,7 +15,11 @@ namespace Tests {
 	public abstract class GameSession : EngineTest {
 		protected readonly StandInServer Server;
 
+		/// <summary>The errors and exceptions the game logged.</summary>
+		protected readonly List<string> Errors = new List<string>();
+
 		protected GameSession() {
+			Application.logMessageReceived += OnLog;
 			Server = StandInServer.StartOnFreePort();
 			Server.Quiet = true;
 			AppInfo.SynapseServerUrl = Server.Url;
@@ -22,7 +27,14 @@ namespace Tests {
 			SceneManager.LoadScene(GameHost.FirstScene);
 		}
 
+		void OnLog(string message, string stackTrace, LogType type) {
+			if (type == LogType.Error || type == LogType.Exception) {
+				Errors.Add(message + "\n" + stackTrace);
+			}
+		}
+
 		public override void Dispose() {
+			Application.logMessageReceived -= OnLog;
 			base.Dispose();
 			Server.Dispose();
 		}
@@ -47,8 +59,8 @@ namespace Tests {
 			return Server.Calls.Count(c => c.Key == call);
 		}
 
-		/// <summary>Boots a first start through the intro and the champion's name to the hideout.</summary>
-		protected void BootToHideout() {
+		/// <summary>Boots a first start through the intro's taps to the champion's naming.</summary>
+		protected void PassIntro() {
 			RunUntil(() => Object.FindObjectOfType<IntroCutsceneController>() != null);
 			RunUntil(() => {
 				if (Object.FindObjectOfType<ChampionPopup>() != null) {
@@ -60,6 +72,11 @@ namespace Tests {
 				Run(1f);
 				return false;
 			});
+		}
+
+		/// <summary>Boots a first start through the intro and the champion's name to the hideout.</summary>
+		protected void BootToHideout() {
+			PassIntro();
 			Do("type Bobby");
 			Do("ChampionPopup.Save");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.Hideout && Object.FindObjectOfType<HideoutController>() != null);

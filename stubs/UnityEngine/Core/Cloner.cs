@@ -265,8 +265,13 @@ namespace UnityEngine {
 					return null;
 				}
 				GameObject child = NewChild(owner, name);
-				// A game script on a blank child starts inactive: it wakes only when the game shows it.
-				child.m_activeSelf = ft.Assembly == s_engine;
+				// A game script on a blank child starts inactive: it wakes only when the game shows it. Engine
+				// components, and the game's own kinds of them (a text label), are active.
+				Type engineBase = ft;
+				while (engineBase.Assembly != s_engine) {
+					engineBase = engineBase.BaseType;
+				}
+				child.m_activeSelf = engineBase != typeof(MonoBehaviour);
 				Component c = ft == typeof(Transform) ? child.transform
 					: ft == typeof(RectTransform) ? Engine.MakeRect(child) : child.AddComponent(ft);
 				var inner = new HashSet<Type>(chain) { ft };
