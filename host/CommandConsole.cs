@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -14,7 +15,7 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `type TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
+	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME` taps the shown object of that name, `type [@field] TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
 	/// components show, `quit` ends.
 	/// </summary>
 	public static class CommandConsole {
@@ -52,6 +53,9 @@ namespace Host {
 			}
 			if (line.StartsWith("type ")) {
 				return Type(line.Substring(5));
+			}
+			if (line.StartsWith("tap ")) {
+				return Tap(line.Substring(4).Trim());
 			}
 			string[] words = line.Split(' ', 2);
 			int dot = words[0].LastIndexOf('.');
@@ -186,9 +190,27 @@ namespace Host {
 			return args.ToArray();
 		}
 
-		/// <summary>Types the text into the first active input field, as a player's keyboard does.</summary>
+		/// <summary>Taps the shown object of that name (a button), as a player's finger does.</summary>
+		static string Tap(string name) {
+			GameObject target = GameObject.Find(name);
+			if (target == null) {
+				return "> no shown " + name;
+			}
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			return "> tapped " + name;
+		}
+
+		/// <summary>
+		/// Types the text into the input field shown, as a player's keyboard does: `@name TEXT` into the
+		/// field of that name when several are shown.
+		/// </summary>
 		static string Type(string text) {
 			TMP_InputField field = Object.FindObjectOfType<TMP_InputField>();
+			if (text.StartsWith("@")) {
+				string[] words = text.Split(' ', 2);
+				field = Object.FindObjectsOfType<TMP_InputField>().FirstOrDefault(f => f.name == words[0].Substring(1));
+				text = words.Length > 1 ? words[1] : "";
+			}
 			if (field == null) {
 				return "> no input field";
 			}

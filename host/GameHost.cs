@@ -80,8 +80,18 @@ namespace Host {
 			startup.PopupParent = popupParent.transform;
 			Root("Main Camera", typeof(Camera));
 			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));
-			Root("AssetSingleton", typeof(AssetSingleton));
+			Child(root, "AssetSingleton", typeof(AssetSingleton));
+			// The developer tools and the quality test live beside the managers, which outlast every scene.
+			GameObject debug = Child(root, "Debug Canvas", typeof(Canvas), typeof(DebugController));
+			GameObject login = Child(debug, "accountLogin");
+			foreach (string field in new[] { "userIdField", "passwordField", "noteField" }) {
+				EngineLoop.SetField(debug.GetComponent<DebugController>(), field, Child(login, field, typeof(TMPro.TMP_InputField)).GetComponent<TMPro.TMP_InputField>());
+			}
+			EngineLoop.SetField(debug.GetComponent<DebugController>(), "accountLogin", login);
+			login.SetActive(false);
+			Child(root, "Quality", typeof(QualitySettingAdapter));
 			DeclareChampionArt(root.GetComponent<ChampionManager>());
+			DeclareCardArt(root.GetComponent<CardsManager>());
 		}
 
 		/// <summary>The champion's parts: blank models (missing art), the colour palettes.</summary>

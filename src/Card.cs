@@ -60,7 +60,7 @@ public class Card : ServiceData
 			// integer value.
 			for (int i = 0; i < field.numChildren; i++)
 			{
-				TacticsCombatKeyword item = default(TacticsCombatKeyword);
+				TacticsCombatKeyword item = new TacticsCombatKeyword();
 				JSONObject jSONObject = field[i];
 				item.KeywordID = jSONObject.Key;
 				item.Value = jSONObject.IntValue;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DorvaDex.Data;
 
 public class CombatAction : DataObject
@@ -13,4 +14,10 @@ public class CombatAction : DataObject
     public ServiceAssetPrefabData EffectAssetPath;
 
     public int Value;
+
+    /// <summary>
+    /// Targets chosen when the action was made (a manual attack); null lets the action find its
+    /// targets when it resolves.
+    /// </summary>
+    public List<IFieldEntity> Targets;
 }

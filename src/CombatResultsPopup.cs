@@ -174,7 +174,7 @@ public class CombatResultsPopup : MonoBehaviour
                    AssignWorkerPopup popup = ResourcePopup.StaticLoadAndOpenPopup<AssignWorkerPopup>();
                    if (popup)
                    {
-                       popup.Populate(popup.cell, currentBestCard);
+                       popup.Populate(Managers.Hideout.GetHighestLevelCellFromBuildingID(ServiceHideoutBuildingDefinition.MASTERY_BUILDING_ID), currentBestCard);
                    }
                }, TScreen.Hideout);
         }

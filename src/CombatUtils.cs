@@ -142,7 +142,7 @@ public static class CombatUtils
         int value = (action.ActorData.GetValueWithCardMods(status.X) +
                      action.ActingEntity.Tracker.GetModifierValues(CombatAttribute.Attack)) * (definition.IsNegated ? -1 : 1);
 
-        var targets = FindTargetsFor(actorAsSlot, status.Targeting);
+        var targets = action.Targets ?? FindTargetsFor(actorAsSlot, status.Targeting);
 
         bool usingDefaultTargeting = false;
         
@@ -768,21 +768,20 @@ public static class CombatUtils
     public static List<CombatAction> CreateGenericAttack(IFieldEntity entity)
     {
         CombatStatus status = CombatStatus.CreateAttack(entity);
-        var targets = FindTargetsFor(entity as CombatFieldSlot, status.Targeting);
 
-        return CreateAttack(entity, status, targets);
+        return CreateAttack(entity, status, null);
         
     }
     
     /// <summary>
-    /// The status and targets are not used. This always returns one Attack action, and the targets
-    /// are worked out again when it resolves.
+    /// The status is not used. This always returns one Attack action; given targets (a manual
+    /// pick) are the ones it strikes, otherwise they are worked out when it resolves.
     /// </summary>
     public static List<CombatAction> CreateAttack(IFieldEntity entity, CombatStatus status, List<IFieldEntity> targets)
     {
         List<CombatAction> actions = new List<CombatAction>();
                 
-        actions.Insert(0,new CombatAction {ActingEntity = entity, ActorData = entity.CardData, Skill = null, Kind = CombatActionType.Attack});
+        actions.Insert(0,new CombatAction {ActingEntity = entity, ActorData = entity.CardData, Skill = null, Kind = CombatActionType.Attack, Targets = targets});
 
         Debug.Log("CREATE ATTACK: "+actions.Count);
 

@@ -75,7 +75,7 @@ public class CostDetail : MonoBehaviour {
 		}
 
 		if ( actionButton ) {
-			actionButton.GetComponentInChildren<SynTextMeshPro>().color = reqsMet? Color.white: Color.red;
+			actionButton.GetComponentInChildren<SynTextMeshPro>(true).color = reqsMet? Color.white: Color.red;
 		}
 
 		HandleButtons();

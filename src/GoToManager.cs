@@ -51,7 +51,7 @@ public class GoToManager : AbstractManager
 
 		switch (quest.Type)
 		{
-			case (int)ServiceQuestData.QuestType.BuildingReq:
+			case ServiceQuestData.QUEST_TYPE_BUILDINGS:
 			{
 				if (quest.BuildingReq == null)
 				{
@@ -61,7 +61,7 @@ public class GoToManager : AbstractManager
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.HeroReq:
+			case ServiceQuestData.QUEST_TYPE_HERO:
 			{
 				if (quest.HeroReq == null)
 				{
@@ -99,12 +99,12 @@ public class GoToManager : AbstractManager
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.ResearchReq:
+			case ServiceQuestData.QUEST_TYPE_MISC:
 			{
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.EquipmentReq:
+			case ServiceQuestData.QUEST_TYPE_VEHICLES:
 			{
 				Action action = null;
 
@@ -153,7 +153,7 @@ public class GoToManager : AbstractManager
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.Mission:
+			case ServiceQuestData.QUEST_TYPE_MISSIONS:
 			{
 				string battleID = string.Empty;
 				
@@ -194,13 +194,13 @@ public class GoToManager : AbstractManager
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.SHQReq:
+			case ServiceQuestData.QUEST_TYPE_QUESTS:
 			{
 				result = false;
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.OutpostReq:
+			case ServiceQuestData.QUEST_TYPE_OUTPOST:
 			{
 				if (Managers.Display.CurrentScreen != TScreen.RiftMap)
 				{
@@ -219,7 +219,7 @@ public class GoToManager : AbstractManager
 				break;
 			}
 
-			case (int)ServiceQuestData.QuestType.Store:
+			case ServiceQuestData.QUEST_TYPE_STORE:
 			{
 				//store screen requires popup
 				if (Managers.Display.CurrentScreen != TScreen.Hideout)

@@ -323,7 +323,10 @@ public class MapController : MonoBehaviour
 		// mission definition.
 		ServiceData data = this.interactablePoints.ContainsKey(selectedLocationID) ? this.interactablePoints[selectedLocationID] : null;
 
-		MapLocationDetailsPopup popup = ResourcePopup.StaticLoadAndOpenPopup<MapLocationDetailsPopup>();
+		// The open details popup is refilled (it ignores a repeat of its mission); one is opened otherwise.
+		MapLocationDetailsPopup popup = FindObjectOfType<MapLocationDetailsPopup>();
+		if (popup == null)
+			popup = ResourcePopup.StaticLoadAndOpenPopup<MapLocationDetailsPopup>();
 		if(popup != null)
 			popup.Populate(data);
 	}

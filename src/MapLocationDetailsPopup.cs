@@ -305,8 +305,8 @@ public class MapLocationDetailsPopup : MonoBehaviour
 		{
 			// The button stays disabled until the explore callback runs, which blocks repeated
 			// requests.
-			Managers.Missions.ExploreMission(this._missionData.MissionID, 1, (x) => { this.exploreButton.interactable = true; });
 			this.exploreButton.interactable = false;
+			Managers.Missions.ExploreMission(this._missionData.MissionID, 1, (x) => { this.exploreButton.interactable = true; });
 		}
 	}
 

@@ -137,8 +137,8 @@ public class MissionManager : AbstractManager {
 
 	/// <summary>
 	/// Spends energy to explore a completed mission. The reply's scouting trip ("scouting_data")
-	/// is sent out on the world map (to the mission's node unless it names another location), its
-	/// rewards are shown in the rewards popup, then callback runs.
+	/// is sent out on the world map (to the mission's node unless it names another location), then
+	/// callback runs. Its "reward_data" is shown by the store manager, as every reply's is.
 	/// </summary>
 	public void ExploreMission(int missionID, int amount, APICallback callback) {
 		StartCoroutine(ServerAPI.ExploreMission(missionID, amount, delegate (JSONObject json) {
@@ -149,15 +149,6 @@ public class MissionManager : AbstractManager {
 				if (string.IsNullOrEmpty(scouting.LocationID) && mission != null)
 					scouting.LocationID = mission.MissionPlacement;
 				Messenger<ServiceScoutingData>.Broadcast(GameEvent.MAP_ATTEMPT_MISSION_SELECTION, scouting);
-			}
-			if (json.HasField("reward_data")) {
-				ServiceRewardSetData rewards;
-				json.FieldValue("reward_data", out rewards);
-				if (rewards != null && !rewards.IsEmpty) {
-					RewardsPopup popup = ResourcePopup.StaticLoadAndOpenPopup<RewardsPopup>();
-					if (popup)
-						popup.Populate(rewards);
-				}
 			}
 			if (callback != null)
 				callback(json);

@@ -40,6 +40,10 @@ public class QuestElement : MonoBehaviour, IDataElement
 		}
 
 		_questData = data as ServiceQuestData;
+		if (_questData == null)
+		{
+			return;
+		}
 
 		// Stops any running claim flash so a recycled element does not keep flashing for a new
 		// quest.
@@ -67,7 +71,7 @@ public class QuestElement : MonoBehaviour, IDataElement
 			ProgressLabel.text = string.Format("{0}/{1}", _questData.Progress, _questData.MaxProgress);
 		}
 
-		bool showGoTo = _questData.Status == ServiceQuestData.QUEST_STATUS_NOT_COMPLETED;
+		bool showGoTo = _questData.Status == ServiceQuestData.QUEST_STATUS_OPEN;
 		// Any listed type hides the Go To button; the default hides it for type 6.
 		for (int i = 0; i < HideGoToForQuestTypes.Length; i++)
 		{
@@ -86,11 +90,11 @@ public class QuestElement : MonoBehaviour, IDataElement
 
 		if (CollectButton)
 		{
-			if (CollectButton.activeSelf != (_questData.Status == ServiceQuestData.QUEST_STATUS_COMPLETED) && animator)
+			if (CollectButton.activeSelf != (_questData.Status == ServiceQuestData.QUEST_STATUS_COMPLETE) && animator)
 			{
 				animator.SetTrigger("reset");
 			}
-			CollectButton.SetActive(_questData.Status == ServiceQuestData.QUEST_STATUS_COMPLETED);
+			CollectButton.SetActive(_questData.Status == ServiceQuestData.QUEST_STATUS_COMPLETE);
 		}
 
 		if (claimedFlash)

@@ -39,7 +39,7 @@ public partial class QuestManager : AbstractManager
 		List<ServiceQuestData> quests = new List<ServiceQuestData>(_quests);
 		// Works on a copy so the cached list is untouched; drops claimed quests and timed quests
 		// not yet completed.
-		quests.RemoveAll(q => q.Status == ServiceQuestData.QUEST_STATUS_CLAIMED || ((q.EndTime > 0) && q.Status == ServiceQuestData.QUEST_STATUS_NOT_COMPLETED));
+		quests.RemoveAll(q => q.Status == ServiceQuestData.QUEST_STATUS_CLAIMED || ((q.EndTime > 0) && q.Status == ServiceQuestData.QUEST_STATUS_OPEN));
 		quests.Sort(QuestSort);
 
 		// Returns null when nothing is left after filtering.
@@ -49,7 +49,7 @@ public partial class QuestManager : AbstractManager
 	public bool IsAnyQuestComplete()
 	{
 		// Only untimed quests count, matching the completed tab and the badge in the quest popup.
-		return Managers.Quests.GetQuests(quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_COMPLETED)).Count > 0;
+		return Managers.Quests.GetQuests(quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_COMPLETE)).Count > 0;
 	}
 
 	public void CompleteQuest(ServiceQuestData quest, APICallback callback = null)
@@ -73,7 +73,7 @@ public partial class QuestManager : AbstractManager
 				case ServiceTaskData.TaskType.Construction:
 					// Null-conditional chain makes a missing requirement compare unequal rather
 					// than throw.
-					if (quest.Type == ServiceQuestData.QUEST_TYPE_BUILDING && quest.BuildingReq?.Building?.BuildingID == task.TaskID2)
+					if (quest.Type == ServiceQuestData.QUEST_TYPE_BUILDINGS && quest.BuildingReq?.Building?.BuildingID == task.TaskID2)
 					{
 						return true;
 					}

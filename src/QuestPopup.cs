@@ -80,7 +80,7 @@ public class QuestPopup : MonoBehaviour
 
 		// Only untimed, not-completed quests of this type that no earlier group already shows.
 		List<ServiceQuestData> quests = Managers.Quests.GetQuests( quest => (	quest.EndTime <= 0 && 
-                                                                                quest.Status == ServiceQuestData.QUEST_STATUS_NOT_COMPLETED && 
+                                                                                quest.Status == ServiceQuestData.QUEST_STATUS_OPEN && 
                                                                                 quest.Type == questType &&
                                                                                 !exclusions.Contains( quest ) ));
 		if (quests.Count > 0)
@@ -99,7 +99,7 @@ public class QuestPopup : MonoBehaviour
     {
 		List<ServiceQuestData> quests = null;
 		// Computed for every tab because the completion badge below always reflects it.
-		List<ServiceQuestData> completionQuests = Managers.Quests.GetQuests( quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_COMPLETED ));
+		List<ServiceQuestData> completionQuests = Managers.Quests.GetQuests( quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_COMPLETE ));
 		List<ServiceQuestData> includedQuests = new List<ServiceQuestData>();
 		List<QuestGroupElement.ServiceQuestGroupsData> data = new List<QuestGroupElement.ServiceQuestGroupsData>();
 
@@ -108,7 +108,7 @@ public class QuestPopup : MonoBehaviour
 		switch (tabSelected)
 		{
 			case 0:
-                                                                    quests = Managers.Quests.GetQuests( quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_NOT_COMPLETED ));
+                                                                    quests = Managers.Quests.GetQuests( quest => (quest.EndTime <= 0 && quest.Status == ServiceQuestData.QUEST_STATUS_OPEN ));
             if (quests.Count > 0)
             {
                 quests.Sort( Managers.Quests.QuestSort );

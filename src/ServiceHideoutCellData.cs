@@ -176,8 +176,14 @@ public class ServiceHideoutCellData : ServiceData
 		_level = ServiceHideoutBuildingDefinition.EMPTY_LOT_ID;
 	}
 
+	/// <summary>
+	/// Banks what has been produced so far into the stored amount and restarts the production
+	/// clock, so a claim that follows removes exactly what was shown.
+	/// </summary>
 	public void GenerateItems()
 	{
+		_storedAmount = GetCurrentItemAmount();
+		_lastItemGeneration = DorvaDex.AbstractManagers.GameTime.seconds;
 	}
 
 	public void RemoveItems(long amount)

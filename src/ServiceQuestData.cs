@@ -9,14 +9,6 @@ public class ServiceQuestData : ServiceData {
 	public const int QUEST_STATUS_OPEN = 0;
 	public const int QUEST_STATUS_COMPLETE = 1;
 	public const int QUEST_STATUS_CLAIMED = 2;
-	public const int QUEST_STATUS_NOT_COMPLETED = QUEST_STATUS_OPEN;
-	public const int QUEST_STATUS_COMPLETED = QUEST_STATUS_COMPLETE;
-
-	public enum QuestStatus {
-		NotCompleted = QUEST_STATUS_OPEN,
-		Completed = QUEST_STATUS_COMPLETE,
-		Claimed = QUEST_STATUS_CLAIMED
-	}
 
 	public const int	QUEST_TYPE_BUILDINGS = 1;
 	public const int	QUEST_TYPE_HERO = 2;
@@ -31,21 +23,6 @@ public class ServiceQuestData : ServiceData {
 	/// Equal to the highest type value, so valid types run 1 through QUEST_TYPE_MAX inclusive.
 	/// </summary>
 	public const int	QUEST_TYPE_MAX = 9;
-	public const int	QUEST_TYPE_BUILDING = QUEST_TYPE_BUILDINGS;
-
-	/// <summary>
-	/// The quest types by what they require, as GoToManager leads to them.
-	/// </summary>
-	public enum QuestType {
-		BuildingReq = QUEST_TYPE_BUILDINGS,
-		HeroReq = QUEST_TYPE_HERO,
-		ResearchReq = QUEST_TYPE_MISC,
-		EquipmentReq = QUEST_TYPE_VEHICLES,
-		Mission = QUEST_TYPE_MISSIONS,
-		SHQReq = QUEST_TYPE_QUESTS,
-		OutpostReq = QUEST_TYPE_OUTPOST,
-		Store = QUEST_TYPE_STORE
-	}
 
 	public readonly int QuestID;
 	public readonly int TutorialID;

@@ -10,7 +10,7 @@ public class UserManager : AbstractManager {
 	private int maxUnitPower;
 
 	public string UserName { 
-		get { return UserData.Name; }
+		get { return UserData != null ? UserData.Name : null; }
 	}
 
 	public override void PreInit () {

@@ -81,6 +81,7 @@ public class VehicleNavigator : MonoBehaviour {
 		}
 
 		// Sums the segment lengths. Corners (0,0,0), (3,0,4) and (3,0,10) give 5 + 6 = 11.
+		pathingTotalDistance = 0f;
 		for (int i = 1; i < pathing.corners.Length; ++i) {
 			pathingTotalDistance += (pathing.corners[i] - pathing.corners[i - 1]).magnitude;
 		}

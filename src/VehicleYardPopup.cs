@@ -221,10 +221,13 @@ public class VehicleYardPopup : MonoBehaviour
    {
       if (userVehicleData.HasNewBattleResults)
       {
-         StartCoroutine(ServerAPI.ClaimVehicleCargo(userVehicleData.ID.ToString(), response =>
+         // The reply refreshes the ships, which rebuilds the list and selects its first row, so
+         // the claimed ship is kept here.
+         ServiceUserVehicleData claimed = userVehicleData;
+         StartCoroutine(ServerAPI.ClaimVehicleCargo(claimed.ID.ToString(), response =>
          {
             // Cargo is collected locally only after the server responds.
-            Managers.Vehicle.CollectCargo(userVehicleData);
+            Managers.Vehicle.CollectCargo(claimed);
             Managers.Vehicle.LoadBattle(response);
          }));
       }
@@ -234,9 +237,10 @@ public class VehicleYardPopup : MonoBehaviour
    public void OnVeiwResults()
    {
       // Viewing results uses the same claim call, so it collects cargo too.
-      StartCoroutine(ServerAPI.ClaimVehicleCargo(userVehicleData.ID.ToString(), response =>
+      ServiceUserVehicleData claimed = userVehicleData;
+      StartCoroutine(ServerAPI.ClaimVehicleCargo(claimed.ID.ToString(), response =>
       {
-         Managers.Vehicle.CollectCargo(userVehicleData);
+         Managers.Vehicle.CollectCargo(claimed);
          Managers.Vehicle.OnBattleLoaded(response);
          BattleResultsPopup popup = ResourcePopup.StaticLoadAndOpenPopup<BattleResultsPopup>();
 

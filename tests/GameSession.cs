@@ -52,6 +52,7 @@ namespace Tests {
 		protected string Do(string command) {
 			string result = CommandConsole.Run(command);
 			Assert.DoesNotContain("> no ", result);
+			Assert.DoesNotContain("> unknown command", result);
 			return result;
 		}
 

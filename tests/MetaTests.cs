@@ -71,5 +71,51 @@ namespace Tests {
 			EngineLoop.Frame();
 			Assert.Equal("session_ends", Server.Calls.Last(c => c.Key == "recordEvent").Value["category"].ToString());
 		}
+
+		[Fact]
+		public void ThreeTapsInACornerShowTheDebugPanelAndTheKeypadScalesTime() {
+			BootToHideout();
+			for (int i = 0; i < 3; i++) {
+				Input.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(5, 5) });
+				EngineLoop.Frame();
+				Input.SetTouches();
+				EngineLoop.Frame();
+			}
+			Assert.True(SRDebug.Instance.IsDebugPanelVisible);
+
+			Input.SetKeyState(KeyCode.Keypad1, true, true, false);
+			EngineLoop.Frame();
+			Input.ResetState();
+			Assert.Equal(0.1f, Time.timeScale, 3);
+			Time.timeScale = 1f;
+		}
+
+		[Fact]
+		public void ASwitchedTestAccountSignsInAtTheNextStart() {
+			BootToHideout();
+			Do("DebugController.ChangeAccountSetup");
+			Do("type @userIdField 2002");
+			Do("type @passwordField secret-2002");
+			Do("tap accountEnter");
+			Assert.True(EngineLoop.QuitRequested);
+
+			EngineLoop.QuitRequested = false;
+			Managers.ForceRestartGame();
+			RunUntil(() => CallCount("init") == 2);
+			Assert.Equal("2002", Server.Calls.Last(c => c.Key == "init").Value["user_id"].ToString());
+		}
+
+		[Fact]
+		public void TheQualityTestLowersTheQualityWhileFramesAreSlow() {
+			int level = QualitySettings.GetQualityLevel();
+			EngineLoop.FrameStep = 1f / 10f;
+			BootToHideout();
+			RunUntil(() => PlayerPrefs.HasKey("quality_setting"), 120f);
+			EngineLoop.FrameStep = 1f / 30f;
+
+			Assert.Equal(0, PlayerPrefs.GetInt("quality_setting"));
+			Assert.Equal(0, QualitySettings.GetQualityLevel());
+			QualitySettings.SetQualityLevel(level);
+		}
 	}
 }

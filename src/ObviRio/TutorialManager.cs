@@ -98,7 +98,7 @@ public class TutorialManager : AbstractManager {
 			if (questObject != null && questObject.activeInHierarchy) {
 				ServiceQuestData data = questObject.GetComponent<QuestElement>().QuestData;
 				// Only unclaimed quests whose task is not already running start their tutorial.
-				if (data.TutorialID > 0 && data.Status != (int)ServiceQuestData.QuestStatus.Claimed && !Managers.Quests.IsQuestTaskInProgress(data)) {
+				if (data.TutorialID > 0 && data.Status != ServiceQuestData.QUEST_STATUS_CLAIMED && !Managers.Quests.IsQuestTaskInProgress(data)) {
                     activeTutorial = GetTutorialByID(data.TutorialID);
                     if (activeTutorial == null) return;
                     // A tutorial already read to the end, or aborted, is left inactive so it does

@@ -212,6 +212,10 @@ namespace UnityEngine {
 
 		static void FillObject(object target, GameObject owner, HashSet<Type> chain, int depth, int nesting) {
 			foreach (FieldInfo f in Fields(target.GetType(), true)) {
+				// A reference the inspector hides is one no scene data sets: it stays null.
+				if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector), false)) {
+					continue;
+				}
 				try {
 					object v = f.GetValue(target);
 					object nv = FillValue(f.FieldType, v, f.Name, owner, chain, depth, nesting);

@@ -1,7 +1,8 @@
 // Stand-in for the ELVONO chat SDK's views (ELVONO.UI.Components: UIMainView, UITabBar, UIGameChatView,
 // UIProfileView; SDK not available here). UIGameChatView shows one room: a row per chat message or sticker of
 // the room's history, made from the row prefabs (loaded by name with Resources.Load; a missing prefab gives no
-// row), and new rows as the room's actions arrive. Typing is InputText; Send() publishes it to the room.
+// row), and new rows as the room's actions arrive. The player types into its input field (ChatInput); Send()
+// publishes the typed text to the room.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,6 +11,7 @@ using ELVONO.ELVONOEnum;
 using ELVONO.Events;
 using ELVONO.Models;
 using ELVONO.UI.Core;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -88,7 +90,7 @@ namespace ELVONO.UI.Components {
 
 	public class UIGameChatView : MonoBehaviour {
 		public RectTransform Content;
-		public string InputText = string.Empty;
+		public TMP_InputField Input;
 		public bool AppTranslationEnabled = true;
 		public bool AutoTranslationEnabled = false;
 
@@ -103,6 +105,12 @@ namespace ELVONO.UI.Components {
 
 		public ELVONORoom Room { get { return room; } }
 		public ReadOnlyCollection<UIChatCellView> Cells { get { return cells.AsReadOnly(); } }
+
+		private void Awake() {
+			if (Input == null) {
+				Input = ViewUtils.AddChild<TMP_InputField>(transform, "ChatInput");
+			}
+		}
 
 		private void OnEnable() {
 			ELVONOEvents.OnChatMessageAction += OnChatMessageAction;
@@ -121,14 +129,14 @@ namespace ELVONO.UI.Components {
 			Rebuild();
 		}
 
-		/// <summary>Publishes InputText to the room; it is cleared once the message is sent.</summary>
+		/// <summary>Publishes the typed text to the room; the input is cleared once the message is sent.</summary>
 		public void Send() {
 			if (room == null) {
 				return;
 			}
-			FIZZSDK.PublishChatMessage(room.RoomId, InputText, (action, error) => {
+			FIZZSDK.PublishChatMessage(room.RoomId, Input.text, (action, error) => {
 				if (error == null) {
-					InputText = string.Empty;
+					Input.text = string.Empty;
 				}
 			});
 		}

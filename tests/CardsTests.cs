@@ -1,0 +1,321 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests {
+	public class CardsTests : GameSession {
+		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
+		protected static JObject DataReply(string call) {
+			JObject merged = new JObject();
+			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
+				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
+					merged.Merge(reply);
+				}
+			}
+			return merged;
+		}
+
+		/// <summary>A first start to the hideout with the init reply changed first.</summary>
+		protected void Boot(Action<JObject> changeInit) {
+			JObject init = DataReply("init");
+			changeInit(init);
+			Server.SetReply("init", init);
+			BootToHideout();
+		}
+
+		T Open<T>() where T : Object {
+			RunUntil(() => Object.FindObjectOfType<T>() != null, 5f);
+			Run(0.5f);
+			return Object.FindObjectOfType<T>();
+		}
+
+		EditDeckSlot[] Slots(bool inInventory) {
+			return Object.FindObjectOfType<EditDeckPopup>().GetComponentsInChildren<EditDeckSlot>().Where(s => s.isInInventory == inInventory).ToArray();
+		}
+
+		static string Message() {
+			MessagePopup popup = Object.FindObjectOfType<MessagePopup>();
+			return popup == null ? null : string.Join("|", popup.GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+		}
+
+		[Fact]
+		public void TheChampionIsCustomisedFromTheThroneWithoutRenamingIt() {
+			Boot(init => {
+				((JArray)init["building_data"]).Add(new JObject { ["id"] = 300, ["name"] = "Champion Throne", ["slot_type"] = 1, ["unique"] = true, ["prefab"] = new JObject { ["asset"] = "throne" },
+					["level"] = new JArray(new JObject { ["level_id"] = 1, ["cost"] = new JObject { ["item"] = new JArray(), ["time"] = 0 }, ["requirements"] = new JObject() }) });
+				((JArray)init["user_buildings"]).Add(new JObject { ["cell_id"] = 5, ["slot_type"] = 1, ["building_id"] = 300, ["level"] = 1 });
+			});
+			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Any(b => b.Cell != null && b.Cell.CellID == 5), 10f);
+			Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Cell != null && b.Cell.CellID == 5).OnPointerClick(new PointerEventData(EventSystem.current));
+			Run(0.2f);
+			Assert.NotNull(GameObject.Find("ChampionButton"));
+			Do("HideoutSelectionUI.ChampionEditorSelected");
+			Open<ChampionPopup>();
+
+			Do("ChampionPopup.Next HeadAsset");
+			Do("ChampionPopup.Next SkinColor");
+			Do("ChampionPopup.Save");
+			Run(0.5f);
+
+			Assert.Null(Object.FindObjectOfType<ChampionPopup>());
+			Assert.Equal(1, CallCount("setAvatarName"));
+			var sent = Server.Calls.Last(c => c.Key == "setAvatarData").Value;
+			Assert.Equal("2", sent["head_asset"].ToString());
+			Assert.Equal("1", sent["body_color"].ToString());
+			Assert.Equal("Bobby", Managers.Champion.ChampionData.Name);
+		}
+
+		[Fact]
+		public void AChampionNameOutsideFourToTwentyFourCharactersIsRefused() {
+			RunUntil(() => {
+				if (Object.FindObjectOfType<IntroCutsceneController>() != null) {
+					Do("IntroCutsceneController.OnTap");
+				}
+				Run(1f);
+				return Object.FindObjectOfType<ChampionPopup>() != null;
+			});
+			foreach (string name in new[] { "Bob", new string('x', 25) }) {
+				Do("type " + name);
+				Do("ChampionPopup.Save");
+				Run(0.5f);
+			}
+			Assert.Equal(2, Object.FindObjectsOfType<MessagePopup>().Length);
+			Assert.Contains("Invalid Name", Message());
+			Assert.Equal(0, CallCount("setAvatarName"));
+			Assert.Equal(0, CallCount("setAvatarData"));
+			Assert.NotNull(Object.FindObjectOfType<ChampionPopup>());
+		}
+
+		[Fact]
+		public void AHeroIsMovedIntoTheSquadAndTheSquadIsSavedOnClose() {
+			BootToHideout();
+			Do("HideoutController.GoToEditDeck");
+			Open<EditDeckPopup>();
+			Assert.Equal(new[] { 305 }, Slots(true).Where(s => s.gameObject.activeInHierarchy && s.Unit.IsUsable).Select(s => s.Unit.UnitID));
+
+			Slots(true).First(s => s.Unit != null && s.Unit.UnitID == 305).OnTapped();
+			Do("EditDeckPopup.UseSelectionToSwap");
+			Slots(false).First(s => s.Unit == null).OnTapped();
+			Run(1f);
+			Do("EditDeckPopup.OnClose");
+			Run(0.5f);
+
+			Assert.Null(Object.FindObjectOfType<EditDeckPopup>());
+			var sent = Server.Calls.Single(c => c.Key == "setDeckUnits").Value;
+			Assert.Equal("1", sent["deck_id"].ToString());
+			Assert.Equal("[301,302,303,304,305]", sent["units"].ToString());
+			Assert.Equal(new[] { 301, 302, 303, 304, 305 }, Managers.Deck.ActiveDeck.Units.Select(u => u.UnitID));
+		}
+
+		[Fact]
+		public void ClosingTheSquadIsRefusedWhileItIsShortAndAUsableHeroWaits() {
+			BootToHideout();
+			Do("HideoutController.GoToEditDeck");
+			Open<EditDeckPopup>();
+
+			Do("EditDeckPopup.OnClose");
+			Run(0.5f);
+
+			Assert.Contains("ERROR_DECK_NOT_FULL", Message());
+			Assert.NotNull(Object.FindObjectOfType<EditDeckPopup>());
+			Assert.Equal(0, CallCount("setDeckUnits"));
+		}
+
+		/// <summary>The squad popup, then a hero's sheet from its slot's Details button.</summary>
+		CardDetail OpenHero(string name, Action<JObject> changeInit = null) {
+			Boot(changeInit ?? (init => { }));
+			Do("HideoutController.GoToEditDeck");
+			Open<EditDeckPopup>();
+			Do("EditDeckSlot:" + name + ".OnDetailsTapped");
+			Open<CardDetailPopup>();
+			return Object.FindObjectsOfType<CardDetail>().Single(d => d.CardData.Definition.Name == name);
+		}
+
+		static string[] Shown(Component root, string name) {
+			return root.GetComponentsInChildren<TMP_Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
+		}
+
+		static string Text(Component root, string name) {
+			return root.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
+		}
+
+		[Fact]
+		public void AHeroIsLevelledToTheLevelItsHeroXPPaysFor() {
+			CardDetail detail = OpenHero("Ember");
+			Assert.Equal("1", Text(detail, "LevelLabel"));
+
+			Do("CardDetail.OnLevelUpTapped");
+			HeroXPPopup popup = Open<HeroXPPopup>();
+			Assert.Equal("1 > 2", Text(popup, "LevelLabel"));
+			Assert.Equal(new[] { "200/20", "10/10" }, Shown(popup, "value"));
+			Do("CostDetail.OnActionButtonPressed");
+			RunUntil(() => Object.FindObjectOfType<HeroXPPopup>() == null, 5f);
+
+			var sent = Server.Calls.Single(c => c.Key == "upgradeUnitXP").Value;
+			Assert.Equal("301", sent["unit_id"].ToString());
+			Assert.Equal("2", sent["target_level"].ToString());
+			Assert.Equal(2, Managers.Deck.GetCardFromID(301).Level);
+			Assert.Equal("2", Text(detail, "LevelLabel"));
+			Assert.Equal("<color=#00FF00>2</color>", detail.GetComponentsInChildren<TMP_Text>(true).Last(t => t.name == "LevelLabel").text);
+		}
+
+		[Fact]
+		public void XPItemsPickedForTheNextLevelAreFedToAHero() {
+			OpenHero("Tide");
+			Do("CardDetail.OnXPItemsTapped");
+			Open<XPLevelUpPopup>();
+
+			Do("XPLevelUpPanel.OnPlusButtonPressed");
+			Run(1f);
+			Do("XPLevelUpPanel.OnUseButtonPressed");
+			RunUntil(() => Object.FindObjectOfType<XPLevelUpPopup>() == null, 5f);
+
+			var sent = Server.Calls.Single(c => c.Key == "addUnitXP").Value;
+			Assert.Equal("302", sent["unit_id"].ToString());
+			Assert.Equal("{\"301\":2}", sent["item_list"].ToString());
+			Assert.Equal(4, Managers.Deck.GetCardFromID(302).Level);
+		}
+
+		[Fact]
+		public void TheXPPanelsMinusButtonStepsTheTargetOneLevelDown() {
+			OpenHero("Tide");
+			Do("CardDetail.OnXPItemsTapped");
+			XPLevelUpPopup popup = Open<XPLevelUpPopup>();
+			for (int i = 0; i < 3; i++) {
+				Do("XPLevelUpPanel.OnPlusButtonPressed");
+				Run(1f);
+			}
+			Assert.Equal("5", Text(popup, "sliderLabel"));
+
+			Do("XPLevelUpPanel.OnMinusButtonPressed");
+			Run(2f);
+
+			Assert.Equal("4", Text(popup, "sliderLabel"));
+			Assert.Equal("4", Text(popup, "levelNumberLabel"));
+			Assert.Equal("20/40", Text(popup, "levelXPLabel"));
+		}
+
+		[Fact]
+		public void FeedingMoreXPThanTheCashPaysForOpensTheResourcePurchaseInstead() {
+			OpenHero("Tide");
+			Do("CardDetail.OnXPItemsTapped");
+			XPLevelUpPopup popup = Open<XPLevelUpPopup>();
+			for (int i = 0; i < 4; i++) {
+				Do("XPLevelUpPanel.OnPlusButtonPressed");
+				Run(1f);
+			}
+			Assert.Equal("6", Text(popup, "sliderLabel"));
+
+			Do("XPLevelUpPanel.OnUseButtonPressed");
+			Run(0.5f);
+
+			Assert.NotNull(Object.FindObjectOfType<PurchaseResourcesPopup>());
+			Assert.NotNull(Object.FindObjectOfType<XPLevelUpPopup>());
+			Assert.Equal(0, CallCount("addUnitXP"));
+		}
+
+		[Fact]
+		public void AHeroRanksUpWhenItsShardsAndItemsSuffice() {
+			CardDetail detail = OpenHero("Spark");
+			Assert.Equal("25/20", Text(detail, "ShardLabel"));
+
+			Do("CardDetail:Spark.OnRankUpTapped");
+			RunUntil(() => CallCount("upgradeUnitRank") == 1, 5f);
+			Run(0.5f);
+
+			Assert.Equal("304", Server.Calls.Single(c => c.Key == "upgradeUnitRank").Value["unit_id"].ToString());
+			Assert.Equal(2, Managers.Deck.GetCardFromID(304).Rank);
+			Assert.Equal("5/40", Text(detail, "ShardLabel"));
+			Assert.Equal("150", Text(detail, "PowerLabel"));
+		}
+
+		[Fact]
+		public void RankingUpWithoutEnoughShardsOrItemsIsRefused() {
+			OpenHero("Ember", init => init["user_items"].First(i => (int)i["item_id"] == 1)["quantity"] = 40);
+			Do("CardDetail:Ember.OnRankUpTapped");
+			Run(0.5f);
+			Assert.Contains("Shards 3/20", Message());
+
+			Do("EditDeckSlot:Spark.OnDetailsTapped");
+			Run(0.5f);
+			Do("CardDetail:Spark.OnRankUpTapped");
+			Run(0.5f);
+			Assert.Contains(Object.FindObjectsOfType<MessagePopup>(), m => m.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Gold 40/100"));
+
+			Assert.Equal(0, CallCount("upgradeUnitRank"));
+		}
+
+		[Fact]
+		public void ALockedHeroIsUnlockedWithItsShardsAndShownAsNew() {
+			CardDetail detail = OpenHero("Thorn");
+			Assert.Equal("UNLOCK", Text(detail, "RankUpLabel"));
+
+			Do("CardDetail:Thorn.OnRankUpTapped");
+			HeroUnlockedPopup unlocked = Open<HeroUnlockedPopup>();
+
+			Assert.Equal("306", Server.Calls.Single(c => c.Key == "unlockUnit").Value["unit_id"].ToString());
+			Assert.Equal("You've unlocked Thorn", Text(unlocked, "headerLabel"));
+			Assert.True(Managers.Deck.GetCardFromID(306).IsUsable);
+			Do("HeroUnlockedPopup.OnContinueButtonPressed");
+			Run(0.5f);
+			Assert.Null(Object.FindObjectOfType<HeroUnlockedPopup>());
+			Assert.Empty(Managers.Deck.UnlockedHeroes);
+		}
+
+		[Fact]
+		public void ARewardIsShownThenTheHeroItUnlocked() {
+			BootToHideout();
+			Managers.Card.StartCoroutine(ServerAPI.GetTempMissionChest(690, 1));
+			RewardsPopup rewards = Open<RewardsPopup>();
+			Do("RewardsPopup.OnTapScreen");
+			Run(1.5f);
+
+			ItemInvElement item = rewards.GetComponentInChildren<ItemInvElement>();
+			Assert.Equal("Small XP Tome", Text(item, "Name"));
+			Assert.Equal("3", Text(item, "Quantity"));
+			CardShardReward shards = rewards.GetComponentInChildren<CardShardReward>();
+			Assert.Equal("Nova", Text(shards, "nameLabel"));
+			Assert.StartsWith("10", Text(shards, "countLabel"));
+
+			Do("RewardsPopup.OnClose");
+			HeroUnlockedPopup unlocked = Open<HeroUnlockedPopup>();
+			Assert.Equal("You've unlocked Nova", Text(unlocked, "headerLabel"));
+			Do("HeroUnlockedPopup.OnContinueButtonPressed");
+			Run(0.5f);
+			Assert.Null(Object.FindObjectOfType<HeroUnlockedPopup>());
+			Assert.Null(Object.FindObjectOfType<RewardsPopup>());
+		}
+
+		[Fact]
+		public void TheAffinityListShowsTheVisibleAffinitiesInTacticsMode() {
+			BootToHideout();
+			Do("HideoutController.GoToMainMenu");
+			Open<SettingsPopup>();
+			Assert.Null(Object.FindObjectsOfType<MenuItemElement>().FirstOrDefault(m => m.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Affinity List")));
+
+			Do("SettingsPopup.OnToggleTacticsCombatTapped");
+			Do("MenuItemElement:Affinity.OnTapped");
+			AffinityPopup popup = Open<AffinityPopup>();
+
+			Assert.Equal(new[] { "Fire", "Water", "Earth" }, popup.GetComponentsInChildren<AffinityElement>().Select(e => Text(e, "Label")));
+		}
+
+		[Fact]
+		public void ResourcesAddedBeyondTheCapacityAreCappedAndStockAboveItIsKept() {
+			Boot(init => init["user_data"]["resource_capacity"] = new JArray(new JObject { ["item_id"] = 3, ["quantity"] = 250 }, new JObject { ["item_id"] = 2, ["quantity"] = 20 }));
+
+			Do("HideoutController.DebugAddItem 3");
+			Do("HideoutController.DebugAddItem 2");
+
+			Assert.Equal(250, Managers.Inventory.GetNumUserItem(3));
+			Assert.Equal(50, Managers.Inventory.GetNumUserItem(2));
+		}
+	}
+}

@@ -1,0 +1,396 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DorvaDex.Data;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests {
+	/// <summary>A battle reached as a player reaches it, and the player's hands in it.</summary>
+	public abstract class CombatSession : GameSession {
+		protected const string Battle = "sewer_ambush";
+
+		protected static BattleController Lanes => Object.FindObjectOfType<BattleController>();
+
+		/// <summary>From the hideout through the mission picker to the world map, the mission's node, its popup and Attack.</summary>
+		protected void AttackMission() {
+			BootToHideout();
+			Do("HideoutController.GoToMission");
+			Run(1f);
+			Do("MissionSelectionPopup.OnAdventureTapped");
+			RunUntil(() => Object.FindObjectsOfType<MapNode>().Any(n => n.LocationID == "690"));
+			Run(1f);
+			Object.FindObjectsOfType<MapNode>().First(n => n.LocationID == "690").OnTapped();
+			RunUntil(() => Object.FindObjectOfType<MapLocationDetailsPopup>() != null);
+			Do("MapLocationDetailsPopup.OnActionTapped");
+		}
+
+		/// <summary>The lane battle, once its intro is over and the first round is under way.</summary>
+		protected BattleController StartLaneBattle() {
+			AttackMission();
+			RunUntil(() => Lanes != null && Lanes.GetTurn() >= 1);
+			return Lanes;
+		}
+
+		/// <summary>Waits until the player is asked for a card, then taps the card in the hand and the slot of the board.</summary>
+		protected void PlayCard(int uid, int slotID) {
+			RunUntil(() => HandCard(uid) != null && HandCard(uid).GetComponent<Image>().raycastTarget);
+			HandCard(uid).OnTapped();
+			Tap(Lanes.PlayerPanel.GetSlot(s => s.SlotID == slotID));
+		}
+
+		protected static CombatHandCard HandCard(int uid) {
+			return Object.FindObjectsOfType<CombatHandCard>().FirstOrDefault(c => c.CardData != null && c.CardData.CombatUID == uid);
+		}
+
+		/// <summary>A tap on a board object, seen through the battle's camera.</summary>
+		protected static void Tap(MonoBehaviour target) {
+			Camera camera = Object.FindObjectsOfType<Camera>().First(c => c.name == "Combat Camera");
+			TapRaycaster raycaster = camera.GetComponent<TapRaycaster>() ?? camera.gameObject.AddComponent<TapRaycaster>();
+			PointerEventData tap = new PointerEventData(EventSystem.current) {
+				pointerPressRaycast = new RaycastResult { gameObject = target.gameObject, module = raycaster },
+				pressPosition = camera.WorldToScreenPoint(target.transform.position)
+			};
+			ExecuteEvents.Execute(target.gameObject, tap, ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>The "results" the game sent with "endBattle": the cards played, [{id, slot, turn}].</summary>
+		protected JArray PlayedCards() {
+			return JArray.Parse(Server.Calls.Last(c => c.Key == "endBattle").Value["results"].ToString());
+		}
+
+		protected JObject EndBattle() {
+			return Server.Calls.Last(c => c.Key == "endBattle").Value;
+		}
+
+		protected static TacticsBattleController Grid => Object.FindObjectOfType<TacticsBattleController>();
+
+		protected static RealtimeBattleController Field => Object.FindObjectOfType<RealtimeBattleController>();
+
+		/// <summary>The player's turns on the grid: each unit attacks the enemy commander (else any foe in reach) when fight, else just ends its turn; a card is played where the hand is asked for one.</summary>
+		protected void PlayTacticsUntilTheEnd(bool fight) {
+			RunUntil(() => {
+				TacticsBattleController grid = Grid;
+				if (grid == null || grid.IsMatchComplete) {
+					return true;
+				}
+				List<TacticsCombatFieldSlot> slots = grid.CombatField.SlotMap.Values.ToList();
+				TacticsCombatFieldSlot select = slots.FirstOrDefault(s => s.ActionStatus == CombatFieldActionStatus.CanSelect);
+				CombatHandCard card = Object.FindObjectsOfType<CombatHandCard>().FirstOrDefault(c => c.CardData != null && c.GetComponent<Image>().raycastTarget);
+				if (select != null && grid.CurrentTurnPlayer == grid.GetPlayer(true)) {
+					Tap(select);
+					TacticsCombatFieldSlot target = slots.Where(s => s.ActionStatus == CombatFieldActionStatus.CanAttack)
+						.OrderBy(s => s.ActiveEntity.IsCommander ? 0 : 1).FirstOrDefault();
+					if (!fight || target == null) {
+						target = slots.First(s => s.ActionStatus == CombatFieldActionStatus.FinishTurn);
+					}
+					Tap(target);
+					Do("ActionCommitButton.OnTap");
+				} else if (card != null && slots.Any(s => s.IsValidPlayLocation(true))) {
+					card.OnTapped();
+					Tap(slots.First(s => s.ActionStatus == CombatFieldActionStatus.CanPlay));
+				}
+				Run(0.5f);
+				return false;
+			}, 600f);
+		}
+
+		/// <summary>Drags a card of the hand onto the realtime battlefield.</summary>
+		protected static void DropCard(int uid) {
+			CombatHandCard card = HandCard(uid);
+			GameObject zone = Object.FindObjectOfType<DraggableDropzone>().gameObject;
+			PointerEventData drag = new PointerEventData(EventSystem.current) { pointerDrag = card.gameObject };
+			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.beginDragHandler);
+			ExecuteEvents.Execute(zone, drag, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.endDragHandler);
+		}
+
+		protected static int[] PlayerUnits() {
+			return Field.EntityList.Where(e => e.IsPlayerEntity).Select(e => e.CombatUID).ToArray();
+		}
+
+		/// <summary>The stand-in's battle (combat_data of "startBattle"), to vary in a test.</summary>
+		protected static JObject BattleReply() {
+			return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(StandInServer.DefaultDataFolder, "combat.json")))["startBattle"];
+		}
+
+		/// <summary>A battle whose units stand on the board from the start (play_map turn 0): uid → slot.</summary>
+		protected void PrePlace(params (int uid, int slot)[] units) {
+			JObject reply = BattleReply();
+			reply["combat_data"]["play_map"]["unit"] = new JArray(units.Select(u => new JObject { ["id"] = u.uid, ["slot"] = u.slot, ["turn"] = 0 }));
+			Server.SetReply("startBattle", reply);
+		}
+
+		protected static int[] Slots(IEnumerable<IFieldEntity> targets) {
+			return targets.Select(t => t is CombatFieldSlot slot ? slot.SlotID : t.CombatUID).OrderBy(i => i).ToArray();
+		}
+	}
+
+	public class CombatTests : CombatSession {
+		[Fact]
+		public void APlayerWhoBlocksTheEnemysLanesWinsTheLaneBattleAndTakesTheRewards() {
+			Server.SetReply("endBattle", JObject.Parse("{\"reward_data\": {\"delay_display\": true, \"item\": [{\"item_id\": 1, \"quantity\": 50}]}}"));
+			StartLaneBattle();
+			Assert.Equal(1, CallCount("startBattle"));
+			Assert.Equal(Battle, Server.Calls.Last(c => c.Key == "startBattle").Value["battle_id"].ToString());
+
+			PlayCard(12, 1);
+			CombatFieldSlot rat = null;
+			RunUntil(() => (rat = Lanes.EnemyPanel.GetSlot(s => s.IsCardAlive)) != null && rat._visual != null && rat._visual.CardData != null);
+			Tap(rat);
+			Assert.Contains(Lanes.UnitTooltip.GetComponentsInChildren<TMPro.TMP_Text>(true), label => label.text == "Sewer Rat");
+			PlayCard(11, 2);
+			PlayCard(13, 0);
+			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<RewardsPopup>() != null, 120f);
+
+			Assert.Equal(0, Lanes.EnemyPanel.Health);
+			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.Contains(PlayedCards(), e => (int)e["id"] == 12 && (int)e["slot"] == 1 && (int)e["turn"] == 1);
+			Assert.Contains(PlayedCards(), e => (int)e["id"] == 21 && (int)e["slot"] == 1);
+			Do("RewardsPopup.OnClose");
+			RunUntil(() => Managers.Display.CurrentScreen == TScreen.WorldMap && Lanes == null);
+		}
+
+		[Fact]
+		public void APlayerWhoStacksOneLaneLeavesTheCommanderOpenAndLoses() {
+			StartLaneBattle();
+			PlayCard(12, 0);
+			PlayCard(11, 3);
+			PlayCard(13, 0);
+			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<CombatResultsPopup>() != null, 120f);
+
+			Assert.Equal(0, Lanes.PlayerPanel.Health);
+			Assert.True(Lanes.EnemyPanel.Health > 0);
+			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.Contains(PlayedCards(), e => (int)e["id"] == 13 && (int)e["slot"] == 0 && (int)e["turn"] == 3);
+			Assert.Contains("MainText: ", Do("show"));
+		}
+
+		[Fact]
+		public void TheBackKeySurrendersAfterConfirmationAndTheBattleEndsAsALoss() {
+			StartLaneBattle();
+			Input.SetKeyState(KeyCode.Escape, true, true);
+			Run(0.1f);
+			Input.ResetState();
+			RunUntil(() => Object.FindObjectOfType<ConfirmPopup>() != null);
+			Assert.Contains("Surrender this battle?", Do("show"));
+			Assert.Equal(0, CallCount("endBattle"));
+
+			Do("ConfirmPopup.Confirm");
+			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<CombatResultsPopup>() != null);
+			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.True(Lanes.IsMatchComplete);
+		}
+
+		[Fact]
+		public void TheTacticsModeIsSwitchedInTheSettingsAndItsBattleIsWonByStrikingTheEnemyCommander() {
+			Random.InitState(9);
+			BootToHideout();
+			Do("HideoutController.GoToMainMenu");
+			Run(1f);
+			Do("SettingsPopup.OnToggleTacticsCombatTapped");
+			Run(1f);
+			Assert.Equal("1", Server.Calls.Last(c => c.Key == "switchCombatMode").Value["combat_mode"].ToString());
+			Assert.Equal(CombatMode.Tactics, Managers.Combat.GetCombatMode());
+			Do("CombatManager.StartBattle Mission " + Battle + " 1");
+			RunUntil(() => Grid != null && Grid.CombatField.SlotMap.Count > 0);
+
+			Assert.Equal(35, Grid.CombatField.SlotMap.Count);
+			Assert.False(Grid.CombatField.GetSlot(3, 1).Walkable);
+			PlayTacticsUntilTheEnd(true);
+			RunUntil(() => CallCount("endBattle") == 1);
+
+			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.False(Grid.GetPlayer(false).Commander.IsCardAlive);
+		}
+
+		[Fact]
+		public void ATacticsPlayerWhoOnlyEndsTurnsLosesTheCommanderAndTheBattle() {
+			Random.InitState(4);
+			BootToHideout();
+			Do("CombatManager.SetCombatMode Tactics");
+			Do("CombatManager.StartBattle Mission " + Battle + " 1");
+			RunUntil(() => Grid != null && Grid.CombatField.SlotMap.Count > 0);
+			PlayTacticsUntilTheEnd(false);
+			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<CombatResultsPopup>() != null);
+
+			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.False(Grid.GetPlayer(true).Commander.IsCardAlive);
+			Assert.True(Grid.GetPlayer(false).Commander.IsCardAlive);
+		}
+
+		[Fact]
+		public void ARealtimeBattleIsFoughtByTheUnitsTheCardsDropUntilARiftStoneFalls() {
+			BootToHideout();
+			Do("CombatManager.SetCombatMode Realtime");
+			Do("CombatManager.StartBattle Mission " + Battle + " 1");
+			RunUntil(() => Field != null && Field.CombatData != null);
+			Assert.Equal(2, Field.EntityList.Count(e => !e.IsPlayerEntity));
+
+			DropCard(11);
+			DropCard(12);
+			Assert.Equal(new[] { 11 }, PlayerUnits());
+			Assert.NotNull(HandCard(12));
+			Run(1f);
+			DropCard(12);
+			Run(10f);
+			DropCard(13);
+			Assert.Contains(13, PlayerUnits());
+			Assert.Null(HandCard(13));
+			RunUntil(() => CallCount("endBattle") == 1, 300f);
+
+			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.False(Field.EnemyPanel.Riftstone.IsAlive);
+			Assert.DoesNotContain(Field.EntityList, e => !e.IsPlayerEntity);
+		}
+	}
+
+	public class CombatRuleTests : CombatSession {
+		[Fact]
+		public void TargetsAreFoundByTeamLaneAndRow() {
+			PrePlace((11, 1), (21, 1), (22, 4));
+			BattleController battle = StartLaneBattle();
+			CombatFieldSlot actor = battle.PlayerPanel.GetSlot(s => s.SlotID == 1);
+
+			Assert.Equal(new[] { 1 }, Slots(CombatUtils.FindTargetsFor(actor, CombatTargeting.StandardAttack)));
+			Assert.Equal(new[] { 4 }, Slots(CombatUtils.FindTargetsFor(actor, new CombatTargeting(CombatTargetTeam.enemy, CombatTargetLane.all, CombatTargetRow.back))));
+			Assert.Equal(new[] { 1 }, Slots(CombatUtils.FindTargetsFor(actor, new CombatTargeting(CombatTargetTeam.enemy, CombatTargetLane.all, CombatTargetRow.front))));
+			Assert.Equal(new[] { 4 }, Slots(CombatUtils.FindTargetsFor(actor, new CombatTargeting(CombatTargetTeam.enemy, CombatTargetLane.self, CombatTargetRow.behind))));
+			Assert.Empty(CombatUtils.FindTargetsFor(actor, new CombatTargeting(CombatTargetTeam.enemy, CombatTargetLane.other, CombatTargetRow.all)));
+			Assert.Empty(CombatUtils.FindTargetsFor(actor, new CombatTargeting(CombatTargetTeam.ally, CombatTargetLane.self, CombatTargetRow.other)));
+			// Manual targets: the frontmost unit of each enemy lane, and the commander while a lane is open.
+			Assert.Equal(new[] { -2, 1 }, Slots(CombatUtils.FindManualTargetsFor(actor)));
+		}
+
+		[Fact]
+		public void WithManualTargetingThePlayersUnitStrikesTheTargetThePlayerTaps() {
+			BootToHideout();
+			Do("HideoutController.GoToMainMenu");
+			Run(1f);
+			Do("SettingsPopup.OnToggleTargetingTapped");
+			Assert.Equal(1, PlayerPrefs.GetInt("manual_targeting"));
+			Do("CombatManager.StartBattle Mission sewer_ambush 1");
+			RunUntil(() => Object.FindObjectOfType<BattleController>() != null && Object.FindObjectOfType<BattleController>().GetTurn() >= 1);
+			BattleController battle = Object.FindObjectOfType<BattleController>();
+
+			PlayCard(12, 1);
+			CombatFieldSlot rat = null;
+			RunUntil(() => (rat = battle.EnemyPanel.GetSlot(s => s.IsCardAlive)) != null && rat.IsTargetable);
+			Run(2f);
+			Assert.Equal(80, battle.EnemyPanel.Health);
+			battle.EnemyPanel.OnTappedAsTarget();
+			RunUntil(() => battle.EnemyPanel.Health < 80);
+
+			Assert.Equal(80 - 12, battle.EnemyPanel.Health);
+			Assert.False(rat.IsTargetable);
+			Assert.Equal(30, rat.GetHealth());
+		}
+
+		[Fact]
+		public void OnTheGridUnitsMoveAroundFoesAndRubbleStrikeOnlyFoesInReachAndCardsArePlayedBesideTheirSide() {
+			BootToHideout();
+			Do("CombatManager.SetCombatMode Tactics");
+			Do("CombatManager.StartBattle Mission " + Battle + " 1");
+			RunUntil(() => Grid != null && Grid.GetPlayer(true).Commander != null);
+			TacticsCombatField field = Grid.CombatField;
+			TacticsCombatEntity nova = Grid.GetPlayer(true).Commander;
+			TacticsCombatFieldSlot king = Grid.GetPlayer(false).Commander.FieldSlot;
+			Assert.Equal((1, 2), (nova.FieldSlot.Column, nova.FieldSlot.Row));
+			Assert.Equal((5, 2), (king.Column, king.Row));
+
+			// A card goes on an empty walkable square next to one of its side's units.
+			Assert.True(field.GetSlot(2, 2).IsValidPlayLocation(true));
+			Assert.True(field.GetSlot(0, 1).IsValidPlayLocation(true));
+			Assert.False(field.GetSlot(3, 2).IsValidPlayLocation(true));
+			Assert.False(field.GetSlot(1, 2).IsValidPlayLocation(true));
+			Assert.False(field.GetSlot(2, 2).IsValidPlayLocation(false));
+
+			// Two steps of movement, not through rubble; the foe is out of reach even after a move.
+			nova.UpdateValidMoveTiles();
+			Assert.True(nova.IsValidMoveTile(field.GetSlot(3, 2)));
+			Assert.True(nova.IsValidMoveTile(field.GetSlot(1, 0)));
+			Assert.False(nova.IsValidMoveTile(field.GetSlot(0, 0)));
+			Assert.False(nova.IsValidMoveTile(field.GetSlot(3, 1)));
+			Assert.False(nova.CanAttack(king));
+			Assert.False(nova.CanMoveAndAttack(king, out _));
+
+			// An ally can be passed but not struck; a foe blocks the way, and its armor keyword blunts the blow.
+			Grid.PlayCard(Grid.GetPlayer(true), Grid.GetCardFromCombatUID(11), 2, 2);
+			Grid.PlayCard(Grid.GetPlayer(false), Grid.GetCardFromCombatUID(22), 2, 3);
+			nova.UpdateValidMoveTiles();
+			Assert.False(nova.CanAttack(field.GetSlot(2, 2)));
+			Assert.False(nova.IsValidMoveTile(field.GetSlot(2, 2)));
+			Assert.True(nova.IsValidMoveTile(field.GetSlot(3, 2)));
+			Assert.False(nova.IsValidMoveTile(field.GetSlot(2, 3)));
+			Assert.True(nova.CanAttack(field.GetSlot(2, 3)));
+			Assert.Equal(14 - 2, field.GetSlot(2, 3).ActiveEntity.GetAttackDamageFromEntity(nova));
+			Assert.Equal(14, Grid.GetPlayer(false).Commander.GetAttackDamageFromEntity(nova));
+		}
+
+		[Fact]
+		public void StatusesSumWhileTheyLastAndTheStrongestOverridesTheWeaker() {
+			int turn = 1;
+			SkillInstanceTracker tracker = new GameObject("Unit").AddComponent<SkillInstanceTracker>();
+			tracker.SetTurnFunc(() => turn);
+			CombatStatusDefinition rage = Definition("{\"id\":\"rage\",\"duration\":1,\"attribute\":\"Attack\"}");
+			CombatStatusDefinition guard = Definition("{\"id\":\"guard\",\"duration\":-1,\"attribute\":\"Protect\",\"override_smaller\":true,\"removal_trigger\":\"on_play\"}");
+
+			tracker.AddStatus(new CombatActionEffect { StatusDefinition = rage, X = 2 });
+			tracker.AddStatus(new CombatActionEffect { StatusDefinition = rage, X = 3 });
+			Assert.Equal(5, tracker.GetModifierValues(CombatAttribute.Attack));
+			turn = 2;
+			Assert.Equal(5, tracker.GetModifierValues(CombatAttribute.Attack));
+			turn = 3;
+			Assert.Equal(0, tracker.GetModifierValues(CombatAttribute.Attack));
+
+			tracker.AddStatus(new CombatActionEffect { StatusDefinition = guard, X = 4 });
+			tracker.AddStatus(new CombatActionEffect { StatusDefinition = guard, X = 1 });
+			Assert.Equal(4, tracker.GetModifierValues(CombatAttribute.Protect));
+			tracker.AddStatus(new CombatActionEffect { StatusDefinition = guard, X = 6 });
+			Assert.Equal(6, tracker.GetModifierValues(CombatAttribute.Protect));
+			turn = 40;
+			Assert.Equal(6, tracker.GetModifierValues(CombatAttribute.Protect));
+			tracker.TriggerStatuses(CardSkillTrigger.OnPlay);
+			Assert.Equal(0, tracker.GetModifierValues(CombatAttribute.Protect));
+		}
+
+		static CombatStatusDefinition Definition(string json) {
+			return new CombatStatusDefinition(new JSONObject(json));
+		}
+
+		[Fact]
+		public void TheSeedFixesTheDrawOrderAndThePlaysItAdds() {
+			BootToHideout();
+			string battle = BattleReply()["combat_data"].ToString();
+			ServiceCombatData first = new ServiceCombatData(new JSONObject(battle));
+			ServiceCombatData again = new ServiceCombatData(new JSONObject(battle));
+
+			Assert.Equal(first.PlayerCombatUIDs, again.PlayerCombatUIDs);
+			Assert.Equal(new[] { 11, 12, 13 }, first.PlayerCombatUIDs.OrderBy(u => u));
+			// The enemy's play map keeps its own plays first; the player's cards get seeded slots on the five rows, turn after turn.
+			Assert.Equal(new[] { 21, 22 }, first.EnemyCombatUIDs);
+			List<ServiceCombatPlayMapData> added = first.PlayMap.Where(p => p.UID < 20).OrderBy(p => p.Turn).ToList();
+			Assert.Equal(first.PlayerCombatUIDs, added.Select(p => p.UID));
+			Assert.Equal(new[] { 1, 2, 3 }, added.Select(p => p.Turn));
+			Assert.Equal(added.Select(p => p.Slot), again.PlayMap.Where(p => p.UID < 20).OrderBy(p => p.Turn).Select(p => p.Slot));
+			Assert.All(added, p => Assert.InRange(p.Slot, 0, ServiceCombatData.NUM_TACTICS_ROWS - 1));
+
+			ZaldatraServerRandom random = new ZaldatraServerRandom(7);
+			int[] rolls = Enumerable.Range(0, 300).Select(i => random.GetRandomInt(3)).ToArray();
+			Assert.Equal(new[] { 0, 1, 2 }, rolls.Distinct().OrderBy(r => r));
+		}
+	}
+
+	/// <summary>What the battle camera's raycaster tells a tap: the camera that saw it.</summary>
+	public class TapRaycaster : BaseRaycaster {
+		public override Camera eventCamera => GetComponent<Camera>();
+
+		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) {
+		}
+	}
+}

@@ -1,0 +1,400 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests {
+	public class HideoutTests : GameSession {
+		const int HQ = 0, ScrapYard = 1, EmptyLot = 2, PowerGenerator = 3;
+
+		static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
+		protected static JObject DataReply(string call) {
+			JObject merged = new JObject();
+			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
+				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
+					merged.Merge(reply);
+				}
+			}
+			return merged;
+		}
+
+		static JObject Cell(JObject reply, int cell) {
+			return reply["user_buildings"].Cast<JObject>().First(c => (int)c["cell_id"] == cell);
+		}
+
+		static JObject UserItem(JObject reply, int item) {
+			return reply["user_items"].Cast<JObject>().First(i => (int)i["item_id"] == item);
+		}
+
+		static JObject ConstructionTask(int index, int cell, int building, long start, long end) {
+			return new JObject { ["task_type"] = 1, ["task_index"] = index, ["task_id_1"] = cell, ["task_id_2"] = building, ["start_time"] = start, ["end_time"] = end };
+		}
+
+		/// <summary>A first start to the hideout, its init reply changed first; returns when every building slot shows its cell.</summary>
+		protected void Boot(Action<JObject> changeInit = null) {
+			if (changeInit != null) {
+				JObject init = DataReply("init");
+				changeInit(init);
+				Server.SetReply("init", init);
+			}
+			BootToHideout();
+			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Count(b => b.Cell != null) == Managers.Hideout.Cells.Count, 10f);
+			Run(0.5f);
+		}
+
+		protected static HideoutBuilding Building(int cell) {
+			return Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Cell != null && b.Cell.CellID == cell);
+		}
+
+		/// <summary>A player's tap on the building of the cell.</summary>
+		protected void Tap(int cell) {
+			Building(cell).OnPointerClick(new PointerEventData(EventSystem.current));
+			Run(0.2f);
+		}
+
+		protected T Open<T>() where T : Component {
+			RunUntil(() => Object.FindObjectOfType<T>() != null, 5f);
+			Run(0.3f);
+			return Object.FindObjectOfType<T>();
+		}
+
+		protected void RunUntilCalled(string call, int count = 1) {
+			RunUntil(() => CallCount(call) >= count, 10f);
+			Run(0.5f);
+		}
+
+		static string Text(Component root, string name) {
+			return root.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
+		}
+
+		JObject Sent(string call) {
+			return Server.Calls.Last(c => c.Key == call).Value;
+		}
+
+		static HideoutProgressElement[] TaskBars() {
+			return Object.FindObjectsOfType<HideoutProgressElement>();
+		}
+
+		[Fact]
+		public void TheBaseShowsEachCellsBuildingWithItsLevelAndTheHUD() {
+			Boot();
+			Run(2f);
+
+			JArray cells = (JArray)DataReply("init")["user_buildings"];
+			Assert.Equal(cells.Count, Managers.Hideout.Cells.Count);
+			foreach (JObject cell in cells) {
+				HideoutBuilding building = Building((int)cell["cell_id"]);
+				Assert.Equal((int)cell["building_id"], building.Building.ID);
+				Assert.Equal((int)cell["level"], building.Cell.Level);
+			}
+			Assert.StartsWith("HideoutBuilding: Headquarters", Building(HQ).name);
+			Assert.Equal("1", Text(Building(HQ).BuildingUI, "levelLabel"));
+			Assert.True(HideoutCSystem.HasInstance);
+
+			HideoutController hud = Object.FindObjectOfType<HideoutController>();
+			ItemElement cash = hud.GetComponentsInChildren<ItemElement>().First(e => e.name == "cashElement");
+			Assert.Equal(FormatUtils.FormatLargeNumberAsString(Managers.Inventory.GetNumUserItem(3), false, 1), cash.Quantity.text);
+			Assert.Equal(Managers.User.GetLevel().ToString(), hud.playerLevelLabel.text);
+			Assert.False(hud.InProgressGroup.activeSelf);
+			Assert.Equal(hud.QuestToast.gameObject.activeSelf, Managers.Quests.GetToastedQuest() != null);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TappingABuildingSelectsItAndASecondTapOpensItsPopup() {
+			Boot();
+
+			Tap(HQ);
+			Assert.True(Building(HQ).IsHighlighted);
+			HideoutSelectionUI panel = Object.FindObjectOfType<HideoutSelectionUI>();
+			Assert.Equal("Headquarters", Text(panel, "NameLabel"));
+			Assert.Null(Object.FindObjectOfType<BuildingUpgradePopup>());
+
+			Tap(HQ);
+			BuildingUpgradePopup upgrade = Open<BuildingUpgradePopup>();
+			Assert.Equal("1", Text(upgrade, "CurrentLevelLabel"));
+			Assert.Equal("2", Text(upgrade, "NextLevelLabel"));
+			DorvaDex.AbstractManagers.Popup.CloseAllPopups();
+			Run(0.5f);
+
+			Tap(EmptyLot);
+			Assert.False(Building(HQ).IsHighlighted);
+			Do("HideoutSelectionUI.SpecialSelected");
+			EmptyRoomPopup build = Open<EmptyRoomPopup>();
+			Assert.Contains(build.GetComponentsInChildren<BuildingElement>(), e => e.BuildingID == 101);
+		}
+
+		[Fact]
+		public void BuildingOnAnEmptyLotStartsItsConstruction() {
+			Boot();
+			long cash = Managers.Inventory.GetNumUserItem(3);
+
+			Tap(EmptyLot);
+			Tap(EmptyLot);
+			Open<EmptyRoomPopup>();
+			Do("BuildingElement.OnSelected");
+			Do("CostDetail.OnActionButtonPressed");
+			RunUntilCalled("startBuilding");
+
+			Assert.Equal("2", Sent("startBuilding")["cell_id"].ToString());
+			Assert.Equal("101", Sent("startBuilding")["building_id"].ToString());
+			Assert.Null(Sent("startBuilding")["instant"]);
+			Assert.Equal(cash - 50, Managers.Inventory.GetNumUserItem(3));
+			Assert.Null(Object.FindObjectOfType<EmptyRoomPopup>());
+			RunUntil(() => TaskBars().Length == 1, 10f);
+			Assert.Equal("Scrap Yard", Text(TaskBars()[0], "title"));
+			Assert.True(Building(EmptyLot).BuildingUI.ConstructionGroup.activeSelf);
+		}
+
+		[Fact]
+		public void BuildNowSpendsCoinsAndPlacesTheBuilding() {
+			Boot();
+			Server.SetReply("startBuilding", DataReply("rushUserTask"));
+			long coins = Managers.Inventory.GetNumUserItem(4);
+			long price = Managers.Task.GetCostForSpeedUp(600);
+
+			Tap(EmptyLot);
+			Tap(EmptyLot);
+			Open<EmptyRoomPopup>();
+			Do("BuildingElement.OnSelected");
+			Do("CostDetail.OnFinishButtonPressed");
+			RunUntilCalled("startBuilding");
+
+			Assert.Equal("1", Sent("startBuilding")["instant"].ToString());
+			Assert.Equal(coins - price, Managers.Inventory.GetNumUserItem(4));
+			RunUntil(() => Building(EmptyLot).Building.ID == 101, 10f);
+			Assert.StartsWith("HideoutBuilding: Scrap Yard", Building(EmptyLot).name);
+		}
+
+		[Fact]
+		public void UpgradingABuildingStartsItsUpgrade() {
+			Boot();
+			long cash = Managers.Inventory.GetNumUserItem(3);
+
+			Tap(HQ);
+			Do("HideoutSelectionUI.UpgradeSelected");
+			Open<BuildingUpgradePopup>();
+			Do("CostDetail.OnActionButtonPressed");
+			RunUntilCalled("startUpgradeBuilding");
+
+			Assert.Equal("0", Sent("startUpgradeBuilding")["cell_id"].ToString());
+			Assert.Null(Sent("startUpgradeBuilding")["instant"]);
+			Assert.Equal(cash - 100, Managers.Inventory.GetNumUserItem(3));
+			Assert.Null(Object.FindObjectOfType<BuildingUpgradePopup>());
+			RunUntil(() => TaskBars().Length == 1, 10f);
+			Assert.Equal("Headquarters", Text(TaskBars()[0], "title"));
+			Assert.True(Building(HQ).BuildingUI.ConstructionGroup.activeSelf);
+		}
+
+		[Fact]
+		public void UpgradeNowSpendsCoinsAndRaisesTheLevel() {
+			Boot();
+			JObject upgraded = DataReply("init");
+			Cell(upgraded, HQ)["level"] = 2;
+			Server.SetReply("startUpgradeBuilding", new JObject { ["user_buildings"] = upgraded["user_buildings"] });
+			long coins = Managers.Inventory.GetNumUserItem(4);
+
+			Tap(HQ);
+			Tap(HQ);
+			Open<BuildingUpgradePopup>();
+			Do("CostDetail.OnFinishButtonPressed");
+			RunUntilCalled("startUpgradeBuilding");
+
+			Assert.Equal("1", Sent("startUpgradeBuilding")["instant"].ToString());
+			Assert.Equal(coins - Managers.Task.GetCostForSpeedUp(3600), Managers.Inventory.GetNumUserItem(4));
+			RunUntil(() => Building(HQ).Cell.Level == 2, 10f);
+			Run(0.2f);
+			Assert.Equal("2", Text(Building(HQ).BuildingUI, "levelLabel"));
+		}
+		[Fact]
+		public void AnUnmetRequirementRefusesTheUpgradeAndLeadsToWhereItIsMet() {
+			Boot();
+
+			Tap(ScrapYard);
+			Tap(ScrapYard);
+			Open<BuildingUpgradePopup>();
+			Do("CostDetail.OnActionButtonPressed");
+			ConfirmPopup confirm = Open<ConfirmPopup>();
+			Assert.Contains("Headquarters", Text(confirm, "MessageLabel"));
+			Run(0.5f);
+			Assert.Equal(0, CallCount("startUpgradeBuilding"));
+
+			Do("ConfirmPopup.Confirm");
+			RunUntil(() => Object.FindObjectOfType<BuildingUpgradePopup>() != null && Building(HQ).IsHighlighted, 5f);
+			Assert.Null(Object.FindObjectOfType<ConfirmPopup>());
+			Assert.Equal("Headquarters", Text(Object.FindObjectOfType<HideoutSelectionUI>(), "NameLabel"));
+			Do("CostDetail.OnActionButtonPressed");
+			RunUntilCalled("startUpgradeBuilding");
+			Assert.Equal("0", Sent("startUpgradeBuilding")["cell_id"].ToString());
+		}
+
+		/// <summary>The power generator's next level costs more cash than the player holds: the refusal leads to buying the shortfall.</summary>
+		PurchaseResourcesPopup OpenShortfallPurchase() {
+			Tap(PowerGenerator);
+			Tap(PowerGenerator);
+			Open<BuildingUpgradePopup>();
+			Do("CostDetail.OnActionButtonPressed");
+			Open<ConfirmPopup>();
+			Do("ConfirmPopup.Confirm");
+			return Open<PurchaseResourcesPopup>();
+		}
+
+		[Fact]
+		public void MissingResourcesAreBoughtWithGems() {
+			Boot();
+			long shortfall = 1000 - Managers.Inventory.GetNumUserItem(3);
+
+			PurchaseResourcesPopup popup = OpenShortfallPurchase();
+			long price = Managers.Store.GetItemsCost(new List<ServiceUserItemData> { new ServiceUserItemData(3, shortfall) });
+			Assert.Equal(price.ToString(), Text(popup, "CostLabel"));
+			Do("PurchaseResourcesPopup.OnBuyTapped");
+			RunUntilCalled("buyResources");
+
+			Assert.Equal(shortfall, (long)JObject.Parse(Sent("buyResources")["item_list"].ToString())["3"]);
+			Assert.Null(Object.FindObjectOfType<PurchaseResourcesPopup>());
+			RunUntil(() => Managers.Inventory.GetNumUserItem(3) == 1000, 5f);
+			Assert.Equal(0, CallCount("startUpgradeBuilding"));
+		}
+
+		[Fact]
+		public void BuyingWithTooFewGemsIsRefusedAndPointsToTheGemStore() {
+			Boot(init => UserItem(init, 4)["quantity"] = 1);
+
+			PurchaseResourcesPopup popup = OpenShortfallPurchase();
+			Do("PurchaseResourcesPopup.OnBuyTapped");
+			Run(1f);
+
+			Assert.Equal(0, CallCount("buyResources"));
+			Assert.NotNull(Object.FindObjectOfType<PurchaseResourcesPopup>());
+			Assert.True(popup.transform.Find("HardCurrencyContainer").gameObject.activeSelf);
+			Assert.False(popup.transform.Find("ResourcesContainer").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ATaskBarOpensTheSpeedUpThatRushesItOrUsesABoost() {
+			long end = Now + 7200;
+			Boot(init => init["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, end)));
+			Server.SetReply("speedUpUserTask", new JObject { ["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, end - 3600)) });
+			Assert.True(Building(EmptyLot).BuildingUI.ConstructionGroup.activeSelf);
+
+			Do("HideoutProgressElement.Tapped");
+			SpeedUpPopup popup = Open<SpeedUpPopup>();
+			Assert.Equal(Managers.Task.GetCostForSpeedUp(end - Now).ToString(), Text(popup, "CostLabel"));
+			popup.GetComponentsInChildren<ItemElement>().Single().Use();
+			RunUntilCalled("speedUpUserTask");
+			JObject boost = Sent("speedUpUserTask");
+			Assert.Equal("7", boost["task_index"].ToString());
+			Assert.Equal(1, (int)JObject.Parse(boost["item_list"].ToString())["110"]);
+
+			Do("HideoutProgressElement.Tapped");
+			Open<SpeedUpPopup>();
+			Do("SpeedUpPopup.Finish");
+			RunUntilCalled("rushUserTask");
+			Assert.Equal("7", Sent("rushUserTask")["task_index"].ToString());
+			RunUntil(() => Managers.Task.Count == 0, 5f);
+			Run(0.5f);
+			Assert.Empty(TaskBars());
+			Assert.Equal(101, Building(EmptyLot).Building.ID);
+			Assert.False(Building(EmptyLot).BuildingUI.ConstructionGroup.activeSelf);
+		}
+
+		[Fact]
+		public void AFinishedTaskCompletesByItselfAndOneWithinTheFreeTimeIsRushedAtOnce() {
+			JObject almostDone = ConstructionTask(8, EmptyLot, 101, Now - 600, Now + 120);
+			Server.SetReply("completeUserTask", new JObject { ["user_tasks"] = new JArray(almostDone) });
+			Boot(init => init["user_tasks"] = new JArray(ConstructionTask(9, HQ, 100, Now - 3600, Now - 10), almostDone));
+
+			RunUntilCalled("completeUserTask");
+			Assert.Equal("9", Sent("completeUserTask")["task_index"].ToString());
+			RunUntil(() => TaskBars().Length == 1, 5f);
+
+			Do("HideoutProgressElement.Tapped");
+			RunUntilCalled("rushUserTask");
+			Assert.Equal("8", Sent("rushUserTask")["task_index"].ToString());
+			Assert.Null(Object.FindObjectOfType<SpeedUpPopup>());
+			Assert.Equal(1, CallCount("completeUserTask"));
+		}
+
+		[Fact]
+		public void RushingWithTooFewCoinsOpensTheCoinPurchaseAndSendsNothing() {
+			Boot(init => {
+				init["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, Now + 100 * 24 * 3600));
+				UserItem(init, 4)["quantity"] = 5;
+			});
+
+			Do("HideoutProgressElement.Tapped");
+			Open<SpeedUpPopup>();
+			Do("SpeedUpPopup.Finish");
+			PurchaseResourcesPopup purchase = Open<PurchaseResourcesPopup>();
+			Run(0.5f);
+
+			Assert.Equal(0, CallCount("rushUserTask"));
+			Assert.Null(Object.FindObjectOfType<SpeedUpPopup>());
+			Assert.True(purchase.transform.Find("HardCurrencyContainer").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TappingAGeneratorCollectsTheStockGrownSinceItsLastUpdate() {
+			Boot(init => Cell(init, ScrapYard)["last_update_time"] = Now - 1800);
+			long scrap = Managers.Inventory.GetNumUserItem(2);
+			long stock = Building(ScrapYard).Cell.GetCurrentItemAmount();
+			Assert.InRange(stock, 30, 40);
+			HideoutGeneratorItem bubble = Object.FindObjectOfType<HideoutGeneratorItem>();
+			Assert.Equal(stock.ToString("N0"), bubble.GetComponentInChildren<TMP_Text>(true).text);
+
+			Tap(ScrapYard);
+			RunUntilCalled("claimBuildingResources");
+			Assert.Equal("1", Sent("claimBuildingResources")["cell_id"].ToString());
+			Assert.Equal(scrap + stock, Managers.Inventory.GetNumUserItem(2));
+			Assert.Equal(0, Building(ScrapYard).Cell.GetCurrentItemAmount());
+
+			Tap(ScrapYard);
+			Run(0.5f);
+			Assert.Equal(1, CallCount("claimBuildingResources"));
+			Assert.Equal(scrap + stock, Managers.Inventory.GetNumUserItem(2));
+		}
+
+		[Fact]
+		public void ACollectionIsCutToTheFreeStorageAndTheRestStaysInTheBuilding() {
+			Boot(init => {
+				Cell(init, ScrapYard)["last_update_time"] = Now - 1800;
+				init["user_data"]["resource_capacity"] = new JArray(new JObject { ["item_id"] = 2, ["quantity"] = 60 });
+				UserItem(init, 2)["quantity"] = 50;
+			});
+			long stock = Building(ScrapYard).Cell.GetCurrentItemAmount();
+
+			Tap(ScrapYard);
+			RunUntilCalled("claimBuildingResources");
+
+			Assert.Equal(60, Managers.Inventory.GetNumUserItem(2));
+			Assert.Equal(stock - 10, Building(ScrapYard).Cell.GetCurrentItemAmount());
+		}
+
+		[Fact]
+		public void TheHUDButtonsReachTheOtherFeatures() {
+			Boot();
+			var popups = new (string handler, Type popup)[] {
+				("GoToStore", typeof(StorePopup)), ("GoToQuests", typeof(QuestPopup)), ("GoToEditDeck", typeof(EditDeckPopup)),
+				("GoToMainMenu", typeof(SettingsPopup)), ("GoToRewards", typeof(SafesPopup)), ("GoToGuildScreen", typeof(GuildSearchPopup)),
+			};
+			foreach (var (handler, popup) in popups) {
+				Do("HideoutController." + handler);
+				RunUntil(() => Object.FindObjectOfType(popup) != null, 5f);
+				DorvaDex.AbstractManagers.Popup.CloseAllPopups();
+				Run(0.5f);
+			}
+
+			Do("HideoutController.GoToRiftMap");
+			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap, 10f);
+		}
+	}
+}
