@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using Host;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -75,8 +76,16 @@ namespace Tests {
 			});
 		}
 
-		/// <summary>Boots a first start through the intro and the champion's name to the hideout.</summary>
-		protected void BootToHideout() {
+		/// <summary>
+		/// Boots a first start through the intro and the champion's name to the hideout, the server's init
+		/// reply changed first when asked.
+		/// </summary>
+		protected void BootToHideout(Action<JObject> changeInit = null) {
+			if (changeInit != null) {
+				JObject init = Server.Reply("init");
+				changeInit(init);
+				Server.SetReply("init", init);
+			}
 			PassIntro();
 			Do("type Bobby");
 			Do("ChampionPopup.Save");

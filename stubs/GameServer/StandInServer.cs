@@ -63,6 +63,13 @@ namespace GameServer {
 			return new StandInServer("http://127.0.0.1:" + port + "/", dataFolder);
 		}
 
+		/// <summary>A copy of the reply document of a call name, or an empty document.</summary>
+		public JObject Reply(string call) {
+			lock (replies) {
+				return replies[call] is JObject reply ? (JObject)reply.DeepClone() : new JObject();
+			}
+		}
+
 		/// <summary>Replaces the reply document of a call name.</summary>
 		public void SetReply(string call, JObject reply) {
 			lock (replies) {
