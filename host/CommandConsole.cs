@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,7 +16,7 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME` taps the shown object of that name, `type [@field] TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
+	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME|Type[:Selector][/Child]` taps a shown object (a button), `type [@field] TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
 	/// components show, `quit` ends.
 	/// </summary>
 	public static class CommandConsole {
@@ -57,15 +58,13 @@ namespace Host {
 			if (line.StartsWith("tap ")) {
 				return Tap(line.Substring(4).Trim());
 			}
-			string[] words = line.Split(' ', 2);
-			int dot = words[0].LastIndexOf('.');
-			if (dot <= 0) {
+			// Type[:Selector].Method [args]: the selector may hold spaces and dots.
+			Match call = Regex.Match(line, @"^(?<target>\S.*?)\.(?<method>[A-Za-z_]\w*)(\s+(?<args>.*))?$");
+			if (!call.Success) {
 				return "> unknown command: " + line;
 			}
-			string typeName = words[0].Substring(0, dot);
-			string methodName = words[0].Substring(dot + 1);
-			string[] args = words.Length > 1 ? SplitArgs(words[1]) : new string[0];
-			return "> " + Call(typeName, methodName, args);
+			string[] args = call.Groups["args"].Success ? SplitArgs(call.Groups["args"].Value) : new string[0];
+			return "> " + Call(call.Groups["target"].Value, call.Groups["method"].Value, args);
 		}
 
 		static string Call(string typeName, string methodName, string[] args) {
@@ -190,14 +189,29 @@ namespace Host {
 			return args.ToArray();
 		}
 
-		/// <summary>Taps the shown object of that name (a button), as a player's finger does.</summary>
-		static string Tap(string name) {
-			GameObject target = GameObject.Find(name);
+		/// <summary>
+		/// Taps a shown object as a player's finger does: `NAME` (the object of that name), `Type[:Selector]`
+		/// (the live object of that type, picked as for a call), and `.../Child` (its child of that name: a
+		/// button on a list row).
+		/// </summary>
+		static string Tap(string what) {
+			string[] parts = what.Split('/', 2);
+			GameObject target = GameObject.Find(parts[0]);
 			if (target == null) {
-				return "> no shown " + name;
+				string[] typed = parts[0].Split(':', 2);
+				Type type = FindType(typed[0]);
+				Component found = type == null ? null : Find(type, typed.Length > 1 ? typed[1] : null) as Component;
+				target = found != null ? found.gameObject : null;
+			}
+			if (target != null && parts.Length > 1) {
+				Transform child = target.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == parts[1]);
+				target = child != null ? child.gameObject : null;
+			}
+			if (target == null) {
+				return "> no shown " + what;
 			}
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			return "> tapped " + name;
+			return "> tapped " + what;
 		}
 
 		/// <summary>
