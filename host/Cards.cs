@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -29,9 +27,9 @@ namespace Host {
 				Part<SynSlider>(popup, "LevelSelector").onValueChanged.AddPersistentListener(popup, "OnSliderValueChanged");
 			});
 			Popup<XPLevelUpPopup>(popup => FillXPPanel(Part<XPLevelUpPanel>(popup, "levelUpPanel")));
-			Popup<RewardsPopup>(popup => ElementTemplate(Part<DataList>(popup, "RewardList"), typeof(RewardElement)));
+			Popup<RewardsPopup>(popup => List(popup, "RewardList", typeof(RewardElement)));
 			Popup<HeroUnlockedPopup>(popup => EngineLoop.SetField(popup, "cardPrefab", Resources.Load<CardUI>(CardPrefab)));
-			Popup<AffinityPopup>(popup => ElementTemplate(Part<DataList>(popup, "AffinityList"), typeof(AffinityElement)));
+			Popup<AffinityPopup>(popup => List(popup, "AffinityList", typeof(AffinityElement)));
 		}
 
 		/// <summary>The art shown for a hero whose own art is missing, and for a random hero.</summary>
@@ -42,16 +40,12 @@ namespace Host {
 
 		/// <summary>A hero's art: a blank animated model; portraits and sounds stay blank (missing art).</summary>
 		static CharacterArtDefinition HeroArt(string name) {
-			CharacterArtDefinition art = ScriptableObject.CreateInstance<CharacterArtDefinition>();
-			art.name = name;
-			art.Prefab = Template(name, typeof(Animator), typeof(MeshRenderer)).transform;
-			art.Skills = new List<CharacterArtDefinition.SkillVFX>();
-			return art;
+			return CharacterArt(name, name, typeof(Animator), typeof(MeshRenderer));
 		}
 
 		/// <summary>A hero card: its affinity row.</summary>
 		static void FillCard(CardUI card) {
-			ElementTemplate(Part<DataList>(Part<AffinityList>(card, "Affinities"), "list"), typeof(AffinityElement));
+			List(Part<AffinityList>(card, "Affinities"), "list", typeof(AffinityElement));
 		}
 
 		static void FillSlot(EditDeckSlot slot, bool inInventory) {
@@ -68,14 +62,14 @@ namespace Host {
 				FillSlot(slots[i], false);
 			}
 			EngineLoop.SetField(popup, "Deck", slots);
-			FillSlot(ElementTemplate(Part<DataList>(popup, "InventoryList"), typeof(EditDeckSlot)).GetComponent<EditDeckSlot>(), true);
+			FillSlot(List(popup, "InventoryList", typeof(EditDeckSlot)).GetComponent<EditDeckSlot>(), true);
 			EngineLoop.SetField(Part<SelectedEditDeckSlot>(popup, "SelectedSlot"), "RefSlot", Missing<EditDeckSlot>());
 		}
 
 		/// <summary>The XP item lists (an item is a button), the level slider wired to the panel.</summary>
 		static void FillXPPanel(XPLevelUpPanel panel) {
 			foreach (string field in new[] { "inventoryList", "selectedItemsList" }) {
-				UpgradeItemElement item = ElementTemplate(Part<DataList>(panel, field), typeof(UpgradeItemElement)).GetComponent<UpgradeItemElement>();
+				UpgradeItemElement item = List(panel, field, typeof(UpgradeItemElement)).GetComponent<UpgradeItemElement>();
 				item.button = Part<Button>(item, "button");
 			}
 			Slider slider = Part<SynSlider>(panel, "desiredLevelSlider");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Host {
 	/// <summary>The battle scenes, their templates and the units' art.</summary>
@@ -10,7 +9,7 @@ namespace Host {
 		static partial void DeclareCombat() {
 			EngineLoop.DeclareScene("CombatScene", BuildCombatScene);
 			EngineLoop.DeclareScene("RealtimeCombatScene", BuildRealtimeScene);
-			EngineLoop.DeclareAssetFolder("Units", UnitArt);
+			EngineLoop.DeclareAssetFolder("Units", name => CharacterArt(name, "Unit Model " + name, typeof(Animator), typeof(CharacterAnimatorEvent)));
 			EngineLoop.DeclarePrefab("CombatBG/sewer_level", typeof(MeshRenderer));
 			EngineLoop.DeclareAsset("Terrain/Street", () => TerrainType("Street", true));
 			EngineLoop.DeclareAsset("Terrain/Rubble", () => TerrainType("Rubble", false));
@@ -43,7 +42,7 @@ namespace Host {
 			GameObject hud = Child(battle, "Turn Order", typeof(RectTransform), typeof(CombatTurnOrderHUD));
 			hud.SetActive(false);
 			DataList turnOrder = Child(hud, "List", typeof(RectTransform), typeof(DataList)).GetComponent<DataList>();
-			ElementsOf(turnOrder, typeof(CombatTurnOrderElement));
+			ElementTemplate(turnOrder, typeof(CombatTurnOrderElement));
 			EngineLoop.SetField(hud.GetComponent<CombatTurnOrderHUD>(), "TurnOrderList", turnOrder);
 			EngineLoop.SetField(controller, "TurnOrderHUD", hud.GetComponent<CombatTurnOrderHUD>());
 		}
@@ -204,22 +203,16 @@ namespace Host {
 			EngineLoop.SetField(panel, "SlotTemplate", slot);
 
 			DataList skills = Child(go, "Activated Skills", typeof(DataList)).GetComponent<DataList>();
-			ElementsOf(skills, typeof(CombatSkillDisplay));
+			ElementTemplate(skills, typeof(CombatSkillDisplay));
 			panel.ActivatedSkills = skills;
 			return panel;
 		}
 
 		/// <summary>A unit's health bar (copied for each unit): its affinity and status icon lists.</summary>
 		static Transform HealthBar(GameObject parent) {
-			GameObject bar = Child(parent, "Health Bar", typeof(CombatHealthBar));
-			AffinityList affinities = Child(bar, "Affinities", typeof(AffinityList)).GetComponent<AffinityList>();
-			DataList list = Child(affinities.gameObject, "list", typeof(DataList)).GetComponent<DataList>();
-			ElementsOf(list, typeof(AffinityElement));
-			EngineLoop.SetField(affinities, "list", list);
-			EngineLoop.SetField(bar.GetComponent<CombatHealthBar>(), "Affinities", affinities);
-			DataList statuses = Child(bar, "StatusList", typeof(DataList)).GetComponent<DataList>();
-			ElementsOf(statuses, typeof(StatusElement));
-			EngineLoop.SetField(bar.GetComponent<CombatHealthBar>(), "StatusList", statuses);
+			CombatHealthBar bar = Child(parent, "Health Bar", typeof(CombatHealthBar)).GetComponent<CombatHealthBar>();
+			List(Part<AffinityList>(bar, "Affinities"), "list", typeof(AffinityElement));
+			List(bar, "StatusList", typeof(StatusElement));
 			return bar.transform;
 		}
 
@@ -228,31 +221,6 @@ namespace Host {
 			CardSprite unit = Template("Combat Unit", typeof(CardSprite)).GetComponent<CardSprite>();
 			unit.HealthBar = Missing<CombatHealthBar>();
 			return unit;
-		}
-
-		/// <summary>The list's element template: an inactive child with those components.</summary>
-		static void ElementsOf(DataList list, params Type[] element) {
-			GameObject template = Child(list.gameObject, "Template", element);
-			template.SetActive(false);
-			EngineLoop.SetField(list, "template", template.transform);
-			EngineLoop.SetField(list, "root", list.transform);
-		}
-
-		/// <summary>A reference the scene data leaves empty (Unity's "None"/"Missing"): a destroyed object, which compares equal to null.</summary>
-		static T Missing<T>() where T : Component {
-			GameObject go = new GameObject("Missing " + typeof(T).Name);
-			T component = go.AddComponent<T>();
-			Object.DestroyImmediate(go);
-			return component;
-		}
-
-		/// <summary>A unit's art (missing art): a blank animated model.</summary>
-		static Object UnitArt(string name) {
-			CharacterArtDefinition art = ScriptableObject.CreateInstance<CharacterArtDefinition>();
-			art.name = name;
-			art.Prefab = Template("Unit Model " + name, typeof(Animator), typeof(CharacterAnimatorEvent)).transform;
-			art.Skills = new List<CharacterArtDefinition.SkillVFX>();
-			return art;
 		}
 	}
 }

@@ -4,7 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host {
@@ -28,7 +31,7 @@ namespace Host {
 			declared = true;
 			EngineLoop.DeclareScene(FirstScene, BuildFirstScene);
 			EngineLoop.DeclareScene("SplashScreen", () => Root("Splash", typeof(Canvas), typeof(InitLoadingBar)));
-			EngineLoop.DeclareScene("DialogueScene", () => Root("Dialogue", typeof(Canvas), typeof(DialogueController)));
+			EngineLoop.DeclareScene("DialogueScene", BuildDialogueScene);
 			EngineLoop.DeclareScene("IntroScene", BuildIntroScene);
 			DeclarePopups();
 			DeclareTextAsset("Localization", "localization.json");
@@ -69,11 +72,23 @@ namespace Host {
 			return go;
 		}
 
+		/// <summary>The boot loads the dialogue scene once and the tutorials use it on every screen after: it is kept across loads.</summary>
+		static void BuildDialogueScene() {
+			GameObject dialogue = Root("Dialogue", typeof(Canvas), typeof(DialogueController));
+			UnityAction<Scene, LoadSceneMode> keep = null;
+			keep = (scene, mode) => {
+				SceneManager.sceneLoaded -= keep;
+				Object.DontDestroyOnLoad(dialogue);
+			};
+			SceneManager.sceneLoaded += keep;
+		}
+
 		static void BuildFirstScene() {
 			List<Type> managers = GameTypes().Where(t => typeof(AbstractManager).IsAssignableFrom(t) && !t.IsAbstract).ToList();
 			managers.Insert(0, typeof(Managers));
 			managers.Add(typeof(DorvaDex.PopupManager));
 			GameObject root = Root("Managers", managers.ToArray());
+			EngineLoop.SetField(root.GetComponent<ChatManager>(), "usingChat", true);
 			GameObject popupParent = Child(root, "PopupCanvas", typeof(Canvas));
 			Startup startup = Root("Startup").AddComponent<Startup>();
 			startup.GlobalManagers = root.GetComponent<Managers>();
@@ -117,6 +132,15 @@ namespace Host {
 			champion.HairColors = new List<Color>(palette);
 			champion.SkinColors = new List<Color>(palette);
 			champion.WeaponColors = new List<Color>(palette);
+		}
+
+		/// <summary>A character's art (missing art): a blank model with the given components, no skill effects.</summary>
+		static CharacterArtDefinition CharacterArt(string name, string model, params Type[] components) {
+			CharacterArtDefinition art = ScriptableObject.CreateInstance<CharacterArtDefinition>();
+			art.name = name;
+			art.Prefab = Template(model, components).transform;
+			art.Skills = new List<CharacterArtDefinition.SkillVFX>();
+			return art;
 		}
 
 		/// <summary>A prefab (not in any scene) with the given components: a model or a template the scene data would hold.</summary>
@@ -165,16 +189,68 @@ namespace Host {
 			DeclarePopup(typeof(T), popup => setup((T)popup));
 		}
 
+		/// <summary>An active child of parent (the owner's own object by default) named after the owner's field, carrying T, set into that field.</summary>
+		public static T Part<T>(Component owner, string field, Transform parent = null) where T : Component {
+			GameObject go = Child((parent ?? owner.transform).gameObject, field, typeof(RectTransform));
+			T part = go.GetComponent<T>() ?? go.AddComponent<T>();
+			EngineLoop.SetField(owner, field, part);
+			return part;
+		}
+
+		/// <summary>The element template of a list (DataList, DirectionalGrid): an inactive child with the element's components.</summary>
+		public static GameObject ElementTemplate(Component list, params Type[] components) {
+			GameObject go = new GameObject("template", typeof(RectTransform));
+			go.transform.SetParent(list.transform, false);
+			foreach (Type type in components) {
+				go.AddComponent(type);
+			}
+			go.SetActive(false);
+			EngineLoop.SetField(list, "template", go.transform);
+			return go;
+		}
+
 		/// <summary>
 		/// Gives the owner's DataList field a list whose element template carries the given components;
 		/// returns the template, to set up its own fields.
 		/// </summary>
 		public static GameObject List(Component owner, string field, params Type[] element) {
-			GameObject list = Child(owner.gameObject, field, typeof(RectTransform), typeof(DataList));
-			GameObject template = Child(list, "template", new[] { typeof(RectTransform) }.Concat(element).ToArray());
-			EngineLoop.SetField(list.GetComponent<DataList>(), "template", template.transform);
-			EngineLoop.SetField(owner, field, list.GetComponent<DataList>());
-			return template;
+			return ElementTemplate(Part<DataList>(owner, field), element);
+		}
+
+		/// <summary>
+		/// Makes a list row (or any object) tappable: a Button (its own, or on a child of that name) whose click calls the
+		/// method on the target, passing the row (its component of the given type, or its GameObject) or nothing.
+		/// </summary>
+		public static Button TapCalls(GameObject row, Component target, string method, Type argument, string child = null) {
+			GameObject tapped = child == null ? row : Child(row, child, typeof(RectTransform));
+			Button button = tapped.GetComponent<Button>() ?? tapped.AddComponent<Button>();
+			if (argument == null) {
+				button.onClick.AddPersistentListener(target, method, PersistentListenerMode.Void);
+			} else {
+				Object arg = argument == typeof(GameObject) ? row : (Object)row.GetComponent(argument);
+				button.onClick.AddPersistentListener(target, method, PersistentListenerMode.Object, arg);
+			}
+			return button;
+		}
+
+		/// <summary>A cost panel: its requirement rows, the action button with its label, the finish-now group.</summary>
+		public static void CostPanel(CostDetail cost) {
+			List(cost, "costList", typeof(CostElement));
+			Button action = Part<Button>(cost, "actionButton");
+			action.onClick.AddPersistentListener(cost, "OnActionButtonPressed");
+			Child(action.gameObject, "Label", typeof(RectTransform), typeof(SynTextMeshPro));
+			GameObject finish = Child(cost.gameObject, "finishGroup", typeof(RectTransform));
+			EngineLoop.SetField(cost, "finishGroup", finish);
+			Part<Button>(cost, "finishButton", finish.transform).onClick.AddPersistentListener(cost, "OnFinishButtonPressed");
+			Part<ItemElement>(cost, "finishCost", finish.transform);
+		}
+
+		/// <summary>A reference the scene data leaves empty (Unity's "None"/"Missing"): a destroyed object, which compares equal to null.</summary>
+		public static T Missing<T>() where T : Component {
+			GameObject go = new GameObject("Missing " + typeof(T).Name);
+			T component = go.AddComponent<T>();
+			Object.DestroyImmediate(go);
+			return component;
 		}
 
 		public static void DeclareTextAsset(string path, string file) {

@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 namespace Host {
 	/// <summary>
-	/// The hideout: the HUD scene (BaseControlScene, with its event system), the 3D base with a building slot per map node (BaseScene2),
+	/// The hideout: the HUD scene (BaseControlScene, with its event system and chat panel), the 3D base with a building slot per map node (BaseScene2),
 	/// the building art, the parts a building slot instantiates, and the popups of building, upgrading and
 	/// speeding up as their prefabs hold them.
 	/// </summary>
@@ -29,32 +29,32 @@ namespace Host {
 			EngineLoop.DeclarePrefab(SelectionPath, typeof(MeshRenderer));
 			EngineLoop.DeclareAsset(GeneratorItemPath, BuildGeneratorItem);
 
-			RoomPopup<EmptyRoomPopup>(popup => {
-				BuildingPanel(ElementTemplate(Part<DataList>(popup, "BuildingList"), typeof(BuildingElement)).GetComponent<BuildingElement>());
+			Popup<EmptyRoomPopup>(popup => {
+				BuildingPanel(List(popup, "BuildingList", typeof(BuildingElement)).GetComponent<BuildingElement>());
 				CostPanel(Part<CostDetail>(popup, "CostPanel"));
 			});
-			RoomPopup<BuildingUpgradePopup>(popup => {
+			Popup<BuildingUpgradePopup>(popup => {
 				CostPanel(Part<CostDetail>(popup, "CostPanel"));
 				BuildingPanel(Part<BuildingElement>(popup, "BuildingElement"));
-				ElementTemplate(Part<DataList>(popup, "NextLevelBonus"), typeof(BuildingBonusElement));
+				List(popup, "NextLevelBonus", typeof(BuildingBonusElement));
 			});
-			RoomPopup<BuildingInfoPopup>(popup => BuildingPanel(Part<BuildingElement>(popup, "element")));
-			RoomPopup<SpeedUpPopup>(popup => {
+			Popup<BuildingInfoPopup>(popup => BuildingPanel(Part<BuildingElement>(popup, "element")));
+			Popup<SpeedUpPopup>(popup => {
 				GameObject boosts = Child(popup.gameObject, "TimeBoostGroup", typeof(RectTransform));
 				EngineLoop.SetField(popup, "TimeBoostGroup", boosts);
-				ElementTemplate(Part<DataList>(boosts.transform, "Items", popup), typeof(ItemElement));
+				ElementTemplate(Part<DataList>(popup, "Items", boosts.transform), typeof(ItemElement));
 				Part<ProgressBar>(popup, "Progress");
 			});
-			RoomPopup<PurchaseResourcesPopup>(popup => {
+			Popup<PurchaseResourcesPopup>(popup => {
 				GameObject resources = Child(popup.gameObject, "ResourcesContainer", typeof(RectTransform));
 				EngineLoop.SetField(popup, "ResourcesContainer", resources);
-				ElementTemplate(Part<DataList>(resources.transform, "ItemList", popup), typeof(ItemElement));
+				ElementTemplate(Part<DataList>(popup, "ItemList", resources.transform), typeof(ItemElement));
 			});
 		}
 
 		/// <summary>The HUD over the base: currencies, level bar, task bars, the selection panel; the camera rig.</summary>
 		static void BuildBaseControlScene() {
-			GameObject hud = Root("HUD", typeof(Canvas), typeof(HideoutController));
+			GameObject hud = Root("HUD Canvas", typeof(Canvas), typeof(HideoutController));
 			HideoutController controller = hud.GetComponent<HideoutController>();
 			foreach (string field in new[] { "energyElement", "scrapElement", "cashElement", "coinElement", "xpElement" }) {
 				Part<ItemElement>(controller, field);
@@ -62,16 +62,17 @@ namespace Host {
 			Part<StoreItem>(controller, "StoreHighlight");
 			QuestToast(controller, "QuestToast");
 			controller.InProgressGroup = Child(hud, "InProgressGroup", typeof(RectTransform));
-			controller.InProgressList = Part<DataList>(controller.InProgressGroup.transform, "InProgressList", controller);
-			ElementTemplate(controller.InProgressList, typeof(HideoutProgressElement));
+			ElementTemplate(Part<DataList>(controller, "InProgressList", controller.InProgressGroup.transform), typeof(HideoutProgressElement));
 			controller.selectionGroup = Child(hud, "SelectionGroup", typeof(RectTransform));
-			Part<HideoutSelectionUI>(hud.transform, "SelectionUI", controller);
+			Part<HideoutSelectionUI>(controller, "SelectionUI");
 			controller.BuildingFollowers = Child(hud, "BuildingFollowers", typeof(RectTransform)).transform;
-			Unassigned<RoomsGrid>(controller, "rooms");
-			Unassigned<DataList>(controller, "roomUIList");
+			// The legacy 2D room view is left unassigned in the scene (the blank fill would fill a null field).
+			EngineLoop.SetField(controller, "rooms", Missing<RoomsGrid>());
+			EngineLoop.SetField(controller, "roomUIList", Missing<DataList>());
 			Root("Headquarters", typeof(HeadquartersController));
 			Root("Camera Rig", typeof(Camera), typeof(MapCameraController));
 			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));
+			BuildChatPanel(Root("Chat HUD", typeof(Canvas)));
 		}
 
 		/// <summary>The 3D base: a map node per cell ("0".."27"), each with its building slot, and the ambient life.</summary>
@@ -119,25 +120,8 @@ namespace Host {
 
 		/// <summary>A building row: its cost rows and its bonus rows.</summary>
 		static void BuildingPanel(BuildingElement element) {
-			ElementTemplate(Part<DataList>(element, "ItemCost"), typeof(ItemElement));
-			ElementTemplate(Part<DataList>(element, "Bonus"), typeof(BuildingBonusElement));
-		}
-
-		/// <summary>
-		/// Leaves a field unassigned, as the scene leaves the legacy 2D room view's (the blank fill would fill a
-		/// null field): an object already destroyed reads as none to the game's checks.
-		/// </summary>
-		static void Unassigned<T>(Component owner, string field) where T : Component {
-			GameObject none = new GameObject(field, typeof(T));
-			EngineLoop.SetField(owner, field, none.GetComponent<T>());
-			Object.DestroyImmediate(none);
-		}
-
-		/// <summary>An active child of parent carrying T, set into the owner's field of that name.</summary>
-		static T Part<T>(Transform parent, string field, Component owner) where T : Component {
-			T part = Child(parent.gameObject, field, typeof(RectTransform), typeof(T)).GetComponent<T>();
-			EngineLoop.SetField(owner, field, part);
-			return part;
+			List(element, "ItemCost", typeof(ItemElement));
+			List(element, "Bonus", typeof(BuildingBonusElement));
 		}
 	}
 }

@@ -1,10 +1,8 @@
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Host {
 	/// <summary>
@@ -19,59 +17,45 @@ namespace Host {
 			EngineLoop.DeclareScene("VictoryCutscene", () => BuildCutscene("Victory", "victory", "end"));
 			DeclareTextAsset(KitchenManager.RECIPE_DATA_PATH, "kitchen_recipes.json");
 
-			RoomPopup<ResearchPopup>(popup => {
+			Popup<ResearchPopup>(popup => {
 				DirectionalGrid grid = Part<DirectionalGrid>(popup, "ResearchGrid");
 				TapCalls(ElementTemplate(grid, typeof(ResearchableElement)), popup, "OnResearchSelection", typeof(ResearchableElement));
-				TapCalls(ElementTemplate(Part<DataList>(popup, "CategoryList"), typeof(ResearchCategoryElement)), popup, "OnCategorySelection", typeof(ResearchCategoryElement));
+				TapCalls(List(popup, "CategoryList", typeof(ResearchCategoryElement)), popup, "OnCategorySelection", typeof(ResearchCategoryElement));
 				Part<ResearchableElement>(popup, "Selection");
 				CostPanel(Part<CostDetail>(popup, "Cost"));
 			});
-			RoomPopup<ResearchBonusPopup>(popup => ElementTemplate(Part<DataList>(popup, "BonusList"), typeof(ResearchBonusElement)));
-			RoomPopup<AssignWorkerPopup>(popup => {
-				GameObject hero = ElementTemplate(Part<DataList>(popup, "characterList"), typeof(CardContainer));
+			Popup<ResearchBonusPopup>(popup => List(popup, "BonusList", typeof(ResearchBonusElement)));
+			Popup<AssignWorkerPopup>(popup => {
+				GameObject hero = List(popup, "characterList", typeof(CardContainer));
 				EngineLoop.SetField(hero.GetComponent<CardContainer>(), "CardPrefab", Resources.Load<CardUI>(CardPrefab));
 				TapCalls(hero, popup, "OnSelectHero", typeof(GameObject));
 				AssignWorkerElement selected = Part<AssignWorkerElement>(popup, "selectedCard");
 				EngineLoop.SetField(selected, "cardPrefab", Resources.Load<CardUI>(CardPrefab));
-				ElementTemplate(Part<DataList>(selected, "bonuses"), typeof(CardUpgradeElement));
+				List(selected, "bonuses", typeof(CardUpgradeElement));
 				CostPanel(Part<CostDetail>(selected, "CostPanel"));
 			});
-			RoomPopup<ChargeBayPopup>(popup => {
-				TapCalls(ElementTemplate(Part<DataList>(popup, "Equipment"), typeof(EquipmentElement)), popup, "OnEquipmentSelected", typeof(EquipmentElement));
+			Popup<ChargeBayPopup>(popup => {
+				TapCalls(List(popup, "Equipment", typeof(EquipmentElement)), popup, "OnEquipmentSelected", typeof(EquipmentElement));
 				Part<SynSlider>(popup, "QuantitySlider").onValueChanged.AddPersistentListener(popup, "OnSliderChanged");
 				CostPanel(Part<CostDetail>(popup, "Cost"));
 			});
-			RoomPopup<KitchenPopup>(popup => {
-				KitchenOvenElement oven = ElementTemplate(Part<DataList>(popup, "brickOvens"), typeof(KitchenOvenElement)).GetComponent<KitchenOvenElement>();
+			Popup<KitchenPopup>(popup => {
+				KitchenOvenElement oven = List(popup, "brickOvens", typeof(KitchenOvenElement)).GetComponent<KitchenOvenElement>();
 				RecipePanel(Part<KitchenRecipeElement>(oven, "recipeElement"));
 				Part<Button>(oven, "button").onClick.AddPersistentListener(oven, "OnTapped");
 			});
-			RoomPopup<KitchenRecipeBrowserPopup>(popup => {
+			Popup<KitchenRecipeBrowserPopup>(popup => {
 				RecipePanel(Part<KitchenRecipeElement>(popup, "recipeInfo"));
-				GameObject recipe = ElementTemplate(Part<DataList>(popup, "recipesList"), typeof(KitchenRecipeElement));
+				GameObject recipe = List(popup, "recipesList", typeof(KitchenRecipeElement));
 				RecipePanel(recipe.GetComponent<KitchenRecipeElement>());
 				TapCalls(recipe, recipe.GetComponent<KitchenRecipeElement>(), "OnTapped", null);
 				Part<Button>(popup, "CraftButton").onClick.AddPersistentListener(popup, "ConfirmRecipe");
 			});
-			RoomPopup<SafesPopup>(popup => SafeParts(ElementTemplate(Part<DataList>(popup, "pvpSafes"), typeof(Safe)).GetComponent<Safe>()));
-			RoomPopup<SafePossibleRewardsPopup>(popup => {
-				ElementTemplate(Part<DataList>(popup, "itemList"), typeof(ItemElement));
+			Popup<SafesPopup>(popup => SafeParts(List(popup, "pvpSafes", typeof(Safe)).GetComponent<Safe>()));
+			Popup<SafePossibleRewardsPopup>(popup => {
+				List(popup, "itemList", typeof(ItemElement));
 				SafeParts(Part<Safe>(popup, "safe"));
 			});
-		}
-
-		/// <summary>
-		/// Makes a list element tappable: a Button on it whose click calls the method on the target, passing the
-		/// element (its component of the given type, or its GameObject) or nothing.
-		/// </summary>
-		static void TapCalls(GameObject element, Component target, string method, Type argument) {
-			Button button = element.AddComponent<Button>();
-			if (argument == null) {
-				button.onClick.AddPersistentListener(target, method, PersistentListenerMode.Void);
-			} else {
-				Object arg = argument == typeof(GameObject) ? element : (Object)element.GetComponent(argument);
-				button.onClick.AddPersistentListener(target, method, PersistentListenerMode.Object, arg);
-			}
 		}
 
 		/// <summary>A safe: its icon button, the progress group (gauge, countdown, fast-forward button), the mission label.</summary>
@@ -79,63 +63,17 @@ namespace Host {
 			Part<Button>(safe, "safeImageButton").onClick.AddPersistentListener(safe, "OnSafeClicked");
 			GameObject progress = Child(safe.gameObject, "progressGroup", typeof(RectTransform));
 			EngineLoop.SetField(safe, "progressGroup", progress);
-			Part<Image>(progress.transform, "progressGauge", safe);
-			Part<TextMeshProUGUI>(progress.transform, "progressText", safe);
-			Part<Button>(progress.transform, "fastForwardButton", safe).onClick.AddPersistentListener(safe, "OnFastForwardPressed");
+			Part<Image>(safe, "progressGauge", progress.transform);
+			Part<TextMeshProUGUI>(safe, "progressText", progress.transform);
+			Part<Button>(safe, "fastForwardButton", progress.transform).onClick.AddPersistentListener(safe, "OnFastForwardPressed");
 			GameObject label = Child(safe.gameObject, "labelGroup", typeof(RectTransform));
 			EngineLoop.SetField(safe, "labelGroup", label);
-			Part<SynTextMeshPro>(label.transform, "missionLabel", safe);
-		}
-
-		/// <summary>Declares the popup prefab of T (at its ResourcePath) with the parts its prefab holds.</summary>
-		static void RoomPopup<T>(Action<T> build) where T : Component {
-			string path = (string)typeof(T).GetProperty("ResourcePath").GetValue(null);
-			EngineLoop.DeclareAsset(path, () => {
-				GameObject go = new GameObject(path, typeof(RectTransform));
-				go.AddComponent<DorvaDex.SynapsePopup>();
-				build(go.AddComponent<T>());
-				return go;
-			});
-		}
-
-		/// <summary>An active child named after the owner's field, carrying T, set into that field.</summary>
-		static T Part<T>(Component owner, string field) where T : Component {
-			GameObject go = new GameObject(field, typeof(RectTransform));
-			go.transform.SetParent(owner.transform, false);
-			T part = go.GetComponent<T>() ?? go.AddComponent<T>();
-			EngineLoop.SetField(owner, field, part);
-			return part;
-		}
-
-		/// <summary>The element template of a list (DataList, DirectionalGrid): an inactive child with the element's components.</summary>
-		static GameObject ElementTemplate(Component list, params Type[] components) {
-			GameObject go = new GameObject("template", typeof(RectTransform));
-			go.transform.SetParent(list.transform, false);
-			foreach (Type type in components) {
-				go.AddComponent(type);
-			}
-			go.SetActive(false);
-			EngineLoop.SetField(list, "template", go.transform);
-			return go;
-		}
-
-		/// <summary>A cost panel: its requirement rows, the action button with its label, the finish-now group.</summary>
-		static void CostPanel(CostDetail cost) {
-			ElementTemplate(Part<DataList>(cost, "costList"), typeof(CostElement));
-			Button action = Part<Button>(cost, "actionButton");
-			action.onClick.AddPersistentListener(cost, "OnActionButtonPressed");
-			Child(action.gameObject, "Label", typeof(RectTransform), typeof(SynTextMeshPro));
-			GameObject finish = Child(cost.gameObject, "finishGroup", typeof(RectTransform));
-			EngineLoop.SetField(cost, "finishGroup", finish);
-			Button finishButton = Child(finish, "finishButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-			finishButton.onClick.AddPersistentListener(cost, "OnFinishButtonPressed");
-			EngineLoop.SetField(cost, "finishButton", finishButton);
-			EngineLoop.SetField(cost, "finishCost", Child(finish, "finishCost", typeof(RectTransform), typeof(ItemElement)).GetComponent<ItemElement>());
+			Part<SynTextMeshPro>(safe, "missionLabel", label.transform);
 		}
 
 		/// <summary>A recipe panel: its ingredient rows.</summary>
 		static void RecipePanel(KitchenRecipeElement recipe) {
-			ElementTemplate(Part<DataList>(recipe, "ingredients"), typeof(ItemElement));
+			List(recipe, "ingredients", typeof(ItemElement));
 		}
 
 		/// <summary>Another player's base: the name banner and quest toast over the same 3D base, not interactable.</summary>

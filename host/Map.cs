@@ -26,10 +26,10 @@ namespace Host {
 			Popup<MapLocationDetailsPopup>(popup => {
 				GameObject scroll = Child(popup.gameObject, "itemRewardsScrollRect", typeof(RectTransform));
 				EngineLoop.SetField(popup, "itemRewardsScrollRect", scroll);
-				List(popup, "RewardsList", typeof(RewardElement)).transform.parent.SetParent(scroll.transform, false);
+				ElementTemplate(Part<DataList>(popup, "RewardsList", scroll.transform), typeof(RewardElement));
 				GameObject dialogue = Child(popup.gameObject, "dialogue", typeof(RectTransform));
 				EngineLoop.SetField(popup, "dialogue", dialogue);
-				EngineLoop.SetField(popup, "dialogueText", Child(dialogue, "dialogueText", typeof(SynTextMeshPro)).GetComponent<SynTextMeshPro>());
+				Part<SynTextMeshPro>(popup, "dialogueText", dialogue.transform);
 				List(popup, "pvpSafes", typeof(Safe));
 				EngineLoop.SetField(popup, "rankSprites", new List<Sprite> { Resources.Load<Sprite>("Arena/rank_bronze"), Resources.Load<Sprite>("Arena/rank_silver"), Resources.Load<Sprite>("Arena/rank_gold") });
 			});

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -21,7 +20,7 @@ namespace Host {
 			Popup<VehicleYardPopup>(popup => {
 				GameObject row = List(popup, "ShipList", typeof(Image), typeof(ToggleButton), typeof(Button), typeof(UserVehicleElement));
 				row.GetComponent<UserVehicleElement>().toggleButton = row.GetComponent<ToggleButton>();
-				row.GetComponent<Button>().onClick.AddPersistentListener(popup, "OnShipSelected", PersistentListenerMode.Object, row.GetComponent<UserVehicleElement>());
+				TapCalls(row, popup, "OnShipSelected", typeof(UserVehicleElement));
 			});
 			Popup<ShipDetailPopup>(popup => {
 				ShipLevel(popup, "CurrElement");
@@ -36,9 +35,7 @@ namespace Host {
 				for (int i = 0; i < popup.panels.Length; i++) {
 					GameObject panel = Child(popup.gameObject, "Panel " + i, typeof(RectTransform));
 					DataList equipment = Child(panel, "Equipment", typeof(RectTransform), typeof(DataList)).GetComponent<DataList>();
-					GameObject item = Child(equipment.gameObject, "template", typeof(RectTransform), typeof(AirshipBattleReportEquipItem));
-					EngineLoop.SetField(equipment, "template", item.transform);
-					EngineLoop.SetField(equipment, "root", equipment.transform);
+					ElementTemplate(equipment, typeof(AirshipBattleReportEquipItem));
 					popup.panels[i] = new BattleResultsPopup.ResultPanel {
 						ArtSlot = Child(panel, "ArtSlot").transform,
 						NameLabel = RiftLabel(panel, "NameLabel"),
@@ -151,18 +148,7 @@ namespace Host {
 
 		/// <summary>One level column of the ship popup: its stats and a cost panel.</summary>
 		static void ShipLevel(Component popup, string field) {
-			GameObject level = Child(popup.gameObject, field, typeof(RectTransform), typeof(ShipLevelElement));
-			EngineLoop.SetField(popup, field, level.GetComponent<ShipLevelElement>());
-			GameObject cost = Child(level, "Cost", typeof(RectTransform), typeof(CostDetail));
-			EngineLoop.SetField(level.GetComponent<ShipLevelElement>(), "Cost", cost.GetComponent<CostDetail>());
-			List(cost.GetComponent<CostDetail>(), "costList", typeof(CostElement));
-			GameObject action = Child(cost, "actionButton", typeof(RectTransform), typeof(Image), typeof(Button));
-			Child(action, "Label", typeof(RectTransform), typeof(SynTextMeshPro));
-			EngineLoop.SetField(cost.GetComponent<CostDetail>(), "actionButton", action.GetComponent<Button>());
-			GameObject finish = Child(cost, "finishGroup", typeof(RectTransform));
-			EngineLoop.SetField(cost.GetComponent<CostDetail>(), "finishGroup", finish);
-			EngineLoop.SetField(cost.GetComponent<CostDetail>(), "finishButton", Child(finish, "finishButton", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>());
-			EngineLoop.SetField(cost.GetComponent<CostDetail>(), "finishCost", Child(finish, "finishCost", typeof(RectTransform), typeof(ItemElement)).GetComponent<ItemElement>());
+			CostPanel(Part<CostDetail>(Part<ShipLevelElement>(popup, field), "Cost"));
 		}
 
 		static SynTextMeshPro RiftLabel(GameObject parent, string name) {

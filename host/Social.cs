@@ -8,46 +8,35 @@ using UnityEngine.UI;
 namespace Host {
 	/// <summary>
 	/// The guild, chat and mailbox: what their popups' prefabs hold (list templates with the buttons of each row,
-	/// input fields wired to their handlers), the chat SDK's row prefabs, chat switched on in the first scene and the
-	/// HUD's chat panel.
+	/// input fields wired to their handlers), the chat SDK's row prefabs and the HUD's chat panel.
 	/// </summary>
 	public static partial class GameHost {
 		static partial void DeclareSocial() {
-			EngineLoop.DeclareScene(FirstScene, () => {
-				BuildFirstScene();
-				EngineLoop.SetField(UnityEngine.Object.FindObjectOfType<ChatManager>(), "usingChat", true);
-			});
-			EngineLoop.DeclareScene("BaseControlScene", () => {
-				BuildBaseControlScene();
-				BuildChatPanel(Root("Chat HUD", typeof(Canvas)));
-			});
-
 			Popup<GuildSearchPopup>(popup => {
 				GameObject invite = List(popup, "Invites", typeof(GuildElement));
-				RowButton(invite, "View", popup, "OnViewGuild");
-				RowButton(invite, "Accept", popup, "OnAcceptInvite");
-				RowButton(invite, "Decline", popup, "OnDeclineInvite");
-				RowButton(List(popup, "Guilds", typeof(GuildElement)), "View", popup, "OnViewGuild");
+				TapCalls(invite, popup, "OnViewGuild", typeof(GuildElement), "View");
+				TapCalls(invite, popup, "OnAcceptInvite", typeof(GuildElement), "Accept");
+				TapCalls(invite, popup, "OnDeclineInvite", typeof(GuildElement), "Decline");
+				TapCalls(List(popup, "Guilds", typeof(GuildElement)), popup, "OnViewGuild", typeof(GuildElement), "View");
 				InputField(popup.gameObject, "SearchField", popup, "OnSearchNameUpdated");
 			});
 			Popup<GuildCreationPopup>(popup => {
 				InputField(popup.gameObject, "NameField", popup, "OnGuildNameSet");
-				popup.CreateGroup = Child(popup.gameObject, "CreateGroup", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-				popup.CreateGroup.onClick.AddPersistentListener(popup, "CreateGuild", PersistentListenerMode.Void);
+				Part<Button>(popup, "CreateGroup").onClick.AddPersistentListener(popup, "CreateGuild", PersistentListenerMode.Void);
 			});
 			Popup<GuildPopup>(popup => {
-				RowButton(List(popup, "Membership", typeof(GuildMemberElement)), "View", popup, "OnViewMember");
+				TapCalls(List(popup, "Membership", typeof(GuildMemberElement)), popup, "OnViewMember", typeof(GuildMemberElement), "View");
 				List(popup, "ActivityFeed", typeof(GuildActivityElement));
 			});
 			Popup<GuildManagementPopup>(popup => {
 				EngineLoop.SetField(popup, "SearchField", InputField(popup.gameObject, "SearchField", popup, "OnPlayerSearchNameUpdated"));
 				EngineLoop.SetField(popup, "MessageField", InputField(popup.gameObject, "MessageField", popup, "OnGuildMessageUpdated"));
 				GameObject invite = List(popup, "Invites", typeof(GuildMemberElement));
-				RowButton(invite, "View", popup, "OnViewMember");
-				RowButton(invite, "Revoke", popup, "OnRevokeInvite");
+				TapCalls(invite, popup, "OnViewMember", typeof(GuildMemberElement), "View");
+				TapCalls(invite, popup, "OnRevokeInvite", typeof(GuildMemberElement), "Revoke");
 				GameObject result = List(popup, "SearchResults", typeof(GuildMemberElement));
-				RowButton(result, "View", popup, "OnViewMember");
-				RowButton(result, "Invite", popup, "OnSendInvite");
+				TapCalls(result, popup, "OnViewMember", typeof(GuildMemberElement), "View");
+				TapCalls(result, popup, "OnSendInvite", typeof(GuildMemberElement), "Invite");
 			});
 			Popup<PlayerProfilePopup>(popup => {
 				CardContainer squad = List(popup, "Squad", typeof(CardContainer)).GetComponent<CardContainer>();
@@ -57,12 +46,11 @@ namespace Host {
 			});
 			Popup<MailboxPopup>(popup => {
 				List(popup, "MailList", typeof(MailElement));
-				MailContentDetail detail = Child(popup.gameObject, "ContentPanel", typeof(RectTransform), typeof(MailContentDetail)).GetComponent<MailContentDetail>();
-				EngineLoop.SetField(popup, "ContentPanel", detail);
+				MailContentDetail detail = Part<MailContentDetail>(popup, "ContentPanel");
 				GameObject content = Child(detail.gameObject, "Content", typeof(RectTransform));
 				EngineLoop.SetField(detail, "Content", content);
 				foreach (string label in new[] { "TitleLabel", "SenderLabel", "TimeLabel", "BodyLabel" }) {
-					EngineLoop.SetField(detail, label, Child(content, label, typeof(RectTransform), typeof(SynTextMeshPro)).GetComponent<SynTextMeshPro>());
+					Part<SynTextMeshPro>(detail, label, content.transform);
 				}
 				foreach (string button in new[] { "ClaimButton", "ClaimedMark", "ViewButton", "GoToButton" }) {
 					EngineLoop.SetField(detail, button, Child(content, button, typeof(RectTransform)));
@@ -77,29 +65,21 @@ namespace Host {
 			ChatScrollView view = panel.GetComponent<ChatScrollView>();
 			GameObject container = Child(panel, "container", typeof(RectTransform));
 			EngineLoop.SetField(view, "container", container);
-			ScrollRect scroll = Child(container, "contentScrollRect", typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
-			EngineLoop.SetField(view, "contentScrollRect", scroll);
-			EngineLoop.SetField(view, "contentText", Child(scroll.gameObject, "contentText", typeof(RectTransform), typeof(SynTextMeshPro)).GetComponent<SynTextMeshPro>());
-			Button chatType = Child(container, "chatType", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+			Part<SynTextMeshPro>(view, "contentText", Part<ScrollRect>(view, "contentScrollRect", container.transform).transform);
+			Button chatType = Part<Button>(view, "chatType", container.transform);
 			chatType.onClick.AddPersistentListener(view, "OnChatTypeButtonPress", PersistentListenerMode.Void);
-			EngineLoop.SetField(view, "chatType", chatType);
-			EngineLoop.SetField(view, "chatImage", Child(chatType.gameObject, "chatImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-			Child(container, "ChatButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>()
-				.onClick.AddPersistentListener(view, "OnMainButtonPress", PersistentListenerMode.Void);
+			Part<Image>(view, "chatImage", chatType.transform);
+			TapCalls(container, view, "OnMainButtonPress", null, "ChatButton");
 		}
 
 		/// <summary>The chat SDK's row prefabs, which its chat view loads by name.</summary>
 		static void DeclareChatCells() {
 			EngineLoop.DeclareAsset("UILeftChatCellView", () => {
 				GameObject cell = ChatCell("UILeftChatCellView", typeof(UILeftChatCellView), true);
-				GameObject toggleNode = Child(cell, "translateToggleNode", typeof(RectTransform));
-				EngineLoop.SetField(cell.GetComponent<UILeftChatCellView>(), "translateToggleNode", toggleNode.transform);
-				EngineLoop.SetField(cell.GetComponent<UILeftChatCellView>(), "translateToggle", Child(toggleNode, "translateToggle", typeof(RectTransform), typeof(Button)).GetComponent<Button>());
-				GameObject buttonNode = Child(cell, "translateButtonNode", typeof(RectTransform));
-				EngineLoop.SetField(cell.GetComponent<UILeftChatCellView>(), "translateButtonNode", buttonNode.transform);
-				GameObject button = Child(buttonNode, "translateButton", typeof(RectTransform), typeof(Button));
-				EngineLoop.SetField(cell.GetComponent<UILeftChatCellView>(), "translateButton", button.GetComponent<Button>());
-				EngineLoop.SetField(cell.GetComponent<UILeftChatCellView>(), "translateButtonText", Child(button, "translateButtonText", typeof(RectTransform), typeof(Text)).GetComponent<Text>());
+				UILeftChatCellView view = cell.GetComponent<UILeftChatCellView>();
+				Part<Button>(view, "translateToggle", Part<RectTransform>(view, "translateToggleNode"));
+				Button button = Part<Button>(view, "translateButton", Part<RectTransform>(view, "translateButtonNode"));
+				Part<Text>(view, "translateButtonText", button.transform);
 				return cell;
 			});
 			EngineLoop.DeclareAsset("UILeftStickerCellView", () => ChatCell("UILeftStickerCellView", typeof(UILeftStickerCellView), true));
@@ -114,15 +94,9 @@ namespace Host {
 			Component component = cell.AddComponent(view);
 			if (avatar) {
 				GameObject button = Child(cell, "AvatarButton", typeof(RectTransform), typeof(Button));
-				EngineLoop.SetField(component, "avatar", Child(button, "avatar", typeof(RectTransform), typeof(UIAvatar)).GetComponent<UIAvatar>());
+				Part<UIAvatar>(component, "avatar", button.transform);
 			}
 			return cell;
-		}
-
-		/// <summary>A button of a list row whose tap passes the row to the popup's handler.</summary>
-		static void RowButton(GameObject row, string name, Component popup, string handler) {
-			Button button = Child(row, name, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-			button.onClick.AddPersistentListener(popup, handler, PersistentListenerMode.Object, row.GetComponent<IDataElement>() as Component);
 		}
 
 		/// <summary>An input field whose typed text goes to the popup's handler.</summary>

@@ -9,19 +9,19 @@ namespace Host {
 		static partial void DeclareStore() {
 			EngineLoop.DeclarePrefab(RewardFloaterPath, typeof(RectTransform), typeof(RewardSetFloater));
 			Popup<QuestPopup>(popup => {
-				GameObject group = HiddenTemplate(List(popup, "QuestGroupsList", typeof(QuestGroupElement)));
-				GameObject quest = HiddenTemplate(List(group.GetComponent<QuestGroupElement>(), "QuestsList", typeof(Image), typeof(QuestElement)));
+				GameObject group = List(popup, "QuestGroupsList", typeof(QuestGroupElement));
+				GameObject quest = List(group.GetComponent<QuestGroupElement>(), "QuestsList", typeof(Image), typeof(QuestElement));
 				EngineLoop.SetField(quest.GetComponent<QuestElement>(), "rewardSetFloaterTemplate", RewardFloater());
-				HiddenTemplate(List(popup, "RewardsList", typeof(ItemInvElement)));
+				List(popup, "RewardsList", typeof(ItemInvElement));
 			});
 			Popup<StorePopup>(popup => {
 				// A tab finds its store through its button's inspector-wired call (StoreSectionElement.OnTap).
-				GameObject tab = HiddenTemplate(List(popup, "StoreSections", typeof(Image), typeof(Button), typeof(ToggleButton), typeof(StoreSectionElement)));
-				tab.GetComponent<Button>().onClick.AddPersistentListener(popup, "EmptyFunctionButton");
-				GameObject offer = HiddenTemplate(List(popup, "StoreItems", typeof(StoreItem)));
+				GameObject tab = List(popup, "StoreSections", typeof(Image), typeof(Button), typeof(ToggleButton), typeof(StoreSectionElement));
+				TapCalls(tab, popup, "EmptyFunctionButton", null);
+				GameObject offer = List(popup, "StoreItems", typeof(StoreItem));
 				StoreItem item = offer.GetComponent<StoreItem>();
-				HiddenTemplate(List(item, "ContentsLeft", typeof(StoreBoxElement)));
-				HiddenTemplate(List(item, "ContentsRight", typeof(StoreBoxElement)));
+				List(item, "ContentsLeft", typeof(StoreBoxElement));
+				List(item, "ContentsRight", typeof(StoreBoxElement));
 				Part<ItemElement>(item, "CostElement");
 				Part<ItemElement>(popup, "gemElement");
 			});
@@ -35,14 +35,10 @@ namespace Host {
 
 		/// <summary>A screen's quest toast (its controller's QuestElement field), with the floater its claim shows.</summary>
 		static void QuestToast(Component controller, string field) {
-			QuestElement toast = Child(controller.gameObject, field, typeof(RectTransform), typeof(QuestElement)).GetComponent<QuestElement>();
+			GameObject safeFrame = Child(controller.gameObject, "Safe Frame", typeof(RectTransform));
+			QuestElement toast = Child(safeFrame, "Quest Slider", typeof(RectTransform), typeof(QuestElement)).GetComponent<QuestElement>();
 			EngineLoop.SetField(toast, "rewardSetFloaterTemplate", RewardFloater());
 			EngineLoop.SetField(controller, field, toast);
-		}
-
-		static GameObject HiddenTemplate(GameObject template) {
-			template.SetActive(false);
-			return template;
 		}
 	}
 }

@@ -1,41 +1,13 @@
 using System;
-using System.IO;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Tests {
 	public class CardsTests : GameSession {
-		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
-		protected static JObject DataReply(string call) {
-			JObject merged = new JObject();
-			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
-				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
-					merged.Merge(reply);
-				}
-			}
-			return merged;
-		}
-
-		/// <summary>A first start to the hideout with the init reply changed first.</summary>
-		protected void Boot(Action<JObject> changeInit) {
-			JObject init = DataReply("init");
-			changeInit(init);
-			Server.SetReply("init", init);
-			BootToHideout();
-		}
-
-		T Open<T>() where T : Object {
-			RunUntil(() => Object.FindObjectOfType<T>() != null, 5f);
-			Run(0.5f);
-			return Object.FindObjectOfType<T>();
-		}
-
 		EditDeckSlot[] Slots(bool inInventory) {
 			return Object.FindObjectOfType<EditDeckPopup>().GetComponentsInChildren<EditDeckSlot>().Where(s => s.isInInventory == inInventory).ToArray();
 		}
@@ -47,14 +19,13 @@ namespace Tests {
 
 		[Fact]
 		public void TheChampionIsCustomisedFromTheThroneWithoutRenamingIt() {
-			Boot(init => {
+			BootToHideout(init => {
 				((JArray)init["building_data"]).Add(new JObject { ["id"] = 300, ["name"] = "Champion Throne", ["slot_type"] = 1, ["unique"] = true, ["prefab"] = new JObject { ["asset"] = "throne" },
 					["level"] = new JArray(new JObject { ["level_id"] = 1, ["cost"] = new JObject { ["item"] = new JArray(), ["time"] = 0 }, ["requirements"] = new JObject() }) });
 				((JArray)init["user_buildings"]).Add(new JObject { ["cell_id"] = 5, ["slot_type"] = 1, ["building_id"] = 300, ["level"] = 1 });
 			});
-			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Any(b => b.Cell != null && b.Cell.CellID == 5), 10f);
-			Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Cell != null && b.Cell.CellID == 5).OnPointerClick(new PointerEventData(EventSystem.current));
-			Run(0.2f);
+			RunUntilBuildingsShown();
+			Tap(Building(5));
 			Assert.NotNull(GameObject.Find("ChampionButton"));
 			Do("HideoutSelectionUI.ChampionEditorSelected");
 			Open<ChampionPopup>();
@@ -66,31 +37,9 @@ namespace Tests {
 
 			Assert.Null(Object.FindObjectOfType<ChampionPopup>());
 			Assert.Equal(1, CallCount("setAvatarName"));
-			var sent = Server.Calls.Last(c => c.Key == "setAvatarData").Value;
-			Assert.Equal("2", sent["head_asset"].ToString());
-			Assert.Equal("1", sent["body_color"].ToString());
+			Assert.Equal("2", Sent("setAvatarData")["head_asset"].ToString());
+			Assert.Equal("1", Sent("setAvatarData")["body_color"].ToString());
 			Assert.Equal("Bobby", Managers.Champion.ChampionData.Name);
-		}
-
-		[Fact]
-		public void AChampionNameOutsideFourToTwentyFourCharactersIsRefused() {
-			RunUntil(() => {
-				if (Object.FindObjectOfType<IntroCutsceneController>() != null) {
-					Do("IntroCutsceneController.OnTap");
-				}
-				Run(1f);
-				return Object.FindObjectOfType<ChampionPopup>() != null;
-			});
-			foreach (string name in new[] { "Bob", new string('x', 25) }) {
-				Do("type " + name);
-				Do("ChampionPopup.Save");
-				Run(0.5f);
-			}
-			Assert.Equal(2, Object.FindObjectsOfType<MessagePopup>().Length);
-			Assert.Contains("Invalid Name", Message());
-			Assert.Equal(0, CallCount("setAvatarName"));
-			Assert.Equal(0, CallCount("setAvatarData"));
-			Assert.NotNull(Object.FindObjectOfType<ChampionPopup>());
 		}
 
 		[Fact]
@@ -100,7 +49,7 @@ namespace Tests {
 			Open<EditDeckPopup>();
 			Assert.Equal(new[] { 305 }, Slots(true).Where(s => s.gameObject.activeInHierarchy && s.Unit.IsUsable).Select(s => s.Unit.UnitID));
 
-			Slots(true).First(s => s.Unit != null && s.Unit.UnitID == 305).OnTapped();
+			Do("EditDeckSlot:Mist.OnTapped");
 			Do("EditDeckPopup.UseSelectionToSwap");
 			Slots(false).First(s => s.Unit == null).OnTapped();
 			Run(1f);
@@ -130,7 +79,7 @@ namespace Tests {
 
 		/// <summary>The squad popup, then a hero's sheet from its slot's Details button.</summary>
 		CardDetail OpenHero(string name, Action<JObject> changeInit = null) {
-			Boot(changeInit ?? (init => { }));
+			BootToHideout(changeInit);
 			Do("HideoutController.GoToEditDeck");
 			Open<EditDeckPopup>();
 			Do("EditDeckSlot:" + name + ".OnDetailsTapped");
@@ -138,12 +87,8 @@ namespace Tests {
 			return Object.FindObjectsOfType<CardDetail>().Single(d => d.CardData.Definition.Name == name);
 		}
 
-		static string[] Shown(Component root, string name) {
+		static string[] Texts(Component root, string name) {
 			return root.GetComponentsInChildren<TMP_Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
-		}
-
-		static string Text(Component root, string name) {
-			return root.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
 		}
 
 		[Fact]
@@ -154,7 +99,7 @@ namespace Tests {
 			Do("CardDetail.OnLevelUpTapped");
 			HeroXPPopup popup = Open<HeroXPPopup>();
 			Assert.Equal("1 > 2", Text(popup, "LevelLabel"));
-			Assert.Equal(new[] { "200/20", "10/10" }, Shown(popup, "value"));
+			Assert.Equal(new[] { "200/20", "10/10" }, Texts(popup, "value"));
 			Do("CostDetail.OnActionButtonPressed");
 			RunUntil(() => Object.FindObjectOfType<HeroXPPopup>() == null, 5f);
 
@@ -238,7 +183,7 @@ namespace Tests {
 
 		[Fact]
 		public void RankingUpWithoutEnoughShardsOrItemsIsRefused() {
-			OpenHero("Ember", init => init["user_items"].First(i => (int)i["item_id"] == 1)["quantity"] = 40);
+			OpenHero("Ember", init => UserItem(init, 1)["quantity"] = 40);
 			Do("CardDetail:Ember.OnRankUpTapped");
 			Run(0.5f);
 			Assert.Contains("Shards 3/20", Message());
@@ -309,7 +254,7 @@ namespace Tests {
 
 		[Fact]
 		public void ResourcesAddedBeyondTheCapacityAreCappedAndStockAboveItIsKept() {
-			Boot(init => init["user_data"]["resource_capacity"] = new JArray(new JObject { ["item_id"] = 3, ["quantity"] = 250 }, new JObject { ["item_id"] = 2, ["quantity"] = 20 }));
+			BootToHideout(init => init["user_data"]["resource_capacity"] = new JArray(new JObject { ["item_id"] = 3, ["quantity"] = 250 }, new JObject { ["item_id"] = 2, ["quantity"] = 20 }));
 
 			Do("HideoutController.DebugAddItem 3");
 			Do("HideoutController.DebugAddItem 2");

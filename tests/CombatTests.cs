@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DorvaDex.Data;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,31 +15,11 @@ namespace Tests {
 
 		protected static BattleController Lanes => Object.FindObjectOfType<BattleController>();
 
-		/// <summary>From the hideout through the mission picker to the world map, the mission's node, its popup and Attack.</summary>
-		protected void AttackMission() {
-			BootToHideout();
-			Do("HideoutController.GoToMission");
-			Run(1f);
-			Do("MissionSelectionPopup.OnAdventureTapped");
-			RunUntil(() => Object.FindObjectsOfType<MapNode>().Any(n => n.LocationID == "690"));
-			Run(1f);
-			Object.FindObjectsOfType<MapNode>().First(n => n.LocationID == "690").OnTapped();
-			RunUntil(() => Object.FindObjectOfType<MapLocationDetailsPopup>() != null);
-			Do("MapLocationDetailsPopup.OnActionTapped");
-		}
-
-		/// <summary>The lane battle, once its intro is over and the first round is under way.</summary>
-		protected BattleController StartLaneBattle() {
-			AttackMission();
-			RunUntil(() => Lanes != null && Lanes.GetTurn() >= 1);
-			return Lanes;
-		}
-
 		/// <summary>Waits until the player is asked for a card, then taps the card in the hand and the slot of the board.</summary>
 		protected void PlayCard(int uid, int slotID) {
 			RunUntil(() => HandCard(uid) != null && HandCard(uid).GetComponent<Image>().raycastTarget);
 			HandCard(uid).OnTapped();
-			Tap(Lanes.PlayerPanel.GetSlot(s => s.SlotID == slotID));
+			TapOnBoard(Lanes.PlayerPanel.GetSlot(s => s.SlotID == slotID));
 		}
 
 		protected static CombatHandCard HandCard(int uid) {
@@ -49,7 +27,7 @@ namespace Tests {
 		}
 
 		/// <summary>A tap on a board object, seen through the battle's camera.</summary>
-		protected static void Tap(MonoBehaviour target) {
+		protected static void TapOnBoard(MonoBehaviour target) {
 			Camera camera = Object.FindObjectsOfType<Camera>().First(c => c.name == "Combat Camera");
 			TapRaycaster raycaster = camera.GetComponent<TapRaycaster>() ?? camera.gameObject.AddComponent<TapRaycaster>();
 			PointerEventData tap = new PointerEventData(EventSystem.current) {
@@ -61,11 +39,7 @@ namespace Tests {
 
 		/// <summary>The "results" the game sent with "endBattle": the cards played, [{id, slot, turn}].</summary>
 		protected JArray PlayedCards() {
-			return JArray.Parse(Server.Calls.Last(c => c.Key == "endBattle").Value["results"].ToString());
-		}
-
-		protected JObject EndBattle() {
-			return Server.Calls.Last(c => c.Key == "endBattle").Value;
+			return JArray.Parse(Sent("endBattle")["results"].ToString());
 		}
 
 		protected static TacticsBattleController Grid => Object.FindObjectOfType<TacticsBattleController>();
@@ -83,17 +57,17 @@ namespace Tests {
 				TacticsCombatFieldSlot select = slots.FirstOrDefault(s => s.ActionStatus == CombatFieldActionStatus.CanSelect);
 				CombatHandCard card = Object.FindObjectsOfType<CombatHandCard>().FirstOrDefault(c => c.CardData != null && c.GetComponent<Image>().raycastTarget);
 				if (select != null && grid.CurrentTurnPlayer == grid.GetPlayer(true)) {
-					Tap(select);
+					TapOnBoard(select);
 					TacticsCombatFieldSlot target = slots.Where(s => s.ActionStatus == CombatFieldActionStatus.CanAttack)
 						.OrderBy(s => s.ActiveEntity.IsCommander ? 0 : 1).FirstOrDefault();
 					if (!fight || target == null) {
 						target = slots.First(s => s.ActionStatus == CombatFieldActionStatus.FinishTurn);
 					}
-					Tap(target);
+					TapOnBoard(target);
 					Do("ActionCommitButton.OnTap");
 				} else if (card != null && slots.Any(s => s.IsValidPlayLocation(true))) {
 					card.OnTapped();
-					Tap(slots.First(s => s.ActionStatus == CombatFieldActionStatus.CanPlay));
+					TapOnBoard(slots.First(s => s.ActionStatus == CombatFieldActionStatus.CanPlay));
 				}
 				Run(0.5f);
 				return false;
@@ -114,14 +88,9 @@ namespace Tests {
 			return Field.EntityList.Where(e => e.IsPlayerEntity).Select(e => e.CombatUID).ToArray();
 		}
 
-		/// <summary>The stand-in's battle (combat_data of "startBattle"), to vary in a test.</summary>
-		protected static JObject BattleReply() {
-			return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(StandInServer.DefaultDataFolder, "combat.json")))["startBattle"];
-		}
-
 		/// <summary>A battle whose units stand on the board from the start (play_map turn 0): uid → slot.</summary>
 		protected void PrePlace(params (int uid, int slot)[] units) {
-			JObject reply = BattleReply();
+			JObject reply = Server.Reply("startBattle");
 			reply["combat_data"]["play_map"]["unit"] = new JArray(units.Select(u => new JObject { ["id"] = u.uid, ["slot"] = u.slot, ["turn"] = 0 }));
 			Server.SetReply("startBattle", reply);
 		}
@@ -135,21 +104,22 @@ namespace Tests {
 		[Fact]
 		public void APlayerWhoBlocksTheEnemysLanesWinsTheLaneBattleAndTakesTheRewards() {
 			Server.SetReply("endBattle", JObject.Parse("{\"reward_data\": {\"delay_display\": true, \"item\": [{\"item_id\": 1, \"quantity\": 50}]}}"));
+			BootToHideout();
 			StartLaneBattle();
 			Assert.Equal(1, CallCount("startBattle"));
-			Assert.Equal(Battle, Server.Calls.Last(c => c.Key == "startBattle").Value["battle_id"].ToString());
+			Assert.Equal(Battle, Sent("startBattle")["battle_id"].ToString());
 
 			PlayCard(12, 1);
 			CombatFieldSlot rat = null;
 			RunUntil(() => (rat = Lanes.EnemyPanel.GetSlot(s => s.IsCardAlive)) != null && rat._visual != null && rat._visual.CardData != null);
-			Tap(rat);
+			TapOnBoard(rat);
 			Assert.Contains(Lanes.UnitTooltip.GetComponentsInChildren<TMPro.TMP_Text>(true), label => label.text == "Sewer Rat");
 			PlayCard(11, 2);
 			PlayCard(13, 0);
 			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<RewardsPopup>() != null, 120f);
 
 			Assert.Equal(0, Lanes.EnemyPanel.Health);
-			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
 			Assert.Contains(PlayedCards(), e => (int)e["id"] == 12 && (int)e["slot"] == 1 && (int)e["turn"] == 1);
 			Assert.Contains(PlayedCards(), e => (int)e["id"] == 21 && (int)e["slot"] == 1);
 			Do("RewardsPopup.OnClose");
@@ -158,6 +128,7 @@ namespace Tests {
 
 		[Fact]
 		public void APlayerWhoStacksOneLaneLeavesTheCommanderOpenAndLoses() {
+			BootToHideout();
 			StartLaneBattle();
 			PlayCard(12, 0);
 			PlayCard(11, 3);
@@ -166,24 +137,23 @@ namespace Tests {
 
 			Assert.Equal(0, Lanes.PlayerPanel.Health);
 			Assert.True(Lanes.EnemyPanel.Health > 0);
-			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.Equal("0", Sent("endBattle")["is_win"].ToString());
 			Assert.Contains(PlayedCards(), e => (int)e["id"] == 13 && (int)e["slot"] == 0 && (int)e["turn"] == 3);
 			Assert.Contains("MainText: ", Do("show"));
 		}
 
 		[Fact]
 		public void TheBackKeySurrendersAfterConfirmationAndTheBattleEndsAsALoss() {
+			BootToHideout();
 			StartLaneBattle();
-			Input.SetKeyState(KeyCode.Escape, true, true);
-			Run(0.1f);
-			Input.ResetState();
+			PressBackKey();
 			RunUntil(() => Object.FindObjectOfType<ConfirmPopup>() != null);
 			Assert.Contains("Surrender this battle?", Do("show"));
 			Assert.Equal(0, CallCount("endBattle"));
 
 			Do("ConfirmPopup.Confirm");
 			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<CombatResultsPopup>() != null);
-			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.Equal("0", Sent("endBattle")["is_win"].ToString());
 			Assert.True(Lanes.IsMatchComplete);
 		}
 
@@ -195,7 +165,7 @@ namespace Tests {
 			Run(1f);
 			Do("SettingsPopup.OnToggleTacticsCombatTapped");
 			Run(1f);
-			Assert.Equal("1", Server.Calls.Last(c => c.Key == "switchCombatMode").Value["combat_mode"].ToString());
+			Assert.Equal("1", Sent("switchCombatMode")["combat_mode"].ToString());
 			Assert.Equal(CombatMode.Tactics, Managers.Combat.GetCombatMode());
 			Do("CombatManager.StartBattle Mission " + Battle + " 1");
 			RunUntil(() => Grid != null && Grid.CombatField.SlotMap.Count > 0);
@@ -205,7 +175,7 @@ namespace Tests {
 			PlayTacticsUntilTheEnd(true);
 			RunUntil(() => CallCount("endBattle") == 1);
 
-			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Grid.GetPlayer(false).Commander.IsCardAlive);
 		}
 
@@ -219,7 +189,7 @@ namespace Tests {
 			PlayTacticsUntilTheEnd(false);
 			RunUntil(() => CallCount("endBattle") == 1 && Object.FindObjectOfType<CombatResultsPopup>() != null);
 
-			Assert.Equal("0", EndBattle()["is_win"].ToString());
+			Assert.Equal("0", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Grid.GetPlayer(true).Commander.IsCardAlive);
 			Assert.True(Grid.GetPlayer(false).Commander.IsCardAlive);
 		}
@@ -244,7 +214,7 @@ namespace Tests {
 			Assert.Null(HandCard(13));
 			RunUntil(() => CallCount("endBattle") == 1, 300f);
 
-			Assert.Equal("1", EndBattle()["is_win"].ToString());
+			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Field.EnemyPanel.Riftstone.IsAlive);
 			Assert.DoesNotContain(Field.EntityList, e => !e.IsPlayerEntity);
 		}
@@ -254,6 +224,7 @@ namespace Tests {
 		[Fact]
 		public void TargetsAreFoundByTeamLaneAndRow() {
 			PrePlace((11, 1), (21, 1), (22, 4));
+			BootToHideout();
 			BattleController battle = StartLaneBattle();
 			CombatFieldSlot actor = battle.PlayerPanel.GetSlot(s => s.SlotID == 1);
 
@@ -275,8 +246,8 @@ namespace Tests {
 			Do("SettingsPopup.OnToggleTargetingTapped");
 			Assert.Equal(1, PlayerPrefs.GetInt("manual_targeting"));
 			Do("CombatManager.StartBattle Mission sewer_ambush 1");
-			RunUntil(() => Object.FindObjectOfType<BattleController>() != null && Object.FindObjectOfType<BattleController>().GetTurn() >= 1);
-			BattleController battle = Object.FindObjectOfType<BattleController>();
+			RunUntil(() => Lanes != null && Lanes.GetTurn() >= 1);
+			BattleController battle = Lanes;
 
 			PlayCard(12, 1);
 			CombatFieldSlot rat = null;
@@ -366,7 +337,7 @@ namespace Tests {
 		[Fact]
 		public void TheSeedFixesTheDrawOrderAndThePlaysItAdds() {
 			BootToHideout();
-			string battle = BattleReply()["combat_data"].ToString();
+			string battle = Server.Reply("startBattle")["combat_data"].ToString();
 			ServiceCombatData first = new ServiceCombatData(new JSONObject(battle));
 			ServiceCombatData again = new ServiceCombatData(new JSONObject(battle));
 

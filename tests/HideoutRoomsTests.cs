@@ -1,11 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -17,51 +14,16 @@ namespace Tests {
 		const int Lab = 10, TrainingGround = 11, ChargingStation = 12, Kitchen = 13, Dojo = 14, SuperComputer = 15;
 		const int Wood = 3, Coins = 4, Cheese = 202, Pepperoni = 203, CheesePizza = 204;
 
-		static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-
-		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
-		static JObject DataReply(string call) {
-			JObject merged = new JObject();
-			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
-				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
-					merged.Merge(reply);
-				}
-			}
-			return merged;
-		}
-
 		static JObject Task(int type, int index, int id1, int id2, long end) {
 			return new JObject { ["task_type"] = type, ["task_index"] = index, ["task_id_1"] = id1, ["task_id_2"] = id2, ["start_time"] = Now, ["end_time"] = end };
 		}
 
-		/// <summary>A first start to the hideout, its init reply changed first; returns when every building slot shows its cell.</summary>
-		void Boot(Action<JObject> changeInit = null) {
-			if (changeInit != null) {
-				JObject init = DataReply("init");
-				changeInit(init);
-				Server.SetReply("init", init);
-			}
-			BootToHideout();
-			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Count(b => b.Cell != null) == Managers.Hideout.Cells.Count, 10f);
-			Run(0.5f);
-		}
-
-		/// <summary>A player's tap on the object (a building, a list row, a button), as the console's `tap` does.</summary>
-		void Press(Component target) {
-			ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			Run(0.3f);
-		}
-
 		/// <summary>Two taps on the building of the cell: the first selects it, the second opens its popup.</summary>
 		T OpenRoom<T>(int cell) where T : Component {
-			HideoutBuilding building = Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Cell != null && b.Cell.CellID == cell);
-			Press(building);
-			Press(building);
-			return Shown<T>();
-		}
-
-		static T Shown<T>() where T : Component {
-			return Object.FindObjectOfType<T>();
+			RunUntilBuildingsShown();
+			Tap(Building(cell));
+			Tap(Building(cell));
+			return Live<T>();
 		}
 
 		static T Row<T>(Func<T, bool> which) where T : Component {
@@ -72,25 +34,9 @@ namespace Tests {
 			return root.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 		}
 
-		/// <summary>The text the label of that name shows under root (its own label first, then the nearest).</summary>
-		static string Text(Component root, string name) {
-			Transform own = root.transform.Find(name);
-			TMP_Text label = own != null ? own.GetComponent<TMP_Text>() : root.GetComponentsInChildren<TMP_Text>().First(t => t.name == name);
-			return label.text;
-		}
-
-		void RunUntilCalled(string call) {
-			RunUntil(() => CallCount(call) >= 1, 10f);
-			Run(0.5f);
-		}
-
-		JObject Sent(string call) {
-			return Server.Calls.Last(c => c.Key == call).Value;
-		}
-
 		[Fact]
 		public void ResearchingATechnologyLaysOutItsTreeAndStartsTheResearch() {
-			Boot();
+			BootToHideout();
 			ResearchPopup popup = OpenRoom<ResearchPopup>(Lab);
 
 			ResearchableElement scrap = Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 210);
@@ -99,10 +45,10 @@ namespace Tests {
 			Assert.Equal("1/2", Text(scrap, "ProgressLabel"));
 			Assert.True(cash.transform.Find("LockGroup").gameObject.activeSelf);
 
-			Press(Row<ResearchCategoryElement>(e => e.Category == "Storage"));
-			Press(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 212));
+			Tap(Row<ResearchCategoryElement>(e => e.Category == "Storage"));
+			Tap(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 212));
 			Assert.Equal("Silo Capacity", Text(popup.transform.Find("Selection"), "TitleLabel"));
-			Press(ButtonOf(popup, "actionButton"));
+			Do("tap ResearchPopup/actionButton");
 			RunUntilCalled("startResearch");
 
 			Assert.Equal(212, (int)Sent("startResearch")["research_id"]);
@@ -117,14 +63,14 @@ namespace Tests {
 				["user_research_data"] = new JArray { new JObject { ["research_id"] = 210, ["level"] = 2 } },
 				["user_research_boost_data"] = new JArray { new JObject { ["id"] = "wood_speed", ["name"] = "Scrap production", ["value"] = 0.2 } }
 			});
-			Boot();
+			BootToHideout();
 			ServiceHideoutGeneratorDefinition scrapYard = Managers.Hideout.GetBuilding(101).GetLevel(1).ItemGen;
 			Assert.Equal(66, scrapYard.GetQuantityPerHour());
 			long coins = Managers.Inventory.GetNumUserItem(Coins);
 
 			ResearchPopup popup = OpenRoom<ResearchPopup>(Lab);
-			Press(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 210));
-			Press(ButtonOf(popup, "finishButton"));
+			Tap(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 210));
+			Do("tap ResearchPopup/finishButton");
 			RunUntilCalled("startResearch");
 
 			Assert.Equal(1, (int)Sent("startResearch")["instant"]);
@@ -134,55 +80,55 @@ namespace Tests {
 			Assert.Equal("2/2", Text(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 210), "ProgressLabel"));
 			Do("ResearchPopup.OnShowBonuses");
 			Run(0.3f);
-			Assert.Equal("+20%", Text(Shown<ResearchBonusPopup>(), "ValueLabel"));
+			Assert.Equal("+20%", Text(Live<ResearchBonusPopup>(), "ValueLabel"));
 		}
 
 		[Fact]
 		public void AResearchWhosePrerequisiteIsUnmetIsRefusedWithTheRequirementShown() {
-			Boot();
+			BootToHideout();
 			ResearchPopup popup = OpenRoom<ResearchPopup>(Lab);
-			Press(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 211));
-			Press(ButtonOf(popup, "actionButton"));
+			Tap(Row<ResearchableElement>(e => e.ResearchDefinition.ResearchID == 211));
+			Do("tap ResearchPopup/actionButton");
 			Run(1f);
 
-			Assert.NotNull(Shown<ConfirmPopup>());
+			Assert.NotNull(Live<ConfirmPopup>());
 			Assert.Equal(0, CallCount("startResearch"));
 		}
 
 		[Fact]
 		public void TrainingAHeroAssignsItToTheTrainingGround() {
 			Server.SetReply("assignUnitTraining", new JObject { ["result"] = true, ["user_tasks"] = new JArray { Task(2, 7, TrainingGround, 301, Now + 900) } });
-			Boot();
+			BootToHideout();
 			AssignWorkerPopup popup = OpenRoom<AssignWorkerPopup>(TrainingGround);
-			Press(Row<CardContainer>(c => c.Unit.UnitID == 301));
+			Tap(Row<CardContainer>(c => c.Unit.UnitID == 301));
 			AssignWorkerElement selected = popup.GetComponentInChildren<AssignWorkerElement>();
 			Assert.Equal(301, selected.Unit.UnitID);
 			Assert.Contains(popup.GetComponentsInChildren<CostElement>(), row => Text(row, "value") == Managers.Inventory.GetNumUserItem(Wood) + "/40");
 
-			Press(ButtonOf(popup, "actionButton"));
+			Do("tap AssignWorkerPopup/actionButton");
 			RunUntilCalled("assignUnitTraining");
 
 			Assert.Equal(301, (int)Sent("assignUnitTraining")["unit_id"]);
 			Assert.Equal(TrainingGround, (int)Sent("assignUnitTraining")["cell_id"]);
 			Assert.NotNull(selected.Task);
 			Assert.Equal(301, Managers.Task.GetHeroIDTraining());
-			Assert.True(Shown<TrainningGroundVisual>().transform.Find("artslot").childCount > 0);
+			Assert.True(Live<TrainningGroundVisual>().transform.Find("artslot").childCount > 0);
 		}
 
 		[Fact]
 		public void TrainingWithoutTheCostIsRefusedAndFinishingNowSendsAnInstantTraining() {
-			Boot(init => init["user_items"].Cast<JObject>().First(i => (int)i["item_id"] == Wood)["quantity"] = 10);
+			BootToHideout(init => UserItem(init, Wood)["quantity"] = 10);
 			AssignWorkerPopup popup = OpenRoom<AssignWorkerPopup>(TrainingGround);
-			Press(Row<CardContainer>(c => c.Unit.UnitID == 301));
+			Tap(Row<CardContainer>(c => c.Unit.UnitID == 301));
 
-			Press(ButtonOf(popup, "actionButton"));
+			Do("tap AssignWorkerPopup/actionButton");
 			Run(1f);
-			Assert.NotNull(Shown<ConfirmPopup>());
+			Assert.NotNull(Live<ConfirmPopup>());
 			Assert.Equal(0, CallCount("assignUnitTraining"));
 
 			Do("ConfirmPopup.Cancel");
 			Run(0.5f);
-			Press(ButtonOf(popup, "finishButton"));
+			Do("tap AssignWorkerPopup/finishButton");
 			RunUntilCalled("assignUnitTraining");
 			Assert.Equal(1, (int)Sent("assignUnitTraining")["instant"]);
 			Assert.Equal(301, (int)Sent("assignUnitTraining")["unit_id"]);
@@ -190,13 +136,13 @@ namespace Tests {
 
 		[Fact]
 		public void ChargingEquipmentSendsTheChosenQuantity() {
-			Boot();
+			BootToHideout();
 			ChargeBayPopup popup = OpenRoom<ChargeBayPopup>(ChargingStation);
-			Press(Row<EquipmentElement>(e => e.EquipmentDefinition.ID == 250));
+			Tap(Row<EquipmentElement>(e => e.EquipmentDefinition.ID == 250));
 			popup.GetComponentInChildren<SynSlider>().value = 3;
 			Assert.Contains(popup.GetComponentsInChildren<CostElement>(), row => Text(row, "value") == Managers.Inventory.GetNumUserItem(Wood) + "/30");
 
-			Press(ButtonOf(popup, "actionButton"));
+			Do("tap ChargeBayPopup/actionButton");
 			RunUntilCalled("chargeVehicleEquipment");
 
 			Assert.Equal(250, (int)Sent("chargeVehicleEquipment")["vehicle_equipment_id"]);
@@ -207,16 +153,17 @@ namespace Tests {
 
 		[Fact]
 		public void CookingAPizzaTakesItsIngredientsAndASpeedUpServesIt() {
-			Boot();
+			BootToHideout();
 			KitchenPopup kitchen = OpenRoom<KitchenPopup>(Kitchen);
 			KitchenOvenElement[] ovens = kitchen.GetComponentsInChildren<KitchenOvenElement>();
 			Assert.Equal(new[] { "Empty Oven", "Locked Oven", "Locked Oven", "Locked Oven" }, ovens.Select(o => Text(o, "recipeName")));
 			Assert.False(ButtonOf(ovens[1], "button").interactable);
 
-			Press(ButtonOf(ovens[0], "button"));
-			KitchenRecipeBrowserPopup browser = Shown<KitchenRecipeBrowserPopup>();
-			Press(Row<KitchenRecipeElement>(r => r.Recipe.RecipeID == 2));
-			Press(ButtonOf(browser, "CraftButton"));
+			Do("tap KitchenOvenElement:Empty Oven/button");
+			KitchenRecipeBrowserPopup browser = Open<KitchenRecipeBrowserPopup>();
+			Tap(Row<KitchenRecipeElement>(r => r.Recipe.RecipeID == 2));
+			Do("tap KitchenRecipeBrowserPopup/CraftButton");
+			Run(0.3f);
 
 			Assert.False(browser);
 			Assert.Equal(1, Managers.Inventory.GetNumUserItem(Cheese));
@@ -231,16 +178,16 @@ namespace Tests {
 
 		[Fact]
 		public void CookingWithoutTheIngredientsIsRefused() {
-			Boot();
+			BootToHideout();
 			KitchenPopup kitchen = OpenRoom<KitchenPopup>(Kitchen);
-			Press(ButtonOf(kitchen.GetComponentInChildren<KitchenOvenElement>(), "button"));
-			KitchenRecipeBrowserPopup browser = Shown<KitchenRecipeBrowserPopup>();
-			Press(Row<KitchenRecipeElement>(r => r.Recipe.RecipeID == 1));
+			Do("tap KitchenOvenElement:Empty Oven/button");
+			KitchenRecipeBrowserPopup browser = Open<KitchenRecipeBrowserPopup>();
+			Tap(Row<KitchenRecipeElement>(r => r.Recipe.RecipeID == 1));
 			Assert.False(ButtonOf(browser, "CraftButton").interactable);
 
 			Do("KitchenRecipeBrowserPopup.ConfirmRecipe");
 			Run(0.3f);
-			Assert.NotNull(Shown<MessagingPopup>());
+			Assert.NotNull(Live<MessagingPopup>());
 			Assert.True(browser);
 			Assert.Equal(3, Managers.Inventory.GetNumUserItem(Cheese));
 			Assert.Equal(1, Managers.Inventory.GetNumUserItem(Pepperoni));
@@ -249,28 +196,28 @@ namespace Tests {
 
 		[Fact]
 		public void AReadySafeIsClaimedAndACountingOneIsSpedUp() {
-			JObject claimed = DataReply("claimRewardChest");
+			JObject claimed = Server.Reply("claimRewardChest");
 			claimed["pvp_chests"][1]["end_time"] = Now + 600;
 			Server.SetReply("claimRewardChest", claimed);
-			Boot();
+			BootToHideout();
 			Assert.True(Managers.Safes.CanAnySafeBeOpened());
 			Do("HideoutController.GoToRewards");
 			Run(0.5f);
-			Safe[] safes = Shown<SafesPopup>().GetComponentsInChildren<Safe>();
+			Safe[] safes = Live<SafesPopup>().GetComponentsInChildren<Safe>();
 			Assert.Equal("READY!", Text(safes[0], "progressText"));
 
-			Press(ButtonOf(safes[0], "safeImageButton"));
+			Do("tap Safe:READY!/safeImageButton");
 			RunUntilCalled("claimRewardChest");
 			Assert.Equal(1, (int)Sent("claimRewardChest")["chest_type"]);
 			Assert.Equal(0, (int)Sent("claimRewardChest")["slot"]);
-			Assert.NotNull(Shown<RewardsPopup>());
+			Assert.NotNull(Live<RewardsPopup>());
 			Assert.False(safes[0].transform.Find("progressGroup").gameObject.activeSelf);
 			Assert.False(Managers.Safes.CanAnySafeBeOpened());
 
 			Do("RewardsPopup.OnClose");
 			Run(0.5f);
-			Press(ButtonOf(safes[1], "fastForwardButton"));
-			Assert.NotNull(Shown<SpeedUpPopup>());
+			Tap(ButtonOf(safes[1], "fastForwardButton"));
+			Assert.NotNull(Live<SpeedUpPopup>());
 			Do("SpeedUpPopup.Finish");
 			RunUntilCalled("speedUpRewardChest");
 			Assert.Equal(1, (int)Sent("speedUpRewardChest")["slot"]);
@@ -278,14 +225,14 @@ namespace Tests {
 
 		[Fact]
 		public void SpeedingUpASafeShortOfCoinsOffersCoinsInstead() {
-			Boot();
+			BootToHideout();
 			Do("HideoutController.GoToRewards");
 			Run(0.5f);
-			Press(ButtonOf(Shown<SafesPopup>().GetComponentsInChildren<Safe>()[1], "fastForwardButton"));
+			Tap(ButtonOf(Live<SafesPopup>().GetComponentsInChildren<Safe>()[1], "fastForwardButton"));
 			Do("SpeedUpPopup.Finish");
 			Run(1f);
 
-			Assert.NotNull(Shown<PurchaseResourcesPopup>());
+			Assert.NotNull(Live<PurchaseResourcesPopup>());
 			Assert.Equal(0, CallCount("speedUpRewardChest"));
 		}
 
@@ -300,7 +247,7 @@ namespace Tests {
 					}
 				}
 			});
-			Boot();
+			BootToHideout();
 			int ownCells = Managers.Hideout.Cells.Count;
 			Do("HideoutController.GoToRiftMap");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap && Object.FindObjectOfType<RiftMapNodeLabel>() != null);
@@ -315,47 +262,42 @@ namespace Tests {
 			Assert.Contains(Object.FindObjectsOfType<TMP_Text>(), label => label.text.StartsWith("Vexa's"));
 			HideoutBuilding lab = Object.FindObjectsOfType<HideoutBuilding>().Single(b => b.Cell != null && b.Cell.CellID == Lab);
 			Assert.Equal(401, lab.Building.ID);
+			Assert.Equal("Vexa", Managers.RiftMap.PlayerName);
+			Assert.Equal(2, Managers.RiftMap.PlayerCells.Count);
 			Assert.Equal(ownCells, Managers.Hideout.Cells.Count);
-			Press(lab);
-			Press(lab);
-			Assert.Null(Shown<ResearchPopup>());
+			Tap(lab);
+			Tap(lab);
+			Assert.Null(Live<ResearchPopup>());
 
 			Do("PlayerBaseViewController.OnBackTapped");
-			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap);
+			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap && Object.FindObjectsOfType<RiftMapNodeLabel>().Length >= 3);
 			Assert.Null(Managers.RiftMap.PlayerCells);
+			Assert.Equal(1, CallCount("getRiftMap"));
+			Assert.Equal(3, Object.FindObjectsOfType<RiftMapNode>().Length);
+			Assert.Empty(Errors);
 		}
 
 		[Fact]
 		public void TheTrainingTipOfALostBattleOpensTheTrainingGroundsPopupReadyToTrain() {
-			Boot(init => {
+			BootToHideout(init => {
 				var xpItems = init["item_data"].Where(i => (int?)i["hero_xp"] > 0).Select(i => (int)i["id"]).ToList();
 				foreach (JToken item in init["user_items"].Where(i => xpItems.Contains((int)i["item_id"])).ToList()) {
 					item.Remove();
 				}
 			});
-			Do("HideoutController.GoToMission");
-			Run(1f);
-			Do("MissionSelectionPopup.OnAdventureTapped");
-			RunUntil(() => Object.FindObjectsOfType<MapNode>().Any(n => n.LocationID == "690"));
-			Run(1f);
-			Object.FindObjectsOfType<MapNode>().First(n => n.LocationID == "690").OnTapped();
-			RunUntil(() => Object.FindObjectOfType<MapLocationDetailsPopup>() != null);
-			Do("MapLocationDetailsPopup.OnActionTapped");
-			RunUntil(() => Object.FindObjectOfType<BattleController>() != null && Object.FindObjectOfType<BattleController>().GetTurn() >= 1);
+			StartLaneBattle();
 			// The back key surrenders, and the lost battle shows its tip.
-			Input.SetKeyState(KeyCode.Escape, true, true);
-			Run(0.1f);
-			Input.ResetState();
+			PressBackKey();
 			RunUntil(() => Object.FindObjectOfType<ConfirmPopup>() != null);
 			Do("ConfirmPopup.Confirm");
 			RunUntil(() => Object.FindObjectOfType<CombatResultsPopup>() != null);
 			Run(1f);
 			Assert.Contains("training", Do("show"));
 
-			Press(ButtonOf(Shown<CombatResultsPopup>(), "GoToButton"));
+			Do("tap CombatResultsPopup/GoToButton");
 			RunUntil(() => Object.FindObjectOfType<AssignWorkerPopup>() != null && Object.FindObjectOfType<HideoutController>() != null);
 			Run(1f);
-			Press(ButtonOf(Shown<AssignWorkerPopup>(), "actionButton"));
+			Do("tap AssignWorkerPopup/actionButton");
 			RunUntilCalled("assignUnitTraining");
 			Assert.Equal(TrainingGround, (int)Sent("assignUnitTraining")["cell_id"]);
 		}
@@ -371,29 +313,26 @@ namespace Tests {
 			RunUntil(() => Object.FindObjectOfType<InvasionCutsceneController>() != null);
 			Assert.Equal(scene, SceneManager.GetActiveScene().name);
 
-			TextMeshTyper story = Shown<TextMeshTyper>();
+			TextMeshTyper story = Live<TextMeshTyper>();
 			Assert.False(story.IsTextDone());
 			Do("InvasionCutsceneController.OnPressContinue");
 			Assert.True(story.IsTextDone());
-			Assert.True(Shown<InvasionCutsceneController>());
+			Assert.True(Live<InvasionCutsceneController>());
 			Do("InvasionCutsceneController.OnPressContinue");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.Hideout && Object.FindObjectOfType<HideoutController>() != null);
 			Assert.Equal(0, PlayerPrefs.GetInt(flag));
 		}
 
 		[Theory]
-		[InlineData(Kitchen, typeof(KitchenPopup), "")]
 		[InlineData(Dojo, typeof(DojoPopup), "Dojo")]
 		[InlineData(SuperComputer, typeof(SuperComputerPopup), "Super Computer")]
 		public void TheOlderRoomsOpenTheirPopups(int cell, Type popup, string title) {
-			Boot();
+			BootToHideout();
 			OpenRoom<RectTransform>(cell);
 
 			Component shown = (Component)Object.FindObjectOfType(popup);
 			Assert.NotNull(shown);
-			if (title != "") {
-				Assert.Equal(title, Text(shown, "title"));
-			}
+			Assert.Equal(title, Text(shown, "title"));
 		}
 	}
 }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -14,70 +11,12 @@ namespace Tests {
 	public class HideoutTests : GameSession {
 		const int HQ = 0, ScrapYard = 1, EmptyLot = 2, PowerGenerator = 3;
 
-		static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-
-		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
-		protected static JObject DataReply(string call) {
-			JObject merged = new JObject();
-			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
-				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
-					merged.Merge(reply);
-				}
-			}
-			return merged;
-		}
-
 		static JObject Cell(JObject reply, int cell) {
 			return reply["user_buildings"].Cast<JObject>().First(c => (int)c["cell_id"] == cell);
 		}
 
-		static JObject UserItem(JObject reply, int item) {
-			return reply["user_items"].Cast<JObject>().First(i => (int)i["item_id"] == item);
-		}
-
 		static JObject ConstructionTask(int index, int cell, int building, long start, long end) {
 			return new JObject { ["task_type"] = 1, ["task_index"] = index, ["task_id_1"] = cell, ["task_id_2"] = building, ["start_time"] = start, ["end_time"] = end };
-		}
-
-		/// <summary>A first start to the hideout, its init reply changed first; returns when every building slot shows its cell.</summary>
-		protected void Boot(Action<JObject> changeInit = null) {
-			if (changeInit != null) {
-				JObject init = DataReply("init");
-				changeInit(init);
-				Server.SetReply("init", init);
-			}
-			BootToHideout();
-			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Count(b => b.Cell != null) == Managers.Hideout.Cells.Count, 10f);
-			Run(0.5f);
-		}
-
-		protected static HideoutBuilding Building(int cell) {
-			return Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Cell != null && b.Cell.CellID == cell);
-		}
-
-		/// <summary>A player's tap on the building of the cell.</summary>
-		protected void Tap(int cell) {
-			Building(cell).OnPointerClick(new PointerEventData(EventSystem.current));
-			Run(0.2f);
-		}
-
-		protected T Open<T>() where T : Component {
-			RunUntil(() => Object.FindObjectOfType<T>() != null, 5f);
-			Run(0.3f);
-			return Object.FindObjectOfType<T>();
-		}
-
-		protected void RunUntilCalled(string call, int count = 1) {
-			RunUntil(() => CallCount(call) >= count, 10f);
-			Run(0.5f);
-		}
-
-		static string Text(Component root, string name) {
-			return root.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == name).text;
-		}
-
-		JObject Sent(string call) {
-			return Server.Calls.Last(c => c.Key == call).Value;
 		}
 
 		static HideoutProgressElement[] TaskBars() {
@@ -86,10 +25,11 @@ namespace Tests {
 
 		[Fact]
 		public void TheBaseShowsEachCellsBuildingWithItsLevelAndTheHUD() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 			Run(2f);
 
-			JArray cells = (JArray)DataReply("init")["user_buildings"];
+			JArray cells = (JArray)Server.Reply("init")["user_buildings"];
 			Assert.Equal(cells.Count, Managers.Hideout.Cells.Count);
 			foreach (JObject cell in cells) {
 				HideoutBuilding building = Building((int)cell["cell_id"]);
@@ -111,22 +51,23 @@ namespace Tests {
 
 		[Fact]
 		public void TappingABuildingSelectsItAndASecondTapOpensItsPopup() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 
-			Tap(HQ);
+			Tap(Building(HQ));
 			Assert.True(Building(HQ).IsHighlighted);
 			HideoutSelectionUI panel = Object.FindObjectOfType<HideoutSelectionUI>();
 			Assert.Equal("Headquarters", Text(panel, "NameLabel"));
 			Assert.Null(Object.FindObjectOfType<BuildingUpgradePopup>());
 
-			Tap(HQ);
+			Tap(Building(HQ));
 			BuildingUpgradePopup upgrade = Open<BuildingUpgradePopup>();
 			Assert.Equal("1", Text(upgrade, "CurrentLevelLabel"));
 			Assert.Equal("2", Text(upgrade, "NextLevelLabel"));
 			DorvaDex.AbstractManagers.Popup.CloseAllPopups();
 			Run(0.5f);
 
-			Tap(EmptyLot);
+			Tap(Building(EmptyLot));
 			Assert.False(Building(HQ).IsHighlighted);
 			Do("HideoutSelectionUI.SpecialSelected");
 			EmptyRoomPopup build = Open<EmptyRoomPopup>();
@@ -135,11 +76,12 @@ namespace Tests {
 
 		[Fact]
 		public void BuildingOnAnEmptyLotStartsItsConstruction() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 			long cash = Managers.Inventory.GetNumUserItem(3);
 
-			Tap(EmptyLot);
-			Tap(EmptyLot);
+			Tap(Building(EmptyLot));
+			Tap(Building(EmptyLot));
 			Open<EmptyRoomPopup>();
 			Do("BuildingElement.OnSelected");
 			Do("CostDetail.OnActionButtonPressed");
@@ -157,13 +99,14 @@ namespace Tests {
 
 		[Fact]
 		public void BuildNowSpendsCoinsAndPlacesTheBuilding() {
-			Boot();
-			Server.SetReply("startBuilding", DataReply("rushUserTask"));
+			BootToHideout();
+			RunUntilBuildingsShown();
+			Server.SetReply("startBuilding", Server.Reply("rushUserTask"));
 			long coins = Managers.Inventory.GetNumUserItem(4);
 			long price = Managers.Task.GetCostForSpeedUp(600);
 
-			Tap(EmptyLot);
-			Tap(EmptyLot);
+			Tap(Building(EmptyLot));
+			Tap(Building(EmptyLot));
 			Open<EmptyRoomPopup>();
 			Do("BuildingElement.OnSelected");
 			Do("CostDetail.OnFinishButtonPressed");
@@ -177,10 +120,11 @@ namespace Tests {
 
 		[Fact]
 		public void UpgradingABuildingStartsItsUpgrade() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 			long cash = Managers.Inventory.GetNumUserItem(3);
 
-			Tap(HQ);
+			Tap(Building(HQ));
 			Do("HideoutSelectionUI.UpgradeSelected");
 			Open<BuildingUpgradePopup>();
 			Do("CostDetail.OnActionButtonPressed");
@@ -197,14 +141,15 @@ namespace Tests {
 
 		[Fact]
 		public void UpgradeNowSpendsCoinsAndRaisesTheLevel() {
-			Boot();
-			JObject upgraded = DataReply("init");
+			BootToHideout();
+			RunUntilBuildingsShown();
+			JObject upgraded = Server.Reply("init");
 			Cell(upgraded, HQ)["level"] = 2;
 			Server.SetReply("startUpgradeBuilding", new JObject { ["user_buildings"] = upgraded["user_buildings"] });
 			long coins = Managers.Inventory.GetNumUserItem(4);
 
-			Tap(HQ);
-			Tap(HQ);
+			Tap(Building(HQ));
+			Tap(Building(HQ));
 			Open<BuildingUpgradePopup>();
 			Do("CostDetail.OnFinishButtonPressed");
 			RunUntilCalled("startUpgradeBuilding");
@@ -217,10 +162,11 @@ namespace Tests {
 		}
 		[Fact]
 		public void AnUnmetRequirementRefusesTheUpgradeAndLeadsToWhereItIsMet() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 
-			Tap(ScrapYard);
-			Tap(ScrapYard);
+			Tap(Building(ScrapYard));
+			Tap(Building(ScrapYard));
 			Open<BuildingUpgradePopup>();
 			Do("CostDetail.OnActionButtonPressed");
 			ConfirmPopup confirm = Open<ConfirmPopup>();
@@ -239,8 +185,8 @@ namespace Tests {
 
 		/// <summary>The power generator's next level costs more cash than the player holds: the refusal leads to buying the shortfall.</summary>
 		PurchaseResourcesPopup OpenShortfallPurchase() {
-			Tap(PowerGenerator);
-			Tap(PowerGenerator);
+			Tap(Building(PowerGenerator));
+			Tap(Building(PowerGenerator));
 			Open<BuildingUpgradePopup>();
 			Do("CostDetail.OnActionButtonPressed");
 			Open<ConfirmPopup>();
@@ -250,7 +196,8 @@ namespace Tests {
 
 		[Fact]
 		public void MissingResourcesAreBoughtWithGems() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 			long shortfall = 1000 - Managers.Inventory.GetNumUserItem(3);
 
 			PurchaseResourcesPopup popup = OpenShortfallPurchase();
@@ -267,7 +214,8 @@ namespace Tests {
 
 		[Fact]
 		public void BuyingWithTooFewGemsIsRefusedAndPointsToTheGemStore() {
-			Boot(init => UserItem(init, 4)["quantity"] = 1);
+			BootToHideout(init => UserItem(init, 4)["quantity"] = 1);
+			RunUntilBuildingsShown();
 
 			PurchaseResourcesPopup popup = OpenShortfallPurchase();
 			Do("PurchaseResourcesPopup.OnBuyTapped");
@@ -282,7 +230,8 @@ namespace Tests {
 		[Fact]
 		public void ATaskBarOpensTheSpeedUpThatRushesItOrUsesABoost() {
 			long end = Now + 7200;
-			Boot(init => init["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, end)));
+			BootToHideout(init => init["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, end)));
+			RunUntilBuildingsShown();
 			Server.SetReply("speedUpUserTask", new JObject { ["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, end - 3600)) });
 			Assert.True(Building(EmptyLot).BuildingUI.ConstructionGroup.activeSelf);
 
@@ -311,7 +260,8 @@ namespace Tests {
 		public void AFinishedTaskCompletesByItselfAndOneWithinTheFreeTimeIsRushedAtOnce() {
 			JObject almostDone = ConstructionTask(8, EmptyLot, 101, Now - 600, Now + 120);
 			Server.SetReply("completeUserTask", new JObject { ["user_tasks"] = new JArray(almostDone) });
-			Boot(init => init["user_tasks"] = new JArray(ConstructionTask(9, HQ, 100, Now - 3600, Now - 10), almostDone));
+			BootToHideout(init => init["user_tasks"] = new JArray(ConstructionTask(9, HQ, 100, Now - 3600, Now - 10), almostDone));
+			RunUntilBuildingsShown();
 
 			RunUntilCalled("completeUserTask");
 			Assert.Equal("9", Sent("completeUserTask")["task_index"].ToString());
@@ -326,10 +276,11 @@ namespace Tests {
 
 		[Fact]
 		public void RushingWithTooFewCoinsOpensTheCoinPurchaseAndSendsNothing() {
-			Boot(init => {
+			BootToHideout(init => {
 				init["user_tasks"] = new JArray(ConstructionTask(7, EmptyLot, 101, Now - 600, Now + 100 * 24 * 3600));
 				UserItem(init, 4)["quantity"] = 5;
 			});
+			RunUntilBuildingsShown();
 
 			Do("HideoutProgressElement.Tapped");
 			Open<SpeedUpPopup>();
@@ -344,20 +295,21 @@ namespace Tests {
 
 		[Fact]
 		public void TappingAGeneratorCollectsTheStockGrownSinceItsLastUpdate() {
-			Boot(init => Cell(init, ScrapYard)["last_update_time"] = Now - 1800);
+			BootToHideout(init => Cell(init, ScrapYard)["last_update_time"] = Now - 1800);
+			RunUntilBuildingsShown();
 			long scrap = Managers.Inventory.GetNumUserItem(2);
 			long stock = Building(ScrapYard).Cell.GetCurrentItemAmount();
 			Assert.InRange(stock, 30, 40);
 			HideoutGeneratorItem bubble = Object.FindObjectOfType<HideoutGeneratorItem>();
 			Assert.Equal(stock.ToString("N0"), bubble.GetComponentInChildren<TMP_Text>(true).text);
 
-			Tap(ScrapYard);
+			Tap(Building(ScrapYard));
 			RunUntilCalled("claimBuildingResources");
 			Assert.Equal("1", Sent("claimBuildingResources")["cell_id"].ToString());
 			Assert.Equal(scrap + stock, Managers.Inventory.GetNumUserItem(2));
 			Assert.Equal(0, Building(ScrapYard).Cell.GetCurrentItemAmount());
 
-			Tap(ScrapYard);
+			Tap(Building(ScrapYard));
 			Run(0.5f);
 			Assert.Equal(1, CallCount("claimBuildingResources"));
 			Assert.Equal(scrap + stock, Managers.Inventory.GetNumUserItem(2));
@@ -365,14 +317,15 @@ namespace Tests {
 
 		[Fact]
 		public void ACollectionIsCutToTheFreeStorageAndTheRestStaysInTheBuilding() {
-			Boot(init => {
+			BootToHideout(init => {
 				Cell(init, ScrapYard)["last_update_time"] = Now - 1800;
 				init["user_data"]["resource_capacity"] = new JArray(new JObject { ["item_id"] = 2, ["quantity"] = 60 });
 				UserItem(init, 2)["quantity"] = 50;
 			});
+			RunUntilBuildingsShown();
 			long stock = Building(ScrapYard).Cell.GetCurrentItemAmount();
 
-			Tap(ScrapYard);
+			Tap(Building(ScrapYard));
 			RunUntilCalled("claimBuildingResources");
 
 			Assert.Equal(60, Managers.Inventory.GetNumUserItem(2));
@@ -381,7 +334,8 @@ namespace Tests {
 
 		[Fact]
 		public void TheHUDButtonsReachTheOtherFeatures() {
-			Boot();
+			BootToHideout();
+			RunUntilBuildingsShown();
 			var popups = new (string handler, Type popup)[] {
 				("GoToStore", typeof(StorePopup)), ("GoToQuests", typeof(QuestPopup)), ("GoToEditDeck", typeof(EditDeckPopup)),
 				("GoToMainMenu", typeof(SettingsPopup)), ("GoToRewards", typeof(SafesPopup)), ("GoToGuildScreen", typeof(GuildSearchPopup)),

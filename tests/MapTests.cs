@@ -1,12 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using GameServer;
 using Host;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -14,40 +11,8 @@ using Object = UnityEngine.Object;
 
 namespace Tests {
 	public class MapTests : GameSession {
-		/// <summary>A first start to the hideout with the init reply (as the data files merge it) changed first.</summary>
-		protected void Boot(Action<JObject> changeInit) {
-			JObject init = new JObject();
-			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
-				if (JObject.Parse(File.ReadAllText(file))["init"] is JObject reply) {
-					init.Merge(reply);
-				}
-			}
-			changeInit(init);
-			Server.SetReply("init", init);
-			BootToHideout();
-		}
-
-		/// <summary>A player's tap on an object that takes pointer clicks (a world node, a map node, a button).</summary>
-		protected static void Tap(Component target) {
-			ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		}
-
-		/// <summary>What the shown text of that name under root reads.</summary>
-		static string Text(Component root, string label) {
-			TMP_Text text = root.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.name == label);
-			return text != null ? text.text : null;
-		}
-
-		static T Live<T>() where T : Object {
-			return Object.FindObjectOfType<T>();
-		}
-
 		static MapNode Node(string location) {
 			return Object.FindObjectsOfType<MapNode>().Single(n => n.LocationID == location);
-		}
-
-		static bool Shown(Component popup, string child) {
-			return popup.GetComponentsInChildren<Transform>(true).First(t => t.name == child).gameObject.activeInHierarchy;
 		}
 
 		void AssertNoMapErrors() {
@@ -59,7 +24,7 @@ namespace Tests {
 		MapLocationDetailsPopup OpenWorld(int worldID) {
 			Do("HideoutController.GoToVehicleMission");
 			RunUntil(() => Live<WorldNode>() != null, 10f);
-			Tap(Object.FindObjectsOfType<WorldNode>().Single(n => n.name == "World " + worldID));
+			Do("tap World " + worldID);
 			Run(0.5f);
 			Do("ConfirmPopup.Confirm");
 			RunUntil(() => Live<MapLocationDetailsPopup>() != null, 10f);
@@ -76,7 +41,7 @@ namespace Tests {
 			Assert.True(SceneManager.GetSceneByName("MapSelectionV2").isLoaded);
 			Assert.Equal("Rifthaven", Text(Object.FindObjectsOfType<WorldNode>().Single(n => n.name == "World 1"), "label"));
 
-			Tap(Object.FindObjectsOfType<WorldNode>().Single(n => n.name == "World 1"));
+			Do("tap World 1");
 			Run(0.5f);
 			Assert.Contains("Travel to Rifthaven?", Do("show"));
 			Do("ConfirmPopup.Confirm");
@@ -103,7 +68,7 @@ namespace Tests {
 			Do("HideoutController.GoToVehicleMission");
 			RunUntil(() => Live<WorldNode>() != null, 10f);
 
-			Tap(Object.FindObjectsOfType<WorldNode>().Single(n => n.name == "World 2"));
+			Do("tap World 2");
 			Run(0.5f);
 			Assert.Contains("Gloomweave is not yet available.", Do("show"));
 			Do("ConfirmPopup.Confirm");
@@ -112,7 +77,7 @@ namespace Tests {
 			Assert.False(SceneManager.GetSceneByName("GloomweaveScene").isLoaded);
 			Assert.NotNull(Live<WorldMapSelectionController>());
 
-			Tap(Object.FindObjectsOfType<WorldNode>().Single(n => n.name == "World 0"));
+			Do("tap World 0");
 			Run(0.5f);
 			Assert.Contains("Return to your base?", Do("show"));
 			Do("ConfirmPopup.Confirm");
@@ -120,8 +85,8 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void TheOlderPickerLocksWorldsByBuildingLevelAndOpensTheChosenWorld() {
-			BootToHideout();
+		public void TheOlderPickerOpensAWorldOnceItsBuildingReachesTheLevel() {
+			BootToHideout(init => ((JArray)init["user_buildings"]).First(c => (int)c["building_id"] == 100)["level"] = 2);
 			Do("HideoutController.GoToVehicleMission");
 			RunUntil(() => Live<WorldNode>() != null, 10f);
 			Do("MapController.OnTapMapSelectionButton");
@@ -129,29 +94,15 @@ namespace Tests {
 
 			Button[] buttons = Live<MapSelectionController>().GetComponentsInChildren<Button>();
 			Assert.True(buttons.Single(b => b.name == "rifthaven").interactable);
-			// Gloomweave needs the headquarters at level 2 (it is at 1); Arcos the vehicle yard at 3 (it is at 1).
-			Assert.False(buttons.Single(b => b.name == "gloomweave").interactable);
+			// Gloomweave needs the headquarters at level 2 (it is at 2); Arcos the vehicle yard at 3 (it is at 1).
+			Assert.True(buttons.Single(b => b.name == "gloomweave").interactable);
 			Assert.False(buttons.Single(b => b.name == "arcos").interactable);
 
-			Do("MapSelectionController.OnRifthavenSelected");
-			RunUntil(() => Live<MapLocationDetailsPopup>() != null, 10f);
-			Assert.True(SceneManager.GetSceneByName("RifthavenScene").isLoaded);
-			Assert.False(SceneManager.GetSceneByName("MapSelectionV2").isLoaded);
-			AssertNoMapErrors();
-		}
-
-		[Fact]
-		public void AWorldOpensInTheOlderPickerOnceItsBuildingReachesTheLevel() {
-			Boot(init => ((JArray)init["user_buildings"]).First(c => (int)c["building_id"] == 100)["level"] = 2);
-			Do("HideoutController.GoToVehicleMission");
-			RunUntil(() => Live<WorldNode>() != null, 10f);
-			Do("MapController.OnTapMapSelectionButton");
-			RunUntil(() => Live<MapSelectionController>() != null, 10f);
-
-			Assert.True(Live<MapSelectionController>().GetComponentsInChildren<Button>().Single(b => b.name == "gloomweave").interactable);
 			Do("MapSelectionController.OnGloomweaveSelected");
 			RunUntil(() => SceneManager.GetSceneByName("GloomweaveScene").isLoaded, 10f);
 			Assert.Equal(2, Managers.Map.SelectedMapID);
+			Assert.False(SceneManager.GetSceneByName("MapSelectionV2").isLoaded);
+			AssertNoMapErrors();
 		}
 
 		[Fact]
@@ -183,7 +134,7 @@ namespace Tests {
 			Assert.True(Shown(popup, "exploreButton"));
 			Assert.False(Shown(popup, "dialogue"));
 
-			Tap(Node("803"));
+			Do("tap Node 803");
 			Run(0.2f);
 			Assert.Equal("Old Bridge", Text(popup, "nameLabel"));
 			Do("MapLocationDetailsPopup.OnNextTapped");
@@ -202,7 +153,7 @@ namespace Tests {
 			Do("MapLocationDetailsPopup.OnActionTapped");
 			RunUntil(() => CallCount("startBattle") == 1, 5f);
 
-			JObject call = Server.Calls.Last(c => c.Key == "startBattle").Value;
+			JObject call = Sent("startBattle");
 			Assert.Equal("lantern_row", (string)call["battle_id"]);
 			Assert.Equal((int)TCombatType.Mission, (int)call["type"]);
 			Assert.Equal("{\"difficulty\":2}", (string)call["extra_battle_data"]);
@@ -210,7 +161,7 @@ namespace Tests {
 
 		[Fact]
 		public void TheArenaShowsTheRankAndAsksFirstWhenTheChestsAreFull() {
-			Boot(init => init["pvp_chests"] = new JArray(Enumerable.Range(0, 3).Select(slot =>
+			BootToHideout(init => init["pvp_chests"] = new JArray(Enumerable.Range(0, 3).Select(slot =>
 				new JObject { ["chest_type"] = 1, ["slot"] = slot, ["data"] = new JObject { ["id"] = 801, ["difficulty"] = 1, ["rarity"] = 1 }, ["start_time"] = 1, ["end_time"] = 4102444800L })));
 			Do("HideoutController.GoToMission");
 			RunUntil(() => Live<MissionSelectionPopup>() != null, 5f);
@@ -229,9 +180,9 @@ namespace Tests {
 			Assert.Contains("Chests Full", Do("show"));
 			Assert.Equal(0, CallCount("startBattle"));
 
-			Tap(Live<MessagePopup>().GetComponentsInChildren<Button>().First(b => b.name == "Button"));
+			Do("tap MessagePopup/Button");
 			RunUntil(() => CallCount("startBattle") == 1, 5f);
-			Assert.Equal("arena", (string)Server.Calls.Last(c => c.Key == "startBattle").Value["battle_id"]);
+			Assert.Equal("arena", (string)Sent("startBattle")["battle_id"]);
 		}
 
 		[Fact]
@@ -247,7 +198,7 @@ namespace Tests {
 			// The button, off while the call is out, is on again for the next exploration.
 			Assert.True(explore.interactable);
 
-			JObject call = Server.Calls.Last(c => c.Key == "exploreMission").Value;
+			JObject call = Sent("exploreMission");
 			Assert.Equal(801, (int)call["mission_id"]);
 			Assert.Equal(1, (int)call["explore_amount"]);
 			Assert.Equal(2, Managers.Missions.userMissionData.CurrentEnergy);

@@ -26,8 +26,7 @@ namespace Tests {
 			Server.SetReply("switchCombatMode", new JObject { ["result_message"] = new JArray("Mode changed") });
 			Do("HideoutController.GoToMainMenu");
 			Do("SettingsPopup.OnToggleTacticsCombatTapped");
-			RunUntil(() => CallCount("switchCombatMode") == 1);
-			Run(0.5f);
+			RunUntilCalled("switchCombatMode");
 
 			Assert.Contains("Mode changed", Do("show"));
 			Assert.Equal(CombatMode.Tactics, Managers.Combat.GetCombatMode());
@@ -69,7 +68,7 @@ namespace Tests {
 
 			Application.Quit();
 			EngineLoop.Frame();
-			Assert.Equal("session_ends", Server.Calls.Last(c => c.Key == "recordEvent").Value["category"].ToString());
+			Assert.Equal("session_ends", Sent("recordEvent")["category"].ToString());
 		}
 
 		[Fact]
@@ -102,7 +101,7 @@ namespace Tests {
 			EngineLoop.QuitRequested = false;
 			Managers.ForceRestartGame();
 			RunUntil(() => CallCount("init") == 2);
-			Assert.Equal("2002", Server.Calls.Last(c => c.Key == "init").Value["user_id"].ToString());
+			Assert.Equal("2002", Sent("init")["user_id"].ToString());
 		}
 
 		[Fact]
@@ -116,6 +115,29 @@ namespace Tests {
 			Assert.Equal(0, PlayerPrefs.GetInt("quality_setting"));
 			Assert.Equal(0, QualitySettings.GetQualityLevel());
 			QualitySettings.SetQualityLevel(level);
+		}
+
+		[Fact]
+		public void AQuestsTutorialIsReadLineByLineAndReportedWithTheNextCall() {
+			BootToHideout();
+			Do("QuestElement:Champion.OnCollectTapped");
+			RunUntil(() => DialogueShows("The headquarters runs"));
+
+			Run(1f);
+			Do("DialoguePopup.OnTap");
+			RunUntil(() => DialogueShows("Tap it to upgrade"));
+			Run(1f);
+			Do("DialoguePopup.OnTap");
+			RunUntil(() => !Object.FindObjectOfType<DialogueController>().IsDialogueActive);
+
+			Do("HideoutController.GoToStore");
+			RunUntil(() => Server.Calls.Any(c => c.Value["tutorial_analytics"] != null));
+			Assert.Contains("Completed", Server.Calls.Last(c => c.Value["tutorial_analytics"] != null).Value["tutorial_analytics"].ToString());
+		}
+
+		static bool DialogueShows(string text) {
+			DialogueController dialogue = Object.FindObjectOfType<DialogueController>();
+			return dialogue != null && dialogue.IsDialogueActive && dialogue.GetComponentsInChildren<TMPro.TMP_Text>().Any(label => label.text.Contains(text));
 		}
 	}
 }

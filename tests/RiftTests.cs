@@ -1,29 +1,16 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Tests {
 	public class RiftTests : GameSession {
-		/// <summary>A reply document of the rift's data file.</summary>
-		static JObject RiftReply(string call) {
-			return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(StandInServer.DefaultDataFolder, "rift.json")))[call];
-		}
-
-		static long Now {
-			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
-		}
-
 		/// <summary>Ship 1 of the data file, out to the Timber Outpost (3, 2) on the given times.</summary>
-		static JObject ShipOut(long launch, long arrival, long back) {
-			JObject ship = (JObject)RiftReply("init")["user_vehicle_data"][0].DeepClone();
+		JObject ShipOut(long launch, long arrival, long back) {
+			JObject ship = (JObject)DataShip(0);
 			ship["launch_time"] = launch;
 			ship["arrival_time"] = arrival;
 			ship["return_time"] = back;
@@ -33,14 +20,14 @@ namespace Tests {
 		}
 
 		/// <summary>The map's reply with the ships given in place of the player's own.</summary>
-		static JObject MapWithShips(params JToken[] ships) {
-			JObject reply = RiftReply("getRiftMap");
+		JObject MapWithShips(params JToken[] ships) {
+			JObject reply = Server.Reply("getRiftMap");
 			reply["user_vehicle_data"] = new JArray(ships);
 			return reply;
 		}
 
-		static JToken DataShip(int index) {
-			return RiftReply("init")["user_vehicle_data"][index].DeepClone();
+		JToken DataShip(int index) {
+			return Server.Reply("init")["user_vehicle_data"][index];
 		}
 
 		void OpenRiftMap() {
@@ -60,17 +47,9 @@ namespace Tests {
 		/// <summary>Taps the hideout's vehicle yard and its special button.</summary>
 		void OpenYard() {
 			RunUntil(() => Object.FindObjectsOfType<HideoutBuilding>().Any(b => b.Building != null && b.Building.ID == 301));
-			HideoutBuilding yard = Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Building != null && b.Building.ID == 301);
-			ExecuteEvents.Execute(yard.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			Tap(Object.FindObjectsOfType<HideoutBuilding>().First(b => b.Building != null && b.Building.ID == 301));
 			Do("HideoutSelectionUI.SpecialSelected");
 			Run(0.5f);
-		}
-
-		/// <summary>Taps the yard's row that shows the text.</summary>
-		void TapRow(string text) {
-			UserVehicleElement row = Object.FindObjectsOfType<UserVehicleElement>().First(r => r.GetComponentsInChildren<TMP_Text>().Any(l => l.text != null && l.text.Contains(text)));
-			ExecuteEvents.Execute(row.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			Run(0.2f);
 		}
 
 		/// <summary>From the rift map: the outpost's launch button, ship 1 in the yard, the launch preparation.</summary>
@@ -88,10 +67,6 @@ namespace Tests {
 			Do("SynSlider.SetValueWithoutNotify " + value);
 			Do("VehicleInventoryElement.OnSliderValueChanged");
 			Do("VehicleInventoryElement.OnSliderEndDrag");
-		}
-
-		JObject LastCall(string call) {
-			return Server.Calls.Last(c => c.Key == call).Value;
 		}
 
 		static Transform ShipModelOf(RiftMapPath path) {
@@ -116,7 +91,7 @@ namespace Tests {
 			RunUntil(() => LabelTexts().Contains("Far Outpost"));
 			Run(1f);
 
-			JObject fetch = LastCall("getRiftMapData");
+			JObject fetch = Sent("getRiftMapData");
 			Assert.Equal(1, CallCount("getRiftMapData"));
 			Assert.Equal("15", fetch["x_max"].ToString());
 			Assert.Equal("-5", fetch["x_min"].ToString());
@@ -125,7 +100,7 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void ANodeShowsItsDetailsAndAnotherPlayersBaseCanBeVisited() {
+		public void ANodeShowsAnOutpostsDetailsOrAnotherPlayersBase() {
 			BootToHideout();
 			OpenRiftMap();
 
@@ -139,17 +114,6 @@ namespace Tests {
 
 			Do("RiftMapNodeLabel:Vexa.OnTapped");
 			Assert.Contains("Vexa's Base", Do("show"));
-			Do("RiftNodePopup.OnButtonTapped");
-			RunUntil(() => Managers.Display.CurrentScreen == TScreen.PlayerBase);
-			Assert.Equal("2002", LastCall("getPlayerBaseData")["target_user_id"].ToString());
-			Assert.Equal("Vexa", Managers.RiftMap.PlayerName);
-			Assert.Equal(3, Managers.RiftMap.PlayerCells.Count);
-
-			Do("PlayerBaseViewController.OnBackTapped");
-			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap && Labels().Length >= 3);
-			Assert.Null(Managers.RiftMap.PlayerCells);
-			Assert.Equal(1, CallCount("getRiftMap"));
-			Assert.Equal(3, Object.FindObjectsOfType<RiftMapNode>().Length);
 			Assert.Empty(Errors);
 		}
 
@@ -168,7 +132,7 @@ namespace Tests {
 			Assert.Contains("LaunchLabel: INFO", yard);
 			Assert.DoesNotContain("CLAIM", yard);
 
-			TapRow("Sweet Pine");
+			Do("tap UserVehicleElement:Sweet Pine");
 			Assert.Contains("ClaimLabel: CLAIM", Do("show"));
 			Assert.Empty(Errors);
 		}
@@ -188,10 +152,9 @@ namespace Tests {
 			Do("type S.S. Rift Runner");
 			Do("ShipDetailPopup.SetVehicleName \"S.S. Rift Runner\"");
 			Do("CostDetail:Wood.OnActionButtonPressed");
-			RunUntil(() => CallCount("buildUserVehicle") == 1);
-			Run(0.5f);
+			RunUntilCalled("buildUserVehicle");
 
-			JObject build = LastCall("buildUserVehicle");
+			JObject build = Sent("buildUserVehicle");
 			Assert.Equal("S.S. Rift Runner", build["vehicle_name"].ToString());
 			Assert.Equal("1", build["hull_id"].ToString());
 			Assert.Null(Object.FindObjectOfType<ShipDetailPopup>());
@@ -229,9 +192,9 @@ namespace Tests {
 			RunUntil(() => CallCount("startUpgradeUserVehicle") == 1 && CallCount("renameUserVehicle") == 1);
 			Run(0.5f);
 
-			Assert.Equal("1", LastCall("startUpgradeUserVehicle")["vehicle_index"].ToString());
-			Assert.Equal("S.S. Old Oak", LastCall("renameUserVehicle")["new_vehicle_name"].ToString());
-			Assert.Equal("1", LastCall("renameUserVehicle")["vehicle_index"].ToString());
+			Assert.Equal("1", Sent("startUpgradeUserVehicle")["vehicle_index"].ToString());
+			Assert.Equal("S.S. Old Oak", Sent("renameUserVehicle")["new_vehicle_name"].ToString());
+			Assert.Equal("1", Sent("renameUserVehicle")["vehicle_index"].ToString());
 			Assert.NotNull(VehicleYardSlotData.GetAssociatedTask(1));
 			Assert.Empty(Errors);
 		}
@@ -246,7 +209,7 @@ namespace Tests {
 			string name = Object.FindObjectOfType<ShipDetailPopup>().GetComponentInChildren<TMP_InputField>().text;
 			Do("CostDetail:Wood.OnFinishButtonPressed");
 			RunUntil(() => Managers.Vehicle.UserVehicles.Count == 3);
-			Assert.Equal(name, LastCall("buildUserVehicleImmediate")["vehicle_name"].ToString());
+			Assert.Equal(name, Sent("buildUserVehicleImmediate")["vehicle_name"].ToString());
 			Assert.Equal(stone - 1, Managers.Inventory.GetNumUserItem(4));
 
 			OpenYard();
@@ -255,7 +218,7 @@ namespace Tests {
 			Run(0.5f);
 			Do("CostDetail:02:00:00.OnFinishButtonPressed");
 			RunUntil(() => Managers.Vehicle.GetUserVehicle(1).Level == 2);
-			Assert.Equal("1", LastCall("upgradeVehicleImmediate")["vehicle_index"].ToString());
+			Assert.Equal("1", Sent("upgradeVehicleImmediate")["vehicle_index"].ToString());
 			Assert.Equal(stone - 3, Managers.Inventory.GetNumUserItem(4));
 			Assert.Equal(0, CallCount("buildUserVehicle") + CallCount("startUpgradeUserVehicle"));
 			Assert.Empty(Errors);
@@ -276,10 +239,10 @@ namespace Tests {
 			Do("LaunchPrepPopup.OnLaunchTapped");
 			RunUntil(() => Object.FindObjectOfType<RiftMapPath>() != null);
 
-			JObject loadout = LastCall("setVehicleLoadout");
+			JObject loadout = Sent("setVehicleLoadout");
 			Assert.Equal("1", loadout["vehicle_index"].ToString());
 			Assert.Contains(loadout["equipment"], e => e["vehicle_equipment_id"].ToString() == "501" && e["charge"].ToString() == "8");
-			JObject send = LastCall("sendVehicleToDestination");
+			JObject send = Sent("sendVehicleToDestination");
 			Assert.Equal("3", send["x"].ToString());
 			Assert.Equal("2", send["y"].ToString());
 			RiftMapPath path = Object.FindObjectOfType<RiftMapPath>();
@@ -327,10 +290,8 @@ namespace Tests {
 			Server.SetReply("getRiftMap", MapWithShips(ShipOut(now - 60, now + 60, now + 180), DataShip(1)));
 			BootToHideout();
 			OpenRiftMap();
-			RunUntil(() => Object.FindObjectOfType<RiftMapPath>() != null);
-			Run(0.5f);
+			RiftMapPath path = Open<RiftMapPath>();
 
-			RiftMapPath path = Object.FindObjectOfType<RiftMapPath>();
 			Vector3 ship = ShipModelOf(path).position;
 			Assert.InRange(ship.x, 20f, 40f);
 			Assert.InRange(ship.z, 13f, 27f);
@@ -345,7 +306,7 @@ namespace Tests {
 			RunUntil(() => path.PathData.IsReturning);
 			Run(0.5f);
 
-			Assert.Equal("1", LastCall("recallVehicleToHome")["vehicle_index"].ToString());
+			Assert.Equal("1", Sent("recallVehicleToHome")["vehicle_index"].ToString());
 			Assert.Equal(Vector3.zero, path.PathData.To);
 			Assert.InRange(path.PathData.EndTime - Now, 50, 70);
 			Labels().Last().OnTapped();
@@ -392,13 +353,12 @@ namespace Tests {
 			Do("VehicleCombatToast.OnTapView");
 			Run(0.5f);
 			Assert.False(toast.ToastVisable);
-			TapRow("Sweet Pine");
+			Do("tap UserVehicleElement:Sweet Pine");
 			Assert.Contains("ClaimLabel: VIEW_BATTLE", Do("show"));
 			Do("VehicleYardPopup.OnVeiwResults");
-			RunUntil(() => Object.FindObjectOfType<BattleResultsPopup>() != null);
-			Run(0.5f);
+			Open<BattleResultsPopup>();
 
-			Assert.Equal("2", LastCall("claimVehicleCargo")["vehicle_index"].ToString());
+			Assert.Equal("2", Sent("claimVehicleCargo")["vehicle_index"].ToString());
 			Assert.Equal(TScreen.RiftMap, Managers.Display.CurrentScreen);
 			string results = Do("show");
 			Assert.Contains("RemainingChargeLabel: 5", results);
@@ -411,10 +371,10 @@ namespace Tests {
 			BootToHideout();
 			long wood = Managers.Inventory.GetNumUserItem(3);
 			OpenYard();
-			TapRow("Sweet Pine");
+			Do("tap UserVehicleElement:Sweet Pine");
 			Do("VehicleYardPopup.OnClaim");
 			RunUntil(() => Object.FindObjectOfType<VSPopup>() != null);
-			Assert.Equal("2", LastCall("claimVehicleCargo")["vehicle_index"].ToString());
+			Assert.Equal("2", Sent("claimVehicleCargo")["vehicle_index"].ToString());
 			Assert.Equal(wood + 40, Managers.Inventory.GetNumUserItem(3));
 
 			RunUntil(() => Object.FindObjectOfType<VSPopup>() == null);
@@ -441,15 +401,12 @@ namespace Tests {
 				["mail_id"] = 501, ["mail_type"] = 4, ["status"] = 1, ["title"] = "Ship battle", ["time"] = 1700000300, ["battle_id"] = "rift-battle-1"
 			}) });
 			BootToHideout();
-			Do("HideoutController.GoToMainMenu");
-			Run(0.5f);
-			Do("MenuItemElement:Mailbox.OnTapped");
-			RunUntil(() => CallCount("getMailMessages") > 0);
-			Run(0.5f);
+			OpenMailbox();
+			Assert.True(Shown(Live<MailContentDetail>(), "ViewButton"));
 			Do("MailboxPopup.OnViewButtonPressed");
 			RunUntil(() => Object.FindObjectOfType<BattleResultsPopup>() != null, 30f);
 
-			Assert.Equal("rift-battle-1", LastCall("getVehicleBattleDataByUUID")["battle_uuid"].ToString());
+			Assert.Equal("rift-battle-1", Sent("getVehicleBattleDataByUUID")["battle_uuid"].ToString());
 			Assert.Equal(3, Object.FindObjectsOfType<CombatLogItem>().Length);
 			Do("BattleResultsPopup.OnClose");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap);

@@ -1,15 +1,11 @@
-using System.IO;
 using System.Linq;
 using ELVONO;
 using ELVONO.Actions;
 using ELVONO.ELVONOEnum;
 using ELVONO.UI.Components;
 using ELVONO.UI.Core;
-using GameServer;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -19,39 +15,18 @@ namespace Tests {
 			ELVONOStandIn.Reset();
 		}
 
-		/// <summary>A reply document of the server stand-in's social data, to change before setting it.</summary>
-		protected static JObject DataReply(string call) {
-			return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(StandInServer.DefaultDataFolder, "social.json")))[call];
-		}
-
-		/// <summary>Taps the named button of the list row of type T that shows the text.</summary>
-		protected void TapRow<T>(string text, string button) where T : Component {
-			T row = Object.FindObjectsOfType<T>().First(r => r.GetComponentsInChildren<TMP_Text>().Any(l => l.text != null && l.text.Contains(text)));
-			GameObject target = row.GetComponentsInChildren<Transform>().First(t => t.name == button).gameObject;
-			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		}
-
-		static bool Shown(Component owner, string child) {
-			return owner.GetComponentsInChildren<Transform>(true).First(t => t.name == child).gameObject.activeInHierarchy;
-		}
-
 		static string Arg(JObject args, string name) {
 			return args[name].ToString();
 		}
 
-		JObject LastCall(string call) {
-			return Server.Calls.Last(c => c.Key == call).Value;
-		}
-
 		void OpenGuild() {
 			Do("HideoutController.GoToGuildScreen");
-			RunUntil(() => CallCount("getRecruitingGuilds") > 0);
-			Run(0.5f);
+			RunUntilCalled("getRecruitingGuilds");
 		}
 
 		void JoinIronFists() {
 			OpenGuild();
-			TapRow<GuildElement>("Iron Fists", "View");
+			Do("tap GuildElement:Iron Fists/View");
 			RunUntil(() => Object.FindObjectOfType<GuildPopup>() != null);
 			Do("GuildPopup.OnJoin");
 			RunUntil(() => Managers.Guild.IsInGuild);
@@ -64,8 +39,7 @@ namespace Tests {
 			Run(0.5f);
 			Do("type @NameField " + name);
 			Do("tap CreateGroup");
-			RunUntil(() => Object.FindObjectOfType<GuildPopup>() != null);
-			Run(0.5f);
+			Open<GuildPopup>();
 		}
 
 		[Fact]
@@ -76,11 +50,9 @@ namespace Tests {
 			Assert.Contains("Night Owls", search);
 			Assert.Contains("Sky Raiders", search);
 
-			TapRow<GuildElement>("Iron Fists", "View");
-			RunUntil(() => Object.FindObjectOfType<GuildPopup>() != null);
-			Run(0.5f);
-			Assert.Equal("701", Arg(LastCall("getGuildData"), "guild_id"));
-			GuildPopup popup = Object.FindObjectOfType<GuildPopup>();
+			Do("tap GuildElement:Iron Fists/View");
+			GuildPopup popup = Open<GuildPopup>();
+			Assert.Equal("701", Arg(Sent("getGuildData"), "guild_id"));
 			Assert.True(Shown(popup, "JoinButton"));
 			Assert.Contains("Fight hard, rest well.", Do("show"));
 
@@ -88,7 +60,7 @@ namespace Tests {
 			RunUntil(() => Managers.Guild.IsInGuild);
 			Run(0.5f);
 
-			Assert.Equal("701", Arg(LastCall("joinGuild"), "guild_id"));
+			Assert.Equal("701", Arg(Sent("joinGuild"), "guild_id"));
 			Assert.Contains("Player", Do("show"));
 			Assert.False(Shown(popup, "JoinButton"));
 			Assert.True(Shown(popup, "LeaveButton"));
@@ -103,22 +75,21 @@ namespace Tests {
 			Assert.True(Shown(hud, "GuildNotification"));
 			OpenGuild();
 			Assert.False(Shown(hud, "GuildNotification"));
-			TapRow<GuildElement>("Night Owls", "Decline");
-			RunUntil(() => CallCount("declineGuildInvite") == 1);
-			Run(0.5f);
-			Assert.Equal("702", Arg(LastCall("declineGuildInvite"), "guild_id"));
+			Do("tap GuildElement:Night Owls/Decline");
+			RunUntilCalled("declineGuildInvite");
+			Assert.Equal("702", Arg(Sent("declineGuildInvite"), "guild_id"));
 			Assert.Equal(0, CallCount("revokeGuildInvite"));
 			Assert.DoesNotContain("Night Owls", Do("show"));
 
-			Server.SetReply("getRecruitingGuilds", new JObject { ["guild_invites"] = DataReply("init")["guild_invites"] });
+			Server.SetReply("getRecruitingGuilds", new JObject { ["guild_invites"] = Server.Reply("init")["guild_invites"] });
 			Do("SynapsePopup.RequestClose");
 			Run(0.5f);
 			OpenGuild();
-			TapRow<GuildElement>("Night Owls", "Accept");
+			Do("tap GuildElement:Night Owls/Accept");
 			RunUntil(() => Managers.Guild.IsInGuild);
 			Run(0.5f);
 
-			Assert.Equal("702", Arg(LastCall("acceptGuildInvite"), "guild_id"));
+			Assert.Equal("702", Arg(Sent("acceptGuildInvite"), "guild_id"));
 			Assert.Null(Object.FindObjectOfType<GuildSearchPopup>());
 			Assert.Contains("We play at night.", Do("show"));
 		}
@@ -137,12 +108,11 @@ namespace Tests {
 
 			Do("type @NameField Dawn Patrol");
 			Do("tap CreateGroup");
-			RunUntil(() => Object.FindObjectOfType<GuildPopup>() != null);
-			Run(0.5f);
+			GuildPopup popup = Open<GuildPopup>();
 
-			Assert.Equal("Dawn Patrol", Arg(LastCall("createGuild"), "guild_name"));
+			Assert.Equal("Dawn Patrol", Arg(Sent("createGuild"), "guild_name"));
 			Assert.Null(Object.FindObjectOfType<GuildSearchPopup>());
-			Assert.True(Shown(Object.FindObjectOfType<GuildPopup>(), "EditButton"));
+			Assert.True(Shown(popup, "EditButton"));
 			Assert.Equal(GuildManager.GuildOffice.Leader, Managers.Guild.PlayersGuildRankData.PowerID);
 		}
 
@@ -154,8 +124,7 @@ namespace Tests {
 			Run(0.5f);
 			Assert.Contains("Iron Fists", Do("show"));
 			Do("ConfirmPopup.Confirm");
-			RunUntil(() => CallCount("leaveGuild") == 1);
-			Run(0.5f);
+			RunUntilCalled("leaveGuild");
 
 			Assert.False(Managers.Guild.IsInGuild);
 			Assert.Null(Object.FindObjectOfType<GuildPopup>());
@@ -173,7 +142,7 @@ namespace Tests {
 			Do("GuildManagementPopup.OnSaveSettings");
 			RunUntil(() => CallCount("setAllGuildSettings") == 1);
 
-			JObject args = LastCall("setAllGuildSettings");
+			JObject args = Sent("setAllGuildSettings");
 			Assert.Equal("All welcome", Arg(args, "text"));
 			Assert.Equal("1", Arg(args, "recruitment_status"));
 			Assert.Equal("1", Arg(args, "min_rating"));
@@ -193,52 +162,46 @@ namespace Tests {
 
 			Do("type @SearchField Max");
 			Do("GuildManagementPopup.OnSearch");
-			RunUntil(() => CallCount("getUsersLFG") == 1);
-			Run(0.5f);
-			Assert.Equal("Max", Arg(LastCall("getUsersLFG"), "name"));
+			RunUntilCalled("getUsersLFG");
+			Assert.Equal("Max", Arg(Sent("getUsersLFG"), "name"));
 			Assert.Contains("Zoe", Do("show"));
 
-			TapRow<GuildMemberElement>("Max", "Invite");
-			RunUntil(() => CallCount("sendGuildInvite") == 1);
-			Run(0.5f);
-			Assert.Equal("731", Arg(LastCall("sendGuildInvite"), "target_user_id"));
+			Do("tap GuildMemberElement:Max/Invite");
+			RunUntilCalled("sendGuildInvite");
+			Assert.Equal("731", Arg(Sent("sendGuildInvite"), "target_user_id"));
 			GuildManagementPopup popup = Object.FindObjectOfType<GuildManagementPopup>();
 			DataList invites = popup.GetComponentsInChildren<DataList>().First(l => l.name == "Invites");
 			Assert.Equal(1, invites.Count);
 
-			TapRow<GuildMemberElement>("Max", "Revoke");
-			RunUntil(() => CallCount("revokeGuildInvite") == 1);
-			Run(0.5f);
-			Assert.Equal("731", Arg(LastCall("revokeGuildInvite"), "target_user_id"));
+			Do("tap GuildMemberElement:Max/Revoke");
+			RunUntilCalled("revokeGuildInvite");
+			Assert.Equal("731", Arg(Sent("revokeGuildInvite"), "target_user_id"));
 			Assert.Equal(0, invites.Count);
 		}
 
 		[Fact]
 		public void AnOfficerViewsAMembersProfileAndSquadAndPromotesThem() {
-			JObject join = DataReply("joinGuild");
+			JObject join = Server.Reply("joinGuild");
 			join["guild"]["members"].First(m => (string)m["user_id"] == "1001")["member_role"] = 8;
 			Server.SetReply("joinGuild", join);
-			JObject promoted = DataReply("joinGuild");
+			JObject promoted = Server.Reply("joinGuild");
 			promoted["guild"]["members"].First(m => (string)m["user_id"] == "1001")["member_role"] = 8;
 			promoted["guild"]["members"].First(m => (string)m["user_id"] == "713")["member_role"] = 3;
 			Server.SetReply("promoteMember", promoted);
 			BootToHideout();
 			JoinIronFists();
 
-			TapRow<GuildMemberElement>("Rita", "View");
-			RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() != null);
-			Run(0.5f);
-			PlayerProfilePopup profile = Object.FindObjectOfType<PlayerProfilePopup>();
+			Do("tap GuildMemberElement:Rita/View");
+			PlayerProfilePopup profile = Open<PlayerProfilePopup>();
 			Assert.False(Shown(profile, "PromoteButton"));
 			Assert.False(Shown(profile, "KickButton"));
 			Do("PlayerProfilePopup.Close");
 			Run(0.5f);
 
-			TapRow<GuildMemberElement>("Kim", "View");
-			RunUntil(() => CallCount("getGuildMemberDeck") == 2);
-			Run(0.5f);
+			Do("tap GuildMemberElement:Kim/View");
+			RunUntilCalled("getGuildMemberDeck", 2);
 			profile = Object.FindObjectOfType<PlayerProfilePopup>();
-			Assert.Equal("713", Arg(LastCall("getGuildMemberDeck"), "target_user_id"));
+			Assert.Equal("713", Arg(Sent("getGuildMemberDeck"), "target_user_id"));
 			Assert.Equal(2, profile.GetComponentsInChildren<DataList>().First(l => l.name == "Squad").Count);
 			Assert.True(Shown(profile, "PromoteButton"));
 			Assert.False(Shown(profile, "DemoteButton"));
@@ -246,38 +209,34 @@ namespace Tests {
 			Assert.False(Shown(profile, "MakeLeaderButton"));
 
 			Do("PlayerProfilePopup.OnPromote");
-			RunUntil(() => CallCount("promoteMember") == 1);
-			Run(0.5f);
-			Assert.Equal("713", Arg(LastCall("promoteMember"), "target_user_id"));
+			RunUntilCalled("promoteMember");
+			Assert.Equal("713", Arg(Sent("promoteMember"), "target_user_id"));
 			Assert.Equal(GuildManager.GuildOffice.Veteran, profile.Member.Office);
 			Assert.True(Shown(profile, "DemoteButton"));
 		}
 
 		[Fact]
 		public void ALeaderWhoHandsOverTheLeadershipLosesTheLeadersActions() {
-			JObject handed = DataReply("createGuild");
+			JObject handed = Server.Reply("createGuild");
 			JArray members = (JArray)handed["guild"]["members"];
 			members[0]["member_role"] = 5;
 			members.Add(new JObject { ["user_id"] = "712", ["name"] = "Sam", ["level"] = 6, ["member_role"] = 10 });
-			JObject before = DataReply("createGuild");
+			JObject before = Server.Reply("createGuild");
 			((JArray)before["guild"]["members"]).Add(new JObject { ["user_id"] = "712", ["name"] = "Sam", ["level"] = 6, ["member_role"] = 5 });
 			Server.SetReply("createGuild", before);
 			Server.SetReply("assignGuildLeader", handed);
 			BootToHideout();
 			CreateGuild("Dawn Patrol");
 
-			TapRow<GuildMemberElement>("Sam", "View");
-			RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() != null);
-			Run(0.5f);
-			PlayerProfilePopup profile = Object.FindObjectOfType<PlayerProfilePopup>();
+			Do("tap GuildMemberElement:Sam/View");
+			PlayerProfilePopup profile = Open<PlayerProfilePopup>();
 			Assert.True(Shown(profile, "MakeLeaderButton"));
 			Do("PlayerProfilePopup.OnMakeLeader");
 			Run(0.5f);
 			Do("ConfirmPopup.Confirm");
-			RunUntil(() => CallCount("assignGuildLeader") == 1);
-			Run(0.5f);
+			RunUntilCalled("assignGuildLeader");
 
-			Assert.Equal("712", Arg(LastCall("assignGuildLeader"), "target_user_id"));
+			Assert.Equal("712", Arg(Sent("assignGuildLeader"), "target_user_id"));
 			Assert.Equal(GuildManager.GuildOffice.Officer, Managers.Guild.PlayersGuildRankData.PowerID);
 			Assert.False(Shown(profile, "MakeLeaderButton"));
 			Assert.False(Shown(profile, "PromoteButton"));
@@ -393,14 +352,6 @@ namespace Tests {
 			return Object.FindObjectOfType<MailContentDetail>();
 		}
 
-		void OpenMailbox() {
-			Do("HideoutController.GoToMainMenu");
-			Run(0.5f);
-			Do("MenuItemElement:Mailbox.OnTapped");
-			RunUntil(() => CallCount("getMailMessages") > 0);
-			Run(0.5f);
-		}
-
 		[Fact]
 		public void TheMailboxShowsTheNewestMailMarksItReadAndFollowsALink() {
 			BootToHideout();
@@ -410,7 +361,7 @@ namespace Tests {
 			OpenMailbox();
 
 			Assert.Equal(703, Detail().Mail.mailID);
-			JObject read = LastCall("markMessageAsRead");
+			JObject read = Sent("markMessageAsRead");
 			Assert.Equal("703", Arg(read, "mail_id"));
 			Assert.Equal("3", Arg(read, "mail_type"));
 			Assert.Equal(1, Managers.Mailbox.UnreadMailCount());
@@ -438,7 +389,7 @@ namespace Tests {
 
 			Do("MailboxPopup.OnClaimButtonPressed");
 			RunUntil(() => Object.FindObjectOfType<RewardsPopup>() != null);
-			Assert.Equal("703", Arg(LastCall("claimMessageRewards"), "mail_id"));
+			Assert.Equal("703", Arg(Sent("claimMessageRewards"), "mail_id"));
 			Assert.Equal(MailboxManager.ReadStatusMode.Claimed, Managers.Mailbox.GetMail(703, 3).status);
 			Assert.True(Shown(Detail(), "ClaimedMark"));
 			Assert.False(Shown(Detail(), "ClaimButton"));
@@ -449,26 +400,18 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void DeletingAMailSelectsTheNewestLeftAndABattleReportOpensItsBattle() {
-			JObject mail = DataReply("getMailMessages");
+		public void DeletingAMailSelectsTheNewestLeft() {
+			JObject mail = Server.Reply("getMailMessages");
 			((JArray)mail["user_mail"]).Insert(0, new JObject { ["mail_id"] = 704, ["mail_type"] = 4, ["status"] = 1, ["title"] = "Ship battle", ["time"] = 1600000000, ["battle_id"] = "b-42" });
 			Server.SetReply("getMailMessages", mail);
 			BootToHideout();
 			OpenMailbox();
 
 			Do("MailboxPopup.OnDeleteButtonPressed");
-			RunUntil(() => CallCount("deleteMessage") == 1);
-			Run(0.5f);
-			Assert.Equal("703", Arg(LastCall("deleteMessage"), "mail_id"));
+			RunUntilCalled("deleteMessage");
+			Assert.Equal("703", Arg(Sent("deleteMessage"), "mail_id"));
 			Assert.Null(Managers.Mailbox.GetMail(703, 3));
 			Assert.Equal(702, Detail().Mail.mailID);
-
-			Do("MailElement:Ship.OnTap");
-			Run(0.5f);
-			Assert.True(Shown(Detail(), "ViewButton"));
-			Do("MailboxPopup.OnViewButtonPressed");
-			RunUntil(() => CallCount("getVehicleBattleDataByUUID") == 1);
-			Assert.Equal("b-42", Arg(LastCall("getVehicleBattleDataByUUID"), "battle_uuid"));
 		}
 	}
 }

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -13,43 +10,6 @@ namespace Tests {
 	public class StoreTests : GameSession {
 		const int Gems = ServiceItemDefinition.HardCurrencyID;
 
-		/// <summary>The reply the stand-in's data files hold for a call, merged as the stand-in merges them.</summary>
-		static JObject DataReply(string call) {
-			JObject merged = new JObject();
-			foreach (string file in Directory.GetFiles(StandInServer.DefaultDataFolder, "*.json")) {
-				if (JObject.Parse(File.ReadAllText(file))[call] is JObject reply) {
-					merged.Merge(reply);
-				}
-			}
-			return merged;
-		}
-
-		/// <summary>A first start to the hideout, its init reply changed first.</summary>
-		void Boot(Action<JObject> changeInit = null) {
-			if (changeInit != null) {
-				JObject init = DataReply("init");
-				changeInit(init);
-				Server.SetReply("init", init);
-			}
-			BootToHideout();
-			Run(0.5f);
-		}
-
-		T Open<T>() where T : Component {
-			RunUntil(() => Object.FindObjectOfType<T>() != null, 5f);
-			Run(0.5f);
-			return Object.FindObjectOfType<T>();
-		}
-
-		void RunUntilCalled(string call, int count = 1) {
-			RunUntil(() => CallCount(call) >= count, 10f);
-			Run(0.5f);
-		}
-
-		JObject Sent(string call) {
-			return Server.Calls.Last(c => c.Key == call).Value;
-		}
-
 		static bool Shows(Component root, string text) {
 			return root.GetComponentsInChildren<TMP_Text>().Any(label => label.text != null && label.text.Contains(text));
 		}
@@ -59,17 +19,13 @@ namespace Tests {
 			return Object.FindObjectOfType<P>().GetComponentsInChildren<T>().First(row => Shows(row, text));
 		}
 
-		static bool Shown(Component row, string part) {
-			return row.GetComponentsInChildren<Transform>(true).First(t => t.name == part).gameObject.activeSelf;
-		}
-
 		static string StoreShows() {
 			return string.Join(",", Object.FindObjectOfType<StorePopup>().GetComponentsInChildren<StoreItem>().Select(item => item.GetComponentsInChildren<TMP_Text>().First(t => t.name == "BundleTitleLabel").text));
 		}
 
 		[Fact]
 		public void AQuestClaimedInTheQuestPopupGrantsItsRewardAndIsSentToTheServer() {
-			Boot();
+			BootToHideout();
 			long gems = Managers.Inventory.GetNumUserItem(Gems);
 
 			Do("HideoutController.GoToQuests");
@@ -88,7 +44,7 @@ namespace Tests {
 
 		[Fact]
 		public void AnUnfinishedQuestOffersNoCollectAndASecondTapOnACollectSendsNoSecondClaim() {
-			Boot();
+			BootToHideout();
 			Do("HideoutController.GoToQuests");
 			Open<QuestPopup>();
 
@@ -108,7 +64,7 @@ namespace Tests {
 
 		[Fact]
 		public void TheHudToastShowsTheNextQuestAndItsGoToLeadsToTheBuildingToUpgrade() {
-			Boot();
+			BootToHideout();
 			HideoutController hud = Object.FindObjectOfType<HideoutController>();
 			Assert.True(Shows(hud.QuestToast, "Name your Champion"));
 
@@ -123,8 +79,8 @@ namespace Tests {
 
 		[Fact]
 		public void ClaimingTheLastQuestHidesTheToastWithoutAFault() {
-			Boot();
-			JObject allClaimed = DataReply("completeAchievement");
+			BootToHideout();
+			JObject allClaimed = Server.Reply("completeAchievement");
 			foreach (JObject quest in allClaimed["user_achievements"]) {
 				quest["status"] = ServiceQuestData.QUEST_STATUS_CLAIMED;
 			}
@@ -140,7 +96,7 @@ namespace Tests {
 
 		[Fact]
 		public void AStoreQuestsGoToClosesTheQuestsAndOpensTheStore() {
-			Boot();
+			BootToHideout();
 			Do("HideoutController.GoToQuests");
 			Open<QuestPopup>();
 
@@ -151,7 +107,7 @@ namespace Tests {
 
 		[Fact]
 		public void BuyingAnOfferWithGemsAsksFirstThenSpendsThemAndShowsWhatWasBought() {
-			Boot();
+			BootToHideout();
 			long gems = Managers.Inventory.GetNumUserItem(Gems);
 
 			Do("HideoutController.GoToStore");
@@ -171,7 +127,7 @@ namespace Tests {
 
 		[Fact]
 		public void DontAskAgainAndTimedCratesBuyWithoutAConfirmation() {
-			Boot();
+			BootToHideout();
 			Do("HideoutController.GoToStore");
 			Open<StorePopup>();
 			Do("StoreItem:Starter.OnBuyTapped");
@@ -195,7 +151,7 @@ namespace Tests {
 
 		[Fact]
 		public void AnOfferTheGemsDontCoverOpensTheGemTopUpAndSendsNothing() {
-			Boot(init => init["user_items"].Cast<JObject>().First(i => (int)i["item_id"] == Gems)["quantity"] = 20);
+			BootToHideout(init => UserItem(init, Gems)["quantity"] = 20);
 
 			Do("HideoutController.GoToStore");
 			Open<StorePopup>();
@@ -211,7 +167,7 @@ namespace Tests {
 
 		[Fact]
 		public void AnInAppPurchaseIsVerifiedOnlyWhenTheStoreReportsItPaid() {
-			Boot();
+			BootToHideout();
 			Do("HideoutController.GoToStore");
 			StorePopup store = Open<StorePopup>();
 			Do("StoreSectionElement:Gems.OnTap");
@@ -236,9 +192,9 @@ namespace Tests {
 
 		[Fact]
 		public void TheStoreStaysOnItsTabWhenAPurchaseBringsNewStoreData() {
-			Boot();
-			JObject reply = DataReply("buyStoreItem");
-			reply["store_data"] = DataReply("getStoreData")["store_data"];
+			BootToHideout();
+			JObject reply = Server.Reply("buyStoreItem");
+			reply["store_data"] = Server.Reply("getStoreData")["store_data"];
 			Server.SetReply("buyStoreItem", reply);
 			PlayerPrefs.SetInt("skipStoreConfirmation", 1);
 
@@ -254,7 +210,7 @@ namespace Tests {
 
 		[Fact]
 		public void NewOffersBadgeTheStoreUntilItIsViewedAndTheHudHighlightsTheTopOffer() {
-			Boot();
+			BootToHideout();
 			HideoutController hud = Object.FindObjectOfType<HideoutController>();
 			StoreItem highlight = hud.GetComponentsInChildren<StoreItem>().Single();
 			Assert.True(Shows(highlight, "Starter Pack"));
