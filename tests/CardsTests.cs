@@ -192,7 +192,7 @@ namespace Tests {
 			Run(0.5f);
 			Do("CardDetail:Spark.OnRankUpTapped");
 			Run(0.5f);
-			Assert.Contains(Object.FindObjectsOfType<MessagePopup>(), m => m.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Gold 40/100"));
+			Assert.Contains(Object.FindObjectsOfType<MessagePopup>(), m => m.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Energy 40/100"));
 
 			Assert.Equal(0, CallCount("upgradeUnitRank"));
 		}

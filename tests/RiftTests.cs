@@ -107,7 +107,7 @@ namespace Tests {
 			Do("RiftMapNodeLabel:Timber.OnTapped");
 			string outpost = Do("show");
 			Assert.Contains("Rift Raider", outpost);
-			Assert.Contains("Wood: 120", outpost);
+			Assert.Contains("Cash: 120", outpost);
 			Assert.Contains("LAUNCH", outpost);
 			Do("SynapsePopup.RequestClose");
 			Run(0.5f);
@@ -151,7 +151,7 @@ namespace Tests {
 			Do("ShipDetailPopup.RandomizeName");
 			Do("type S.S. Rift Runner");
 			Do("ShipDetailPopup.SetVehicleName \"S.S. Rift Runner\"");
-			Do("CostDetail:Wood.OnActionButtonPressed");
+			Do("CostDetail:Cash.OnActionButtonPressed");
 			RunUntilCalled("buildUserVehicle");
 
 			JObject build = Sent("buildUserVehicle");
@@ -207,7 +207,7 @@ namespace Tests {
 			Do("UserVehicleElement:EMPTY.OnBuild");
 			Run(0.5f);
 			string name = Object.FindObjectOfType<ShipDetailPopup>().GetComponentInChildren<TMP_InputField>().text;
-			Do("CostDetail:Wood.OnFinishButtonPressed");
+			Do("CostDetail:Cash.OnFinishButtonPressed");
 			RunUntil(() => Managers.Vehicle.UserVehicles.Count == 3);
 			Assert.Equal(name, Sent("buildUserVehicleImmediate")["vehicle_name"].ToString());
 			Assert.Equal(stone - 1, Managers.Inventory.GetNumUserItem(4));
@@ -389,7 +389,7 @@ namespace Tests {
 			Assert.Contains("LostChargeLabel: 4", Do("show"));
 			Do("BattleResultsPopup.OnClose");
 			Run(0.5f);
-			Assert.Contains("Wood", Do("show"));
+			Assert.Contains("Cash", Do("show"));
 			Do("RewardsPopup.OnClose");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap);
 			Assert.Empty(Errors);

@@ -122,7 +122,7 @@ namespace Tests {
 			RunUntilCalled("buyStoreItem");
 			Assert.Equal(401, (int)Sent("buyStoreItem")["item_id"]);
 			Assert.Equal(gems - 50, Managers.Inventory.GetNumUserItem(Gems));
-			Assert.True(Shows(Open<RewardsPopup>(), "Gold"));
+			Assert.True(Shows(Open<RewardsPopup>(), "Energy"));
 		}
 
 		[Fact]
