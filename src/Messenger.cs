@@ -19,6 +19,27 @@ public static class Messenger {
 		tableCleaners.Add(clear);
 	}
 
+	/// <summary>Adds the handler to the event's listeners in the table of one argument-type set.</summary>
+	internal static void Add<D>(Dictionary<string, D> table, string eventType, D handler) where D : Delegate {
+		D current;
+		table.TryGetValue(eventType, out current);
+		table[eventType] = (D)Delegate.Combine(current, handler);
+	}
+
+	/// <summary>Removes the handler; an event left with no listener is forgotten.</summary>
+	internal static void Remove<D>(Dictionary<string, D> table, string eventType, D handler) where D : Delegate {
+		D current;
+		if (!table.TryGetValue(eventType, out current)) {
+			return;
+		}
+		current = (D)Delegate.Remove(current, handler);
+		if (current == null) {
+			table.Remove(eventType);
+		} else {
+			table[eventType] = current;
+		}
+	}
+
 	public static void Cleanup() {
 		eventTable.Clear();
 		foreach (Action clear in tableCleaners) {
@@ -27,22 +48,11 @@ public static class Messenger {
 	}
 
 	public static void AddListener(string eventType, Action handler) {
-		Action current;
-		eventTable.TryGetValue(eventType, out current);
-		eventTable[eventType] = current + handler;
+		Messenger.Add(eventTable, eventType, handler);
 	}
 
 	public static void RemoveListener(string eventType, Action handler) {
-		Action current;
-		if (!eventTable.TryGetValue(eventType, out current)) {
-			return;
-		}
-		current -= handler;
-		if (current == null) {
-			eventTable.Remove(eventType);
-		} else {
-			eventTable[eventType] = current;
-		}
+		Messenger.Remove(eventTable, eventType, handler);
 	}
 
 	public static void Broadcast(string eventType) {
@@ -64,22 +74,11 @@ public static class Messenger<T> {
 	}
 
 	public static void AddListener(string eventType, Action<T> handler) {
-		Action<T> current;
-		eventTable.TryGetValue(eventType, out current);
-		eventTable[eventType] = current + handler;
+		Messenger.Add(eventTable, eventType, handler);
 	}
 
 	public static void RemoveListener(string eventType, Action<T> handler) {
-		Action<T> current;
-		if (!eventTable.TryGetValue(eventType, out current)) {
-			return;
-		}
-		current -= handler;
-		if (current == null) {
-			eventTable.Remove(eventType);
-		} else {
-			eventTable[eventType] = current;
-		}
+		Messenger.Remove(eventTable, eventType, handler);
 	}
 
 	public static void Broadcast(string eventType, T arg) {
@@ -101,22 +100,11 @@ public static class Messenger<T, U> {
 	}
 
 	public static void AddListener(string eventType, Action<T, U> handler) {
-		Action<T, U> current;
-		eventTable.TryGetValue(eventType, out current);
-		eventTable[eventType] = current + handler;
+		Messenger.Add(eventTable, eventType, handler);
 	}
 
 	public static void RemoveListener(string eventType, Action<T, U> handler) {
-		Action<T, U> current;
-		if (!eventTable.TryGetValue(eventType, out current)) {
-			return;
-		}
-		current -= handler;
-		if (current == null) {
-			eventTable.Remove(eventType);
-		} else {
-			eventTable[eventType] = current;
-		}
+		Messenger.Remove(eventTable, eventType, handler);
 	}
 
 	public static void Broadcast(string eventType, T arg1, U arg2) {
