@@ -16,7 +16,7 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME|Type[:Selector][/Child]` taps a shown object (a button), `type [@field] TEXT` types into the input field shown, `show` prints the loaded scenes, the open popups and the text their text
+	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME|Type[:Selector][/Child]` taps a shown object (a button), `type [@field] TEXT` types into the input field shown, `key NAME` presses a key, `option NAME VALUE` sets a debug panel option, `show` prints the loaded scenes, the open popups and the text their text
 	/// components show, `quit` ends.
 	/// </summary>
 	public static class CommandConsole {
@@ -57,6 +57,12 @@ namespace Host {
 			}
 			if (line.StartsWith("tap ")) {
 				return Tap(line.Substring(4).Trim());
+			}
+			if (line.StartsWith("key ")) {
+				return Key(line.Substring(4).Trim());
+			}
+			if (line.StartsWith("option ")) {
+				return Option(line.Substring(7).Trim());
 			}
 			// Type[:Selector].Method [args]: the selector may hold spaces and dots.
 			Match call = Regex.Match(line, @"^(?<target>\S.*?)\.(?<method>[A-Za-z_]\w*)(\s+(?<args>.*))?$");
@@ -212,6 +218,31 @@ namespace Host {
 			}
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 			return "> tapped " + what;
+		}
+
+		/// <summary>Presses the key (a KeyCode name) during the next frame, as a keyboard does.</summary>
+		static string Key(string name) {
+			KeyCode key;
+			if (!Enum.TryParse(name, out key)) {
+				return "> no key " + name;
+			}
+			Input.SetKeyState(key, false, true);
+			return "> pressed " + key;
+		}
+
+		/// <summary>Sets an option on the debug panel's Options tab (SROptions), while the panel is shown.</summary>
+		static string Option(string text) {
+			string[] words = text.Split(' ', 2);
+			PropertyInfo option = typeof(SROptions).GetProperty(words[0]);
+			object value;
+			if (!SRDebug.Instance.IsDebugPanelVisible) {
+				return "> no debug panel shown";
+			}
+			if (option == null || words.Length < 2 || !TryConvert(words[1], option.PropertyType, out value)) {
+				return "> no option " + text;
+			}
+			option.SetValue(SROptions.Current, value);
+			return "> " + words[0] + " = " + option.GetValue(SROptions.Current);
 		}
 
 		/// <summary>

@@ -66,6 +66,15 @@ namespace Host {
 			return go;
 		}
 
+		/// <summary>
+		/// A canvas of the game's screens: drawn by the scene's camera (ScreenManager.AttachCamerasToCanvases
+		/// gives it), in front of which the engine keeps it.
+		/// </summary>
+		public static GameObject DrawnByCamera(GameObject canvas) {
+			canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+			return canvas;
+		}
+
 		public static GameObject Child(GameObject parent, string name, params Type[] components) {
 			GameObject go = Root(name, components);
 			go.transform.SetParent(parent.transform, false);
@@ -74,7 +83,7 @@ namespace Host {
 
 		/// <summary>The boot loads the dialogue scene once and the tutorials use it on every screen after: it is kept across loads.</summary>
 		static void BuildDialogueScene() {
-			GameObject dialogue = Root("Dialogue", typeof(Canvas), typeof(DialogueController));
+			GameObject dialogue = DrawnByCamera(Root("Dialogue", typeof(Canvas), typeof(DialogueController)));
 			UnityAction<Scene, LoadSceneMode> keep = null;
 			keep = (scene, mode) => {
 				SceneManager.sceneLoaded -= keep;
@@ -89,7 +98,7 @@ namespace Host {
 			managers.Add(typeof(DorvaDex.PopupManager));
 			GameObject root = Root("Managers", managers.ToArray());
 			EngineLoop.SetField(root.GetComponent<ChatManager>(), "usingChat", true);
-			GameObject popupParent = Child(root, "PopupCanvas", typeof(Canvas));
+			GameObject popupParent = DrawnByCamera(Child(root, "PopupCanvas", typeof(Canvas)));
 			Startup startup = Root("Startup").AddComponent<Startup>();
 			startup.GlobalManagers = root.GetComponent<Managers>();
 			startup.PopupParent = popupParent.transform;
@@ -97,11 +106,13 @@ namespace Host {
 			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));
 			Child(root, "AssetSingleton", typeof(AssetSingleton));
 			// The developer tools and the quality test live beside the managers, which outlast every scene.
-			GameObject debug = Child(root, "Debug Canvas", typeof(Canvas), typeof(DebugController));
+			GameObject debug = DrawnByCamera(Child(root, "Debug Canvas", typeof(Canvas), typeof(DebugController)));
 			GameObject login = Child(debug, "accountLogin");
 			foreach (string field in new[] { "userIdField", "passwordField", "noteField" }) {
 				EngineLoop.SetField(debug.GetComponent<DebugController>(), field, Child(login, field, typeof(TMPro.TMP_InputField)).GetComponent<TMPro.TMP_InputField>());
 			}
+			EngineLoop.SetField(debug.GetComponent<DebugController>(), "accountEnter", Child(login, "accountEnter", typeof(Button)).GetComponent<Button>());
+			EngineLoop.SetField(debug.GetComponent<DebugController>(), "previousUsers", Child(login, "previousUsers"));
 			EngineLoop.SetField(debug.GetComponent<DebugController>(), "accountLogin", login);
 			login.SetActive(false);
 			Child(root, "Quality", typeof(QualitySettingAdapter));

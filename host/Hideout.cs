@@ -54,7 +54,7 @@ namespace Host {
 
 		/// <summary>The HUD over the base: currencies, level bar, task bars, the selection panel; the camera rig.</summary>
 		static void BuildBaseControlScene() {
-			GameObject hud = Root("HUD Canvas", typeof(Canvas), typeof(HideoutController));
+			GameObject hud = DrawnByCamera(Root("HUD Canvas", typeof(Canvas), typeof(HideoutController)));
 			HideoutController controller = hud.GetComponent<HideoutController>();
 			foreach (string field in new[] { "energyElement", "scrapElement", "cashElement", "coinElement", "xpElement" }) {
 				Part<ItemElement>(controller, field);
@@ -65,6 +65,8 @@ namespace Host {
 			ElementTemplate(Part<DataList>(controller, "InProgressList", controller.InProgressGroup.transform), typeof(HideoutProgressElement));
 			controller.selectionGroup = Child(hud, "SelectionGroup", typeof(RectTransform));
 			Part<HideoutSelectionUI>(controller, "SelectionUI");
+			controller.uiCamera = Root("UI Camera", typeof(Camera)).GetComponent<Camera>();
+			controller.uiCamera.orthographic = true;
 			controller.BuildingFollowers = Child(hud, "BuildingFollowers", typeof(RectTransform)).transform;
 			// The legacy 2D room view is left unassigned in the scene (the blank fill would fill a null field).
 			EngineLoop.SetField(controller, "rooms", Missing<RoomsGrid>());
@@ -72,7 +74,7 @@ namespace Host {
 			Root("Headquarters", typeof(HeadquartersController));
 			Root("Camera Rig", typeof(Camera), typeof(MapCameraController));
 			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));
-			BuildChatPanel(Root("Chat HUD", typeof(Canvas)));
+			BuildChatPanel(DrawnByCamera(Root("Chat HUD", typeof(Canvas))));
 		}
 
 		/// <summary>The 3D base: a map node per cell ("0".."27"), each with its building slot, and the ambient life.</summary>

@@ -79,7 +79,7 @@ namespace Host {
 		/// <summary>Another player's base: the name banner and quest toast over the same 3D base, not interactable.</summary>
 		static void BuildPlayerBaseScene() {
 			Type view = typeof(Managers).Assembly.GetType("PlayerBaseViewController");
-			QuestToast(Root("HUD", typeof(Canvas), view).GetComponent(view), "Quest");
+			QuestToast(DrawnByCamera(Root("HUD", typeof(Canvas), view)).GetComponent(view), "Quest");
 			Root("Headquarters", typeof(HeadquartersController));
 			Root("Camera Rig", typeof(Camera), typeof(MapCameraController));
 			Root("EventSystem", typeof(EventSystem), typeof(SynapseInputModule));

@@ -43,7 +43,7 @@ namespace Host {
 
 		/// <summary>The map's HUD and camera, the hideout's node, and the scouting vehicle.</summary>
 		static void BuildMapControlScene() {
-			GameObject hud = Root("Map HUD", typeof(Canvas), typeof(MapController));
+			GameObject hud = DrawnByCamera(Root("Map HUD", typeof(Canvas), typeof(MapController)));
 			MapController controller = hud.GetComponent<MapController>();
 			GameObject pivot = Root("Camera_Pivot", typeof(MapCameraController));
 			Camera camera = Child(pivot, "Map Camera", typeof(Camera)).GetComponent<Camera>();

@@ -57,7 +57,7 @@ namespace Host {
 			MapCameraController camera = Root("Camera_Pivot", typeof(MapCameraController)).GetComponent<MapCameraController>();
 			EngineLoop.SetField(camera, "sendBoundaryMessage", true);
 
-			GameObject hud = Root("Rift Map HUD", typeof(RectTransform), typeof(Canvas), typeof(RiftMapController));
+			GameObject hud = DrawnByCamera(Root("Rift Map HUD", typeof(RectTransform), typeof(Canvas), typeof(RiftMapController)));
 			RiftMapController controller = hud.GetComponent<RiftMapController>();
 			EngineLoop.SetField(controller, "camController", camera);
 			QuestToast(controller, "Quest");

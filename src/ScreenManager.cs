@@ -257,6 +257,7 @@ public class ScreenManager : AbstractManager {
         if (!scene.isLoaded) {
             yield return SceneManager.LoadSceneAsync(inSceneName, inOptions.IsAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);           
         }
+        AttachCamerasToCanvases();
 
         Messenger.Broadcast("SCENES_CHANGED");
 

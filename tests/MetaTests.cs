@@ -90,6 +90,28 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheDebugPanelsAutoRunOptionTapsWhatIsOnScreenOnceThePanelIsHidden() {
+			BootToHideout();
+			Do("key BackQuote");
+			EngineLoop.Frame();
+			Do("option AutoRun true");
+			Assert.True(TutorialManager.DisableTutorials);
+			Run(5f);
+			Assert.Null(Live<ChatPopup>());
+
+			Do("key BackQuote");
+			RunUntil(() => Live<ChatPopup>() != null);
+			RunUntil(() => Live<ChatPopup>() == null);
+
+			Do("key BackQuote");
+			EngineLoop.Frame();
+			Do("option AutoRun false");
+			Do("key BackQuote");
+			EngineLoop.Frame();
+			Assert.False(TutorialManager.DisableTutorials);
+		}
+
+		[Fact]
 		public void ASwitchedTestAccountSignsInAtTheNextStart() {
 			BootToHideout();
 			Do("DebugController.ChangeAccountSetup");

@@ -46,11 +46,13 @@ namespace UnityEngine {
 				Scheduler.RunInvokes();
 				Scheduler.RunCoroutines(false);
 				Engine.RunUpdates(true);
+				Canvas.PlaceCameraCanvases();
 				s_inEndOfFrame = true;
 				Scheduler.RunCoroutines(true);
 				s_inEndOfFrame = false;
 				Engine.RunDestroys();
 				Scheduler.Compact();
+				Input.EndFrame();
 			} finally {
 				s_inFrame = false;
 				s_inEndOfFrame = false;

@@ -97,7 +97,7 @@ namespace UnityEngine {
 
 		internal override Vector3 LocalPos {
 			get {
-				if (IsRootCanvas) {
+				if (IsRootCanvas && !m_gameObject.GetComponent<Canvas>().DrawnByCamera) {
 					return new Vector3(Screen.width * m_pivot.x, Screen.height * m_pivot.y, m_localPosition.z);
 				}
 				Vector2 a = AnchorReference;

@@ -1,8 +1,10 @@
 // Stand-in for Unity's Canvas, CanvasGroup, RectTransformUtility, RectOffset, DrivenRectTransformTracker,
 // DrivenTransformProperties and UISystemProfilerApi (engine not available here). Canvas and CanvasGroup
-// store their settings. RectTransformUtility does the plane math on the rect's transform: with no camera a
+// store their settings; a root canvas drawn by a camera (ScreenSpaceCamera with a worldCamera) is placed
+// planeDistance in front of that camera every frame and scaled to fill its view, as Unity drives it. RectTransformUtility does the plane math on the rect's transform: with no camera a
 // screen point is a world point (an overlay canvas), with a camera it is a ray from that camera.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum RenderMode {
@@ -13,8 +15,19 @@ namespace UnityEngine {
 
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour {
+		static readonly List<Canvas> s_cameraCanvases = new List<Canvas>();
+		Camera m_worldCamera;
+
 		public RenderMode renderMode { get; set; }
-		public Camera worldCamera { get; set; }
+		public Camera worldCamera {
+			get { return m_worldCamera; }
+			set {
+				m_worldCamera = value;
+				if (value != null && !s_cameraCanvases.Contains(this)) {
+					s_cameraCanvases.Add(this);
+				}
+			}
+		}
 		public int sortingOrder { get; set; }
 		public bool overrideSorting { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
@@ -43,7 +56,25 @@ namespace UnityEngine {
 			}
 		}
 
+		internal bool DrawnByCamera => renderMode == RenderMode.ScreenSpaceCamera && m_worldCamera != null;
+
 		public static void ForceUpdateCanvases() {
+		}
+
+		/// <summary>Called by the frame loop after LateUpdate.</summary>
+		internal static void PlaceCameraCanvases() {
+			s_cameraCanvases.RemoveAll(c => c == null);
+			foreach (Canvas canvas in s_cameraCanvases) {
+				if (!canvas.DrawnByCamera || !canvas.isRootCanvas) {
+					continue;
+				}
+				Camera camera = canvas.m_worldCamera;
+				float viewHeight = camera.orthographic ? 2f * camera.orthographicSize
+					: 2f * canvas.planeDistance * Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+				Transform eye = camera.transform;
+				canvas.transform.SetPositionAndRotation(eye.position + eye.rotation * Vector3.forward * canvas.planeDistance, eye.rotation);
+				canvas.transform.localScale = Vector3.one * (viewHeight / camera.pixelHeight);
+			}
 		}
 	}
 

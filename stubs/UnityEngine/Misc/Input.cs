@@ -1,7 +1,7 @@
 // Stand-in for Unity's Input, Touch, TouchPhase and KeyCode (engine not available here). There is no
 // device: Input reports a fake state that stays as set until changed. Stand-in-only setters for tests and
 // the host: mousePosition/mouseScrollDelta setters, SetTouches, SetKeyState, SetMouseButtonState, SetAxis,
-// ResetState. "Down"/"Up" flags are not cleared by the frame loop; the caller clears them.
+// ResetState. "Down"/"Up" flags last one frame: the frame loop clears them.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -158,6 +158,16 @@ namespace UnityEngine {
 
 		public static void SetTouches(params Touch[] touches) {
 			currentTouches = touches == null ? new Touch[0] : (Touch[])touches.Clone();
+		}
+
+		/// <summary>A key or button goes down or up for one frame: the frame loop clears those after each frame.</summary>
+		internal static void EndFrame() {
+			foreach (KeyCode key in new List<KeyCode>(keys.Keys)) {
+				keys[key] = new ButtonState { held = keys[key].held };
+			}
+			foreach (int button in new List<int>(mouseButtons.Keys)) {
+				mouseButtons[button] = new ButtonState { held = mouseButtons[button].held };
+			}
 		}
 
 		public static void SetKeyState(KeyCode key, bool held, bool down = false, bool up = false) {
