@@ -90,6 +90,18 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AClientOlderThanTheServersVersionRestartsInsteadOfPlaying() {
+			JObject init = Server.Reply("init");
+			init["version"] = "2";
+			Server.SetReply("init", init);
+
+			RunUntil(() => CallCount("init") >= 3);
+			Run(5f);
+
+			Assert.Null(Live<IntroCutsceneController>());
+		}
+
+		[Fact]
 		public void TheDebugPanelsAutoRunOptionTapsWhatIsOnScreenOnceThePanelIsHidden() {
 			BootToHideout();
 			Do("key BackQuote");

@@ -85,11 +85,9 @@ namespace UnityEngine.SceneManagement {
 
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
+		/// <summary>As in Unity, the scene is loaded at the start of the next frame.</summary>
 		public static void LoadScene(string sceneName, LoadSceneMode mode) {
-			SceneData s = Engine.BeginLoad(sceneName);
-			if (s != null) {
-				Engine.LoadNow(s, mode);
-			}
+			LoadSceneAsync(sceneName, mode);
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
