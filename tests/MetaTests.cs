@@ -102,6 +102,24 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void ANewServerRevisionIsKeptAndAnnouncedOnlyWhenItChanges() {
+			int announced = 0;
+			Messenger.AddListener(Messages.SERVER_REVISION_CHANGED, () => announced++);
+			JObject init = Server.Reply("init");
+			init["server_revision"] = 2;
+			Server.SetReply("init", init);
+			RunUntil(() => CallCount("init") == 1);
+			Run(1f);
+
+			Managers.ForceRestartGame();
+			RunUntil(() => CallCount("init") == 2);
+			Run(1f);
+
+			Assert.Equal("2", AppInfo.ServerRevision);
+			Assert.Equal(1, announced);
+		}
+
+		[Fact]
 		public void TheDebugPanelsAutoRunOptionTapsWhatIsOnScreenOnceThePanelIsHidden() {
 			BootToHideout();
 			Do("key BackQuote");
