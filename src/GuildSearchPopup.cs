@@ -117,8 +117,12 @@ public class GuildSearchPopup : MonoBehaviour
 		ResultLabel.gameObject.SetActive(true);
 	}
 
+	/// <summary>
+	/// The reply may bring new invites as well.
+	/// </summary>
 	void ShowGuilds()
 	{
+		ShowInvites();
 		Guilds.Populate(Managers.Guild.RecruitingGuilds);
 		ResultLabel.LocalizationKey = LocalizationKeys.NO_RESULTS;
 		ResultLabel.gameObject.SetActive(Managers.Guild.RecruitingGuilds.Count == 0);

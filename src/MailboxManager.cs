@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Holds the player's mail, read from the "user_mail" list of any reply and kept oldest first, and
 /// sends the mail calls. Reading and deleting change the local copy at once; a claim marks the mail
-/// claimed when the server answers.
+/// claimed when the server answers. A mail keeps its object across replies.
 /// </summary>
 public class MailboxManager : AbstractManager
 {
@@ -45,11 +45,26 @@ public class MailboxManager : AbstractManager
 
 	public override void OnAPIResponse(JSONObject json)
 	{
-		if (json.FieldValue("user_mail", ref mail))
+		List<ServiceMailData> fresh = null;
+		if (json.FieldValue("user_mail", ref fresh))
 		{
+			// A mail already held keeps its object, which an open mailbox shows, and a status the
+			// client has moved it to (read, claimed) is not taken back by a reply sent before that.
+			for (int i = 0; i < fresh.Count; i++)
+			{
+				ServiceMailData held = GetMail(fresh[i].mailID, fresh[i].type);
+				if (held != null)
+				{
+					if (fresh[i].status > held.status)
+					{
+						held.status = fresh[i].status;
+					}
+					fresh[i] = held;
+				}
+			}
 			// A stable sort by send time, so mail sent together keeps the server's order.
-			List<ServiceMailData> sorted = new List<ServiceMailData>(mail);
-			sorted.Sort((a, b) => a.time != b.time ? a.time.CompareTo(b.time) : mail.IndexOf(a).CompareTo(mail.IndexOf(b)));
+			List<ServiceMailData> sorted = new List<ServiceMailData>(fresh);
+			sorted.Sort((a, b) => a.time != b.time ? a.time.CompareTo(b.time) : fresh.IndexOf(a).CompareTo(fresh.IndexOf(b)));
 			mail = sorted;
 			Messenger.Broadcast(SYN_MSG_UPDATE_DATA);
 		}

@@ -402,6 +402,8 @@ namespace Tests {
 			}) });
 			BootToHideout();
 			OpenMailbox();
+			Do("MailElement:Ship battle.OnTap");
+			Run(0.5f);
 			Assert.True(Shown(Live<MailContentDetail>(), "ViewButton"));
 			Do("MailboxPopup.OnViewButtonPressed");
 			RunUntil(() => Object.FindObjectOfType<BattleResultsPopup>() != null, 30f);

@@ -39,6 +39,7 @@ namespace UnityEngine {
 	public sealed class WWW : CustomYieldInstruction, IDisposable {
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(100) };
 		readonly Task m_task;
+		readonly int m_frame;
 		byte[] m_bytes = new byte[0];
 		string m_error;
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
@@ -54,6 +55,7 @@ namespace UnityEngine {
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
+			m_frame = Time.frameCount;
 			m_task = Task.Run(() => Send(url, postData, headers));
 		}
 
@@ -116,6 +118,9 @@ namespace UnityEngine {
 
 		public override bool keepWaiting {
 			get {
+				if (Time.frameCount == m_frame) {
+					return true;
+				}
 				if (!m_task.IsCompleted) {
 					m_task.Wait(s_client.Timeout + TimeSpan.FromSeconds(5));
 				}
