@@ -107,13 +107,14 @@ namespace Host {
 			Child(root, "AssetSingleton", typeof(AssetSingleton));
 			// The developer tools and the quality test live beside the managers, which outlast every scene.
 			GameObject debug = DrawnByCamera(Child(root, "Debug Canvas", typeof(Canvas), typeof(DebugController)));
+			DebugController tools = debug.GetComponent<DebugController>();
 			GameObject login = Child(debug, "accountLogin");
 			foreach (string field in new[] { "userIdField", "passwordField", "noteField" }) {
-				EngineLoop.SetField(debug.GetComponent<DebugController>(), field, Child(login, field, typeof(TMPro.TMP_InputField)).GetComponent<TMPro.TMP_InputField>());
+				EngineLoop.SetField(tools, field, Child(login, field, typeof(TMPro.TMP_InputField)).GetComponent<TMPro.TMP_InputField>());
 			}
-			EngineLoop.SetField(debug.GetComponent<DebugController>(), "accountEnter", Child(login, "accountEnter", typeof(Button)).GetComponent<Button>());
-			EngineLoop.SetField(debug.GetComponent<DebugController>(), "previousUsers", Child(login, "previousUsers"));
-			EngineLoop.SetField(debug.GetComponent<DebugController>(), "accountLogin", login);
+			EngineLoop.SetField(tools, "accountEnter", Child(login, "accountEnter", typeof(Button)).GetComponent<Button>());
+			EngineLoop.SetField(tools, "previousUsers", Child(login, "previousUsers"));
+			EngineLoop.SetField(tools, "accountLogin", login);
 			login.SetActive(false);
 			Child(root, "Quality", typeof(QualitySettingAdapter));
 			DeclareChampionArt(root.GetComponent<ChampionManager>());

@@ -91,7 +91,7 @@ namespace Tests {
 
 			Assert.Null(Managers.Quests.GetToastedQuest());
 			Assert.False(Object.FindObjectOfType<HideoutController>().QuestToast.gameObject.activeSelf);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			Assert.Empty(Errors);
 		}
 
 		[Fact]

@@ -1,8 +1,9 @@
 // Stand-in for Unity's Canvas, CanvasGroup, RectTransformUtility, RectOffset, DrivenRectTransformTracker,
 // DrivenTransformProperties and UISystemProfilerApi (engine not available here). Canvas and CanvasGroup
 // store their settings; a root canvas drawn by a camera (ScreenSpaceCamera with a worldCamera) is placed
-// planeDistance in front of that camera every frame and scaled to fill its view, as Unity drives it. RectTransformUtility does the plane math on the rect's transform: with no camera a
-// screen point is a world point (an overlay canvas), with a camera it is a ray from that camera.
+// planeDistance in front of that camera every frame and scaled to fill its view, as Unity drives it.
+// RectTransformUtility does the plane math on the rect's transform: with no camera a screen point is a
+// world point (an overlay canvas), with a camera it is a ray from that camera.
 using System;
 using System.Collections.Generic;
 
