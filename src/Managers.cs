@@ -52,7 +52,7 @@ public class Managers : AbstractManagers {
 
 	/// <summary>
 	/// The manager component of type T: on the Managers object or its children, else anywhere in
-	/// the scene; null when there is none.
+	/// the scene, else the last one found; null when there has been none.
 	/// </summary>
 	protected static T Get<T>() where T : AbstractManager {
 		AbstractManager cached;
@@ -67,7 +67,9 @@ public class Managers : AbstractManagers {
 		if (found != null) {
 			cache[typeof(T)] = found;
 		}
-		return found;
+		// Until new managers wake after a restart, the destroyed one still answers, as a reference kept
+		// to it would in Unity (the old scene's objects reach it as they are disabled).
+		return found ?? (T)cached;
 	}
 
 	protected virtual void Awake() {

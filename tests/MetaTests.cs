@@ -54,8 +54,10 @@ namespace Tests {
 			Assert.Equal(1, CallCount("getUserAccount"));
 			Do("ConfirmPopup.Confirm");
 			RunUntil(() => CallCount("getUserAccount") == 2);
+			RunUntil(() => Live<IntroCutsceneController>() != null);
 
 			Assert.Equal(0, PlayerPrefs.GetInt("IntroPlayed"));
+			Assert.Empty(Errors);
 		}
 
 		[Fact]

@@ -39,6 +39,9 @@ namespace UnityEngine {
 			}
 			s_inFrame = true;
 			try {
+				// What the player's input asked between frames happened in Unity within the frame before:
+				// its destroys are done before this frame loads the scenes it asked for.
+				Engine.RunDestroys();
 				Time.Advance(FrameStep);
 				Engine.ProcessPendingLoads();
 				Engine.RunStarts();
