@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using ELVONO;
 using ELVONO.Actions;
@@ -47,10 +48,20 @@ public class ChatManager : AbstractManager {
 
 	public override void Startup() {
 		if (usingChat) {
-			InitializeChat();
+			StartCoroutine(InitializeChatWhenSignedIn());
 		}
 
 		_status = TManagerStatus.STARTED;
+	}
+
+	/// <summary>
+	/// The chat user is the player's account, so it waits until the authentication manager has it.
+	/// </summary>
+	private IEnumerator InitializeChatWhenSignedIn() {
+		while (!Managers.Authentication.IsSignedIn) {
+			yield return null;
+		}
+		InitializeChat();
 	}
 
 	public override void Shutdown() {

@@ -27,6 +27,7 @@ namespace Tests {
 			Server.Quiet = true;
 			AppInfo.SynapseServerUrl = Server.Url;
 			Messenger.Cleanup();
+			AbstractManagers.SetCredentials(null, null);
 			SceneManager.LoadScene(GameHost.FirstScene);
 		}
 
