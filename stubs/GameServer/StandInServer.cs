@@ -1,8 +1,9 @@
 // Stand-in for the game's server (not available here): a plain HTTP server on this machine that answers
 // each API call with the reply document its data files hold for that call name, {"result": true} when
-// they hold none. The data files (data/*.json, one per area of the game) each map call names to reply
-// documents; the documents of one call name are merged. It keeps no game rules; it stamps each reply with its clock ("time", Unix seconds) and
-// logs each call with its arguments.
+// they hold none. The data files (data/*.json, one per area of the game, copied to server_data/ beside the
+// program, apart from the game's own data/) each map call names to reply documents; the documents of one
+// call name are merged. It keeps no game rules; it stamps each reply with its clock ("time", Unix seconds)
+// and logs each call with its arguments.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +14,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer {
 	public sealed class StandInServer : IDisposable {
-		public static readonly string DefaultDataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+		public static readonly string DefaultDataFolder = Path.Combine(AppContext.BaseDirectory, "server_data");
 
 		readonly HttpListener listener = new HttpListener();
 		readonly JObject replies;
