@@ -72,7 +72,7 @@ namespace Tests {
 			Do("EditDeckPopup.OnClose");
 			Run(0.5f);
 
-			Assert.Contains("ERROR_DECK_NOT_FULL", Message());
+			Assert.Contains("Your squad has empty slots", Message());
 			Assert.NotNull(Object.FindObjectOfType<EditDeckPopup>());
 			Assert.Equal(0, CallCount("setDeckUnits"));
 		}
@@ -200,7 +200,7 @@ namespace Tests {
 		[Fact]
 		public void ALockedHeroIsUnlockedWithItsShardsAndShownAsNew() {
 			CardDetail detail = OpenHero("Thorn");
-			Assert.Equal("UNLOCK", Text(detail, "RankUpLabel"));
+			Assert.Equal("Unlock", Text(detail, "RankUpLabel"));
 
 			Do("CardDetail:Thorn.OnRankUpTapped");
 			HeroUnlockedPopup unlocked = Open<HeroUnlockedPopup>();

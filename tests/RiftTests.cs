@@ -108,7 +108,7 @@ namespace Tests {
 			string outpost = Do("show");
 			Assert.Contains("Rift Raider", outpost);
 			Assert.Contains("Cash: 120", outpost);
-			Assert.Contains("LAUNCH", outpost);
+			Assert.Contains("Launch", outpost);
 			Do("SynapsePopup.RequestClose");
 			Run(0.5f);
 
@@ -129,11 +129,11 @@ namespace Tests {
 			Assert.Contains("40/50", yard);
 			Assert.Contains("EMPTY", yard);
 			Assert.Contains("Unlocks at level 2", yard);
-			Assert.Contains("LaunchLabel: INFO", yard);
-			Assert.DoesNotContain("CLAIM", yard);
+			Assert.Contains("LaunchLabel: Info", yard);
+			Assert.DoesNotContain("ClaimLabel: Claim", yard);
 
 			Do("tap UserVehicleElement:Sweet Pine");
-			Assert.Contains("ClaimLabel: CLAIM", Do("show"));
+			Assert.Contains("ClaimLabel: Claim", Do("show"));
 			Assert.Empty(Errors);
 		}
 
@@ -147,7 +147,7 @@ namespace Tests {
 			ShipDetailPopup popup = Object.FindObjectOfType<ShipDetailPopup>();
 			string name = popup.GetComponentInChildren<TMP_InputField>().text;
 			Assert.StartsWith("S.S. ", name);
-			Assert.Contains("ActionLabel: BUILD", Do("show"));
+			Assert.Contains("ActionLabel: Build", Do("show"));
 			Do("ShipDetailPopup.RandomizeName");
 			Do("type S.S. Rift Runner");
 			Do("ShipDetailPopup.SetVehicleName \"S.S. Rift Runner\"");
@@ -161,7 +161,7 @@ namespace Tests {
 
 			OpenYard();
 			string yard = Do("show");
-			Assert.Contains("TASK_CONSTRUCTION_TITLE", yard);
+			Assert.Contains("Under Construction", yard);
 			Assert.DoesNotContain("EMPTY", yard);
 			Assert.Empty(Errors);
 		}
@@ -177,7 +177,7 @@ namespace Tests {
 			TMP_InputField field = popup.GetComponentInChildren<TMP_InputField>();
 			Transform art = popup.transform.Find("ArtSlot");
 			Assert.Equal("S.S. Fruity Oak", field.text);
-			Assert.Contains("ActionLabel: UPGRADE", Do("show"));
+			Assert.Contains("ActionLabel: Upgrade", Do("show"));
 			Do("ShipDetailPopup.NextShip");
 			Run(0.2f);
 			Assert.Equal("S.S. Sweet Pine", field.text);
@@ -354,7 +354,7 @@ namespace Tests {
 			Run(0.5f);
 			Assert.False(toast.ToastVisable);
 			Do("tap UserVehicleElement:Sweet Pine");
-			Assert.Contains("ClaimLabel: VIEW_BATTLE", Do("show"));
+			Assert.Contains("ClaimLabel: View Battle", Do("show"));
 			Do("VehicleYardPopup.OnVeiwResults");
 			Open<BattleResultsPopup>();
 
