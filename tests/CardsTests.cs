@@ -19,11 +19,7 @@ namespace Tests {
 
 		[Fact]
 		public void TheChampionIsCustomisedFromTheThroneWithoutRenamingIt() {
-			BootToHideout(init => {
-				((JArray)init["building_data"]).Add(new JObject { ["id"] = 300, ["name"] = "Champion Throne", ["slot_type"] = 1, ["unique"] = true, ["prefab"] = new JObject { ["asset"] = "throne" },
-					["level"] = new JArray(new JObject { ["level_id"] = 1, ["cost"] = new JObject { ["item"] = new JArray(), ["time"] = 0 }, ["requirements"] = new JObject() }) });
-				((JArray)init["user_buildings"]).Add(new JObject { ["cell_id"] = 5, ["slot_type"] = 1, ["building_id"] = 300, ["level"] = 1 });
-			});
+			BootToHideout();
 			RunUntilBuildingsShown();
 			Tap(Building(5));
 			Assert.NotNull(GameObject.Find("ChampionButton"));
