@@ -72,7 +72,7 @@ public class UserVehicleElement : MonoBehaviour, IDataElement
       switch (yardSlotData.State)
       {
          case VehicleYardSlotData.VehicleYardSlotState.Locked:
-            NameLabel?.SetText(LocalizationKeys.LOCKED);
+            NameLabel?.SetText(Managers.Localization.Lookup(LocalizationKeys.LOCKED));
             StatusLabel?.SetText(yardSlotData?.lockedMessage);
             Empty?.SetActive(false);
             LockIcon.SetActive(true);
@@ -81,7 +81,7 @@ public class UserVehicleElement : MonoBehaviour, IDataElement
             break;
 
          case VehicleYardSlotData.VehicleYardSlotState.Buildable:
-            NameLabel?.SetText(LocalizationKeys.EMPTY);
+            NameLabel?.SetText(Managers.Localization.Lookup(LocalizationKeys.EMPTY));
             Empty?.SetActive(true);
             LockIcon?.SetActive(false);
             Stats.SetActive(false);

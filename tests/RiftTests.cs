@@ -127,7 +127,7 @@ namespace Tests {
 			Assert.Contains("S.S. Sweet Pine", yard);
 			Assert.Contains("4/20", yard);
 			Assert.Contains("40/50", yard);
-			Assert.Contains("EMPTY", yard);
+			Assert.Contains("NameLabel: Empty", yard);
 			Assert.Contains("Unlocks at level 2", yard);
 			Assert.Contains("LaunchLabel: Info", yard);
 			Assert.DoesNotContain("ClaimLabel: Claim", yard);
@@ -142,7 +142,7 @@ namespace Tests {
 			BootToHideout();
 			OpenYard();
 
-			Do("UserVehicleElement:EMPTY.OnBuild");
+			Do("UserVehicleElement:Empty.OnBuild");
 			Run(0.5f);
 			ShipDetailPopup popup = Object.FindObjectOfType<ShipDetailPopup>();
 			string name = popup.GetComponentInChildren<TMP_InputField>().text;
@@ -162,7 +162,7 @@ namespace Tests {
 			OpenYard();
 			string yard = Do("show");
 			Assert.Contains("Under Construction", yard);
-			Assert.DoesNotContain("EMPTY", yard);
+			Assert.DoesNotContain("NameLabel: Empty", yard);
 			Assert.Empty(Errors);
 		}
 
@@ -195,7 +195,7 @@ namespace Tests {
 			Assert.Equal("1", Sent("startUpgradeUserVehicle")["vehicle_index"].ToString());
 			Assert.Equal("S.S. Old Oak", Sent("renameUserVehicle")["new_vehicle_name"].ToString());
 			Assert.Equal("1", Sent("renameUserVehicle")["vehicle_index"].ToString());
-			Assert.NotNull(VehicleYardSlotData.GetAssociatedTask(1));
+			Assert.Equal("Skiff", VehicleYardSlotData.GetAssociatedTask(1).Title);
 			Assert.Empty(Errors);
 		}
 
@@ -204,7 +204,7 @@ namespace Tests {
 			BootToHideout();
 			long stone = Managers.Inventory.GetNumUserItem(4);
 			OpenYard();
-			Do("UserVehicleElement:EMPTY.OnBuild");
+			Do("UserVehicleElement:Empty.OnBuild");
 			Run(0.5f);
 			string name = Object.FindObjectOfType<ShipDetailPopup>().GetComponentInChildren<TMP_InputField>().text;
 			Do("CostDetail:Cash.OnFinishButtonPressed");
@@ -363,6 +363,7 @@ namespace Tests {
 			string results = Do("show");
 			Assert.Contains("RemainingChargeLabel: 5", results);
 			Assert.Contains("chargeLabel: 0 / 4", results);
+			Assert.Null(Live<RewardsPopup>());
 			Assert.Empty(Errors);
 		}
 
