@@ -211,16 +211,17 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void ARewardIsShownThenTheHeroItUnlocked() {
+		public void AMailsRewardIsShownThenTheHeroItsShardsUnlocked() {
 			BootToHideout();
-			Managers.Card.StartCoroutine(ServerAPI.GetTempMissionChest(690, 1));
+			OpenMailbox();
+			Do("MailboxPopup.OnClaimButtonPressed");
 			RewardsPopup rewards = Open<RewardsPopup>();
 			Do("RewardsPopup.OnTapScreen");
 			Run(1.5f);
 
 			ItemInvElement item = rewards.GetComponentInChildren<ItemInvElement>();
-			Assert.Equal("Small XP Tome", Text(item, "Name"));
-			Assert.Equal("3", Text(item, "Quantity"));
+			Assert.Equal("Energy", Text(item, "Name"));
+			Assert.Equal("100", Text(item, "Quantity"));
 			CardShardReward shards = rewards.GetComponentInChildren<CardShardReward>();
 			Assert.Equal("Nova", Text(shards, "nameLabel"));
 			Assert.StartsWith("10", Text(shards, "countLabel"));

@@ -398,9 +398,6 @@ namespace Tests {
 
 		[Fact]
 		public void ABattleReportFromTheMailboxReplaysItsBattle() {
-			Server.SetReply("getMailMessages", new JObject { ["user_mail"] = new JArray(new JObject {
-				["mail_id"] = 501, ["mail_type"] = 4, ["status"] = 1, ["title"] = "Ship battle", ["time"] = 1700000300, ["battle_id"] = "rift-battle-1"
-			}) });
 			BootToHideout();
 			OpenMailbox();
 			Do("MailElement:Ship battle.OnTap");

@@ -217,29 +217,55 @@ namespace Tests {
 
 		[Fact]
 		public void ALeaderWhoHandsOverTheLeadershipLosesTheLeadersActions() {
-			JObject handed = Server.Reply("createGuild");
-			JArray members = (JArray)handed["guild"]["members"];
-			members[0]["member_role"] = 5;
-			members.Add(new JObject { ["user_id"] = "712", ["name"] = "Sam", ["level"] = 6, ["member_role"] = 10 });
-			JObject before = Server.Reply("createGuild");
-			((JArray)before["guild"]["members"]).Add(new JObject { ["user_id"] = "712", ["name"] = "Sam", ["level"] = 6, ["member_role"] = 5 });
-			Server.SetReply("createGuild", before);
-			Server.SetReply("assignGuildLeader", handed);
 			BootToHideout();
 			CreateGuild("Dawn Patrol");
 
-			Do("tap GuildMemberElement:Sam/View");
+			Do("tap GuildMemberElement:Ned/View");
 			PlayerProfilePopup profile = Open<PlayerProfilePopup>();
 			Assert.True(Shown(profile, "MakeLeaderButton"));
 			Do("PlayerProfilePopup.OnMakeLeader");
 			Run(0.5f);
+			Assert.Contains("Make Ned the guild's leader?", Do("show"));
 			Do("ConfirmPopup.Confirm");
 			RunUntilCalled("assignGuildLeader");
 
-			Assert.Equal("712", Arg(Sent("assignGuildLeader"), "target_user_id"));
+			Assert.Equal("742", Arg(Sent("assignGuildLeader"), "target_user_id"));
 			Assert.Equal(GuildManager.GuildOffice.Officer, Managers.Guild.PlayersGuildRankData.PowerID);
 			Assert.False(Shown(profile, "MakeLeaderButton"));
 			Assert.False(Shown(profile, "PromoteButton"));
+		}
+
+		[Fact]
+		public void ALeaderDemotesAnOfficer() {
+			BootToHideout();
+			CreateGuild("Dawn Patrol");
+			Do("tap GuildMemberElement:Ned/View");
+			PlayerProfilePopup profile = Open<PlayerProfilePopup>();
+			Assert.True(Shown(profile, "DemoteButton"));
+
+			Do("PlayerProfilePopup.OnDemote");
+			RunUntilCalled("demoteMember");
+
+			Assert.Equal("742", Arg(Sent("demoteMember"), "target_user_id"));
+			Assert.Equal(GuildManager.GuildOffice.Veteran, profile.Member.Office);
+			Assert.Contains("demoted", Do("show"));
+		}
+
+		[Fact]
+		public void ALeaderKicksAMemberOutOfTheGuild() {
+			BootToHideout();
+			CreateGuild("Dawn Patrol");
+			DataList members = Live<GuildPopup>().GetComponentsInChildren<DataList>().First(l => l.name == "Membership");
+			Assert.Equal(3, members.Count);
+			Do("tap GuildMemberElement:Jo/View");
+			Open<PlayerProfilePopup>();
+
+			Do("PlayerProfilePopup.OnKick");
+			RunUntilCalled("kickGuildMember");
+
+			Assert.Equal("741", Arg(Sent("kickGuildMember"), "target_user_id"));
+			Assert.Null(Live<PlayerProfilePopup>());
+			Assert.Equal(2, members.Count);
 		}
 
 		void ChatReady() {
