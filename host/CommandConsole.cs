@@ -16,8 +16,8 @@ namespace Host {
 	/// <summary>
 	/// The player's hands: commands read from standard input, one a line, carried out between frames.
 	/// `Type.Method [args]` calls that public method on the live object of that type (what a tap on the
-	/// button wired to it does; `Type:Text.Method` picks the one showing Text, `Type:N.Method` the Nth), `tap NAME|Type[:Selector][/Child]` taps a shown object (a button), `type [@field] TEXT` types into the input field shown, `key NAME` presses a key, `option NAME VALUE` sets a debug panel option, `show` prints the loaded scenes, the open popups and the text their text
-	/// components show, `quit` ends.
+	/// button wired to it does; `Type:Text.Method` picks the one showing Text or named so, `Type:N.Method` the Nth), `tap NAME|Type[:Selector][/Child]` taps a shown object (a button), `drag WHAT onto WHERE` drags one shown object onto another, `type [@field] TEXT` types into the input field shown, `key NAME` presses a key, `option NAME VALUE` sets a debug panel option, `show` prints the loaded scenes, the open popups and the text their text
+	/// components show, `quit` ends. A handler that throws is logged, as in Unity, and the game goes on.
 	/// </summary>
 	public static class CommandConsole {
 		static readonly ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
@@ -57,6 +57,9 @@ namespace Host {
 			}
 			if (line.StartsWith("tap ")) {
 				return Tap(line.Substring(4).Trim());
+			}
+			if (line.StartsWith("drag ")) {
+				return Drag(line.Substring(5).Trim());
 			}
 			if (line.StartsWith("key ")) {
 				return Key(line.Substring(4).Trim());
@@ -105,7 +108,13 @@ namespace Host {
 				if (!fits) {
 					continue;
 				}
-				object result = method.Invoke(target, values);
+				object result;
+				try {
+					result = method.Invoke(target, values);
+				} catch (TargetInvocationException e) {
+					Debug.LogException(e.InnerException, target);
+					return typeName + "." + methodName + " threw " + e.InnerException.GetType().Name;
+				}
 				if (result is System.Collections.IEnumerator routine && target is MonoBehaviour behaviour) {
 					behaviour.StartCoroutine(routine);
 				}
@@ -116,7 +125,7 @@ namespace Host {
 
 		/// <summary>
 		/// The live object of the type; with a selector, the one whose text shows it (e.g. a list row
-		/// `MenuItemElement:Guide`), or the Nth one (`Safe:2`, from 0).
+		/// `MenuItemElement:Guide`) or whose name it is (`SynSlider:MinimumLevel`), or the Nth one (`Safe:2`, from 0).
 		/// </summary>
 		static Object Find(Type type, string selector) {
 			if (selector == null) {
@@ -129,7 +138,7 @@ namespace Host {
 			}
 			foreach (Object candidate in live) {
 				Component component = candidate as Component;
-				if (component != null && component.GetComponentsInChildren<TMP_Text>().Any(label => label.text != null && label.text.Contains(selector))) {
+				if (component != null && (component.name == selector || component.GetComponentsInChildren<TMP_Text>().Any(label => label.text != null && label.text.Contains(selector)))) {
 					return candidate;
 				}
 			}
@@ -201,6 +210,35 @@ namespace Host {
 		/// button on a list row).
 		/// </summary>
 		static string Tap(string what) {
+			GameObject target = Shown(what);
+			if (target == null) {
+				return "> no shown " + what;
+			}
+			ExecuteEvents.Execute(target, PointerOver(target), ExecuteEvents.pointerClickHandler);
+			return "> tapped " + what;
+		}
+
+		/// <summary>
+		/// Drags a shown object onto another as a player's finger does (`WHAT onto WHERE`, each picked as for a
+		/// tap): the drag begins on WHAT, ends with a drop on WHERE.
+		/// </summary>
+		static string Drag(string text) {
+			string[] parts = text.Split(" onto ", 2);
+			GameObject what = Shown(parts[0]);
+			GameObject where = parts.Length > 1 ? Shown(parts[1]) : null;
+			if (what == null || where == null) {
+				return "> no shown " + text;
+			}
+			PointerEventData pointer = PointerOver(where);
+			pointer.pointerDrag = what;
+			ExecuteEvents.Execute(what, pointer, ExecuteEvents.beginDragHandler);
+			ExecuteEvents.Execute(where, pointer, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(what, pointer, ExecuteEvents.endDragHandler);
+			return "> dragged " + parts[0] + " onto " + parts[1];
+		}
+
+		/// <summary>The shown object `NAME` or `Type[:Selector]`, or with `/Child` its child of that name.</summary>
+		static GameObject Shown(string what) {
 			string[] parts = what.Split('/', 2);
 			GameObject target = GameObject.Find(parts[0]);
 			if (target == null) {
@@ -213,11 +251,21 @@ namespace Host {
 				Transform child = target.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == parts[1]);
 				target = child != null ? child.gameObject : null;
 			}
-			if (target == null) {
-				return "> no shown " + what;
+			return target;
+		}
+
+		/// <summary>
+		/// A finger over the object as Unity's raycast reports it: seen through the camera of the object's scene
+		/// (the main camera otherwise), at the screen point the object shows at.
+		/// </summary>
+		static PointerEventData PointerOver(GameObject target) {
+			PointerEventData pointer = new PointerEventData(EventSystem.current);
+			Camera camera = Camera.allCameras.FirstOrDefault(c => c.gameObject.scene == target.scene) ?? Camera.main;
+			if (camera != null) {
+				pointer.pointerPressRaycast = pointer.pointerCurrentRaycast = new RaycastResult { gameObject = target, module = camera.GetComponent<CameraRaycaster>() ?? camera.gameObject.AddComponent<CameraRaycaster>() };
+				pointer.pressPosition = pointer.position = camera.WorldToScreenPoint(target.transform.position);
 			}
-			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-			return "> tapped " + what;
+			return pointer;
 		}
 
 		/// <summary>Presses the key (a KeyCode name) during the next frame, as a keyboard does.</summary>
@@ -282,6 +330,14 @@ namespace Host {
 				});
 			}
 			return text.ToString().TrimEnd();
+		}
+	}
+
+	/// <summary>The raycaster of a camera a console tap comes through (in Unity, the one on the camera that hit the object).</summary>
+	public class CameraRaycaster : BaseRaycaster {
+		public override Camera eventCamera => GetComponent<Camera>();
+
+		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) {
 		}
 	}
 }

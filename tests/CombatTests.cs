@@ -3,7 +3,6 @@ using System.Linq;
 using DorvaDex.Data;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -26,15 +25,9 @@ namespace Tests {
 			return Object.FindObjectsOfType<CombatHandCard>().FirstOrDefault(c => c.CardData != null && c.CardData.CombatUID == uid);
 		}
 
-		/// <summary>A tap on a board object, seen through the battle's camera.</summary>
-		protected static void TapOnBoard(MonoBehaviour target) {
-			Camera camera = Object.FindObjectsOfType<Camera>().First(c => c.name == "Combat Camera");
-			TapRaycaster raycaster = camera.GetComponent<TapRaycaster>() ?? camera.gameObject.AddComponent<TapRaycaster>();
-			PointerEventData tap = new PointerEventData(EventSystem.current) {
-				pointerPressRaycast = new RaycastResult { gameObject = target.gameObject, module = raycaster },
-				pressPosition = camera.WorldToScreenPoint(target.transform.position)
-			};
-			ExecuteEvents.Execute(target.gameObject, tap, ExecuteEvents.pointerClickHandler);
+		/// <summary>The host's tap on a board object (the Nth of its type).</summary>
+		protected void TapOnBoard(MonoBehaviour target) {
+			Do("tap " + target.GetType().Name + ":" + System.Array.IndexOf(Object.FindObjectsOfType(target.GetType()), target));
 		}
 
 		/// <summary>The "results" the game sent with "endBattle": the cards played, [{id, slot, turn}].</summary>
@@ -74,14 +67,9 @@ namespace Tests {
 			}, 600f);
 		}
 
-		/// <summary>Drags a card of the hand onto the realtime battlefield.</summary>
-		protected static void DropCard(int uid) {
-			CombatHandCard card = HandCard(uid);
-			GameObject zone = Object.FindObjectOfType<DraggableDropzone>().gameObject;
-			PointerEventData drag = new PointerEventData(EventSystem.current) { pointerDrag = card.gameObject };
-			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.beginDragHandler);
-			ExecuteEvents.Execute(zone, drag, ExecuteEvents.dropHandler);
-			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.endDragHandler);
+		/// <summary>The host's drag of a card of the hand (the Nth) onto the realtime battlefield.</summary>
+		protected void DropCard(int uid) {
+			Do("drag CombatHandCard:" + System.Array.IndexOf(Object.FindObjectsOfType<CombatHandCard>(), HandCard(uid)) + " onto Battlefield Drop Zone");
 		}
 
 		protected static int[] PlayerUnits() {
@@ -354,14 +342,6 @@ namespace Tests {
 			ZaldatraServerRandom random = new ZaldatraServerRandom(7);
 			int[] rolls = Enumerable.Range(0, 300).Select(i => random.GetRandomInt(3)).ToArray();
 			Assert.Equal(new[] { 0, 1, 2 }, rolls.Distinct().OrderBy(r => r));
-		}
-	}
-
-	/// <summary>What the battle camera's raycaster tells a tap: the camera that saw it.</summary>
-	public class TapRaycaster : BaseRaycaster {
-		public override Camera eventCamera => GetComponent<Camera>();
-
-		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) {
 		}
 	}
 }

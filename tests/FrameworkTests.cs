@@ -62,6 +62,16 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AHandlerThatThrowsIsLoggedAndTheGameGoesOn() {
+			BootToHideout();
+			Assert.Contains("threw ArgumentOutOfRangeException", Do("CardsManager.GetXPReqForLevels -1 1"));
+			Assert.Contains(Errors, e => e.Contains("CardsManager.GetXPReqForLevels"));
+
+			Do("HideoutController.GoToMainMenu");
+			Open<SettingsPopup>();
+		}
+
+		[Fact]
 		public void ClosingAPopupAsksItsCloseHandlerAndOtherwiseCloses() {
 			PassIntro();
 			Do("SynapsePopup:0.RequestClose");
