@@ -34,7 +34,7 @@ namespace Host {
 				EngineLoop.SetField(popup, "rankSprites", new List<Sprite> { Resources.Load<Sprite>("Arena/rank_bronze"), Resources.Load<Sprite>("Arena/rank_silver"), Resources.Load<Sprite>("Arena/rank_gold") });
 			});
 			Popup<LeaderboardPopup>(popup => {
-				List(popup, "LeaderboardList", typeof(LeaderboardElement));
+				TapCalls(List(popup, "LeaderboardList", typeof(LeaderboardElement)), popup, "OnLeaderboardSelected", typeof(LeaderboardElement));
 				LeaderboardNameElement row = List(popup, "NameList", typeof(LeaderboardNameElement)).GetComponent<LeaderboardNameElement>();
 				EngineLoop.SetField(row, "defaultColor", Color.white);
 				EngineLoop.SetField(row, "blueColor", Color.blue);
@@ -93,7 +93,7 @@ namespace Host {
 			}
 		}
 
-		/// <summary>The older picker: a button over each of the three worlds.</summary>
+		/// <summary>The older picker: a button over each of the three worlds, whose tap selects it.</summary>
 		static void BuildOldWorldPicker() {
 			GameObject root = Root("Map Selection", typeof(Canvas), typeof(MapSelectionController));
 			MapSelectionController picker = root.GetComponent<MapSelectionController>();
@@ -110,6 +110,7 @@ namespace Host {
 					WorldObject = Child(root, names[i] + " Island", typeof(MeshRenderer)).transform,
 				};
 				data.TitleLabel.text = char.ToUpper(names[i][0]) + names[i].Substring(1);
+				button.GetComponent<Button>().onClick.AddPersistentListener(picker, "On" + data.TitleLabel.text + "Selected");
 				EngineLoop.SetField(picker, names[i], data);
 			}
 		}

@@ -23,6 +23,7 @@ namespace Host {
 				TapCalls(row, popup, "OnShipSelected", typeof(UserVehicleElement));
 			});
 			Popup<ShipDetailPopup>(popup => {
+				EngineLoop.SetField(popup, "NameField", InputField(popup.gameObject, "NameField", popup, "SetVehicleName"));
 				ShipLevel(popup, "CurrElement");
 				ShipLevel(popup, "NextElement");
 			});
@@ -95,7 +96,7 @@ namespace Host {
 
 		/// <summary>
 		/// The airship battle: the replay controller with the ship template and both spawn points, two cameras
-		/// to cut between, a scrolling sky, the battle log and the floating damage numbers.
+		/// to cut between, a scrolling sky, the pause button, the battle log and the floating damage numbers.
 		/// </summary>
 		static void BuildVehicleCombatScene() {
 			GameObject root = Root("Vehicle Combat", typeof(VehicleCombatController));
@@ -118,6 +119,9 @@ namespace Host {
 			GameObject canvas = Child(root, "Canvas", typeof(RectTransform), typeof(Canvas));
 			((RectTransform)canvas.transform).sizeDelta = new Vector2(1920f, 1080f);
 			EngineLoop.SetField(controller, "canvas", canvas.GetComponent<Canvas>());
+			GameObject pause = Child(canvas, "Pause", typeof(RectTransform), typeof(Image), typeof(ToggleButton), typeof(Button));
+			pause.GetComponent<Button>().onClick.AddPersistentListener(controller, "OnTapPause");
+			EngineLoop.SetField(controller, "pauseButtons", pause.GetComponent<ToggleButton>());
 			EngineLoop.SetField(controller, "LogRoot", Child(canvas, "Battle Log", typeof(RectTransform)).transform);
 			EngineLoop.SetField(controller, "LogTemplate", Template("Rift/Battle Log Line", typeof(RectTransform), typeof(CombatLogItem)).GetComponent<CombatLogItem>());
 			FloatingCombatText damage = Template("Rift/Ship Damage Text", typeof(RectTransform), typeof(FloatingCombatText)).GetComponent<FloatingCombatText>();

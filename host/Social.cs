@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace Host {
 	/// <summary>
 	/// The guild, chat and mailbox: what their popups' prefabs hold (list templates with the buttons of each row,
-	/// input fields wired to their handlers), the chat SDK's row prefabs and the HUD's chat panel.
+	/// input fields and sliders wired to their handlers), the chat SDK's row prefabs and the HUD's chat panel.
 	/// </summary>
 	public static partial class GameHost {
 		static partial void DeclareSocial() {
@@ -31,6 +31,8 @@ namespace Host {
 			Popup<GuildManagementPopup>(popup => {
 				EngineLoop.SetField(popup, "SearchField", InputField(popup.gameObject, "SearchField", popup, "OnPlayerSearchNameUpdated"));
 				EngineLoop.SetField(popup, "MessageField", InputField(popup.gameObject, "MessageField", popup, "OnGuildMessageUpdated"));
+				Part<SynSlider>(popup, "MinimumLevel").onValueChanged.AddPersistentListener(popup, "OnMinimumLevelSliderChanged");
+				Part<SynSlider>(popup, "MinimumStrength").onValueChanged.AddPersistentListener(popup, "OnMinimumStrengthSliderChanged");
 				GameObject invite = List(popup, "Invites", typeof(GuildMemberElement));
 				TapCalls(invite, popup, "OnViewMember", typeof(GuildMemberElement), "View");
 				TapCalls(invite, popup, "OnRevokeInvite", typeof(GuildMemberElement), "Revoke");

@@ -20,8 +20,13 @@ namespace Host {
 				TapCalls(tab, popup, "EmptyFunctionButton", null);
 				GameObject offer = List(popup, "StoreItems", typeof(StoreItem));
 				StoreItem item = offer.GetComponent<StoreItem>();
-				List(item, "ContentsLeft", typeof(StoreBoxElement));
-				List(item, "ContentsRight", typeof(StoreBoxElement));
+				// Each side's rows sit under the root the offer shows or hides by its display.
+				GameObject left = Child(offer, "ContentsLeftRoot", typeof(RectTransform));
+				EngineLoop.SetField(item, "ContentsLeftRoot", left);
+				ElementTemplate(Part<DataList>(item, "ContentsLeft", left.transform), typeof(StoreBoxElement));
+				GameObject right = Child(offer, "RightRoot", typeof(RectTransform));
+				EngineLoop.SetField(item, "RightRoot", right);
+				ElementTemplate(Part<DataList>(item, "ContentsRight", right.transform), typeof(StoreBoxElement));
 				Part<ItemElement>(item, "CostElement");
 				Part<ItemElement>(popup, "gemElement");
 			});

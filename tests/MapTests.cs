@@ -98,7 +98,10 @@ namespace Tests {
 			Assert.True(buttons.Single(b => b.name == "gloomweave").interactable);
 			Assert.False(buttons.Single(b => b.name == "arcos").interactable);
 
-			Do("MapSelectionController.OnGloomweaveSelected");
+			Do("tap arcos");
+			Run(1f);
+			Assert.NotNull(Live<MapSelectionController>());
+			Do("tap gloomweave");
 			RunUntil(() => SceneManager.GetSceneByName("GloomweaveScene").isLoaded, 10f);
 			Assert.Equal(2, Managers.Map.SelectedMapID);
 			Assert.False(SceneManager.GetSceneByName("MapSelectionV2").isLoaded);
@@ -274,7 +277,7 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void TheLeaderboardsListTheBoardsAndTheTopPlayersWithThePlayersOwnRowAppended() {
+		public void TheLeaderboardsListTheBoardsAndTheTopPlayersWithThePlayersOwnRowAppendedAndATapShowsAnotherBoard() {
 			BootToHideout();
 			Do("HideoutController.GoToLeaderboards");
 			RunUntil(() => Object.FindObjectsOfType<LeaderboardNameElement>().Length > 1, 5f);
@@ -291,6 +294,10 @@ namespace Tests {
 			Assert.True(rows[3].transform.Find("RankLabel").gameObject.activeSelf);
 			Assert.Equal(Color.blue, rows[3].transform.Find("Name").GetComponent<TMP_Text>().color);
 			Assert.NotEqual(Color.blue, rows[0].transform.Find("Name").GetComponent<TMP_Text>().color);
+
+			Do("tap LeaderboardElement:Adventure");
+			Assert.Equal(new[] { "Ada", "Bobby", "Cyd" }, popup.GetComponentsInChildren<LeaderboardNameElement>().Select(r => Text(r, "Name")));
+			Assert.Equal(Color.blue, popup.GetComponentsInChildren<LeaderboardNameElement>()[1].transform.Find("Name").GetComponent<TMP_Text>().color);
 		}
 	}
 }

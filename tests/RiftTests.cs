@@ -150,7 +150,6 @@ namespace Tests {
 			Assert.Contains("ActionLabel: BUILD", Do("show"));
 			Do("ShipDetailPopup.RandomizeName");
 			Do("type S.S. Rift Runner");
-			Do("ShipDetailPopup.SetVehicleName \"S.S. Rift Runner\"");
 			Do("CostDetail:Cash.OnActionButtonPressed");
 			RunUntilCalled("buildUserVehicle");
 
@@ -187,7 +186,6 @@ namespace Tests {
 			Assert.Equal(1, art.childCount);
 
 			Do("type S.S. Old Oak");
-			Do("ShipDetailPopup.SetVehicleName \"S.S. Old Oak\"");
 			Do("CostDetail:02:00:00.OnActionButtonPressed");
 			RunUntil(() => CallCount("startUpgradeUserVehicle") == 1 && CallCount("renameUserVehicle") == 1);
 			Run(0.5f);
@@ -392,6 +390,24 @@ namespace Tests {
 			Assert.Contains("Cash", Do("show"));
 			Do("RewardsPopup.OnClose");
 			RunUntil(() => Managers.Display.CurrentScreen == TScreen.RiftMap);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheShipBattleHoldsWhilePausedAndGoesOnAtTheSecondTap() {
+			BootToHideout();
+			OpenYard();
+			Do("tap UserVehicleElement:Sweet Pine");
+			Do("VehicleYardPopup.OnClaim");
+			RunUntil(() => Object.FindObjectOfType<VSPopup>() != null);
+			RunUntil(() => Object.FindObjectOfType<VSPopup>() == null);
+
+			Do("tap Pause");
+			Run(20f);
+			Assert.True(Shown(Object.FindObjectOfType<VehicleCombatController>(), "fadecloth"));
+			Assert.Null(Object.FindObjectOfType<BattleResultsPopup>());
+			Do("tap Pause");
+			RunUntil(() => Object.FindObjectOfType<BattleResultsPopup>() != null, 15f);
 			Assert.Empty(Errors);
 		}
 

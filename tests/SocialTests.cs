@@ -133,11 +133,16 @@ namespace Tests {
 
 		[Fact]
 		public void ALeaderSavesTheGuildsSettingsWithItsOwnStrengthThreshold() {
-			BootToHideout();
+			BootToHideout(init => {
+				init["max_player_level"] = 50;
+				init["max_unit_power"] = 5000;
+			});
 			CreateGuild("Dawn Patrol");
 			Do("GuildPopup.OnEdit");
 			Run(0.5f);
 			Do("type @MessageField All welcome");
+			Do("SynSlider:MinimumLevel.set_value 20");
+			Do("SynSlider:MinimumStrength.set_value 1500");
 			Do("GuildManagementPopup.OnRecuitmentStatusNext");
 			Do("GuildManagementPopup.OnSaveSettings");
 			RunUntil(() => CallCount("setAllGuildSettings") == 1);
@@ -145,8 +150,8 @@ namespace Tests {
 			JObject args = Sent("setAllGuildSettings");
 			Assert.Equal("All welcome", Arg(args, "text"));
 			Assert.Equal("1", Arg(args, "recruitment_status"));
-			Assert.Equal("1", Arg(args, "min_rating"));
-			Assert.Equal("100", Arg(args, "min_strength"));
+			Assert.Equal("20", Arg(args, "min_rating"));
+			Assert.Equal("1500", Arg(args, "min_strength"));
 		}
 
 		[Fact]

@@ -209,6 +209,18 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AnotherTabsOfferShowsOnlyItsOwnContents() {
+			BootToHideout();
+			Do("HideoutController.GoToStore");
+			Open<StorePopup>();
+			Do("tap StoreSectionElement:Heroes");
+			Run(0.5f);
+
+			Assert.Equal("Hero Shards", StoreShows());
+			Assert.Equal(new[] { "10" }, Object.FindObjectOfType<StorePopup>().GetComponentsInChildren<StoreBoxElement>().Select(row => Text(row, "TextLabel")));
+		}
+
+		[Fact]
 		public void NewOffersBadgeTheStoreUntilItIsViewedAndTheHudHighlightsTheTopOffer() {
 			BootToHideout();
 			HideoutController hud = Object.FindObjectOfType<HideoutController>();
