@@ -31,7 +31,9 @@ public class TacticsCombatAI {
 	public IEnumerator DoActionPhase() {
 		List<TacticsCombatEntity> entities = player.GetEntitiesWithActions();
 
-		foreach (TacticsCombatEntity entity in entities) {
+		// Indexed, as the battle controller ends the phase (clearing the list) once the match is decided.
+		for (int i = 0; i < entities.Count; i++) {
+			TacticsCombatEntity entity = entities[i];
 			DoEntityActionPhase(entity);
 
 			// Waits for the queue to drain so one entity's effects finish before the next entity

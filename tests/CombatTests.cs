@@ -192,6 +192,7 @@ namespace Tests {
 			Assert.Equal("0", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Grid.GetPlayer(true).Commander.IsCardAlive);
 			Assert.True(Grid.GetPlayer(false).Commander.IsCardAlive);
+			Assert.Empty(Errors);
 		}
 
 		[Fact]
