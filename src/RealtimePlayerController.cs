@@ -272,11 +272,12 @@ public class RealtimePlayerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// A killed card goes back to the end of the deck, not to Dead, so it can be drawn again.
+    /// A killed card goes back to the end of the deck, not to Dead, and the hand is refilled, so it can be drawn again.
     /// </summary>
     public void KillCard(int combatUID) {
         cards[CombatCardStatus.Played].Remove(combatUID);
         cards[CombatCardStatus.InDeck].Add(combatUID);
+        DrawCards();
     }
 
     /// <summary>

@@ -46,6 +46,13 @@ namespace Tests {
 
 		protected static RealtimeBattleController Field => Object.FindObjectOfType<RealtimeBattleController>();
 
+		/// <summary>The realtime mode, as the server's player data sets it, and the mission's battle, once its data is in.</summary>
+		protected void StartRealtimeBattle() {
+			Do("CombatManager.SetCombatMode Realtime");
+			Do("CombatManager.StartBattle Mission " + Battle + " 1");
+			RunUntil(() => Field != null && Field.CombatData != null);
+		}
+
 		/// <summary>The player's turns on the grid: each unit attacks the enemy commander (else any foe in reach) when fight, else just ends its turn; a card is played where the hand is asked for one.</summary>
 		protected void PlayTacticsUntilTheEnd(bool fight) {
 			RunUntil(() => {
@@ -82,6 +89,18 @@ namespace Tests {
 			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.beginDragHandler);
 			ExecuteEvents.Execute(zone, drag, ExecuteEvents.dropHandler);
 			ExecuteEvents.Execute(card.gameObject, drag, ExecuteEvents.endDragHandler);
+		}
+
+		/// <summary>Each second, drags the first card of the hand onto the battlefield (it stays in the hand while the mana is short), until done.</summary>
+		protected void PlayRealtimeUntil(System.Func<bool> done) {
+			RunUntil(() => {
+				Run(1f);
+				CombatHandCard card = Object.FindObjectOfType<CombatHandCard>();
+				if (card != null && card.CardData != null) {
+					DropCard(card.CardData.CombatUID);
+				}
+				return done();
+			}, 300f);
 		}
 
 		protected static int[] PlayerUnits() {
@@ -198,9 +217,7 @@ namespace Tests {
 		[Fact]
 		public void ARealtimeBattleIsFoughtByTheUnitsTheCardsDropUntilARiftStoneFalls() {
 			BootToHideout();
-			Do("CombatManager.SetCombatMode Realtime");
-			Do("CombatManager.StartBattle Mission " + Battle + " 1");
-			RunUntil(() => Field != null && Field.CombatData != null);
+			StartRealtimeBattle();
 			Assert.Equal(2, Field.EntityList.Count(e => !e.IsPlayerEntity));
 
 			DropCard(11);
@@ -213,11 +230,20 @@ namespace Tests {
 			DropCard(13);
 			Assert.Contains(13, PlayerUnits());
 			Assert.Null(HandCard(13));
-			RunUntil(() => CallCount("endBattle") == 1, 300f);
+			PlayRealtimeUntil(() => CallCount("endBattle") == 1);
 
 			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Field.EnemyPanel.Riftstone.IsAlive);
-			Assert.DoesNotContain(Field.EntityList, e => !e.IsPlayerEntity);
+		}
+
+		[Fact]
+		public void TheRealtimeEnemyPlaysItsFallenUnitsAgainAsItsManaAllows() {
+			BootToHideout();
+			StartRealtimeBattle();
+			RealtimeBattleEntity[] first = Field.EntityList.Where(e => !e.IsPlayerEntity).ToArray();
+			PlayRealtimeUntil(() => first.All(e => e == null));
+			RunUntil(() => Field.EntityList.Count(e => !e.IsPlayerEntity) == 2, 20f);
+			Assert.Equal(0, CallCount("endBattle"));
 		}
 	}
 
