@@ -353,10 +353,12 @@ public class RealtimeBattleController : MonoBehaviour, IEscapeButtonHandler
 		{
 			confirmPopup.PopulateConfirmation( "Surrender this battle?", delegate
 			{
-				// HasOutcome is called straight away, so surrendering does not wait for the combat
-				// loop to see an outcome.
-				this.TrackingData.IsSurrender = true;
-				this.HasOutcome();
+				// The combat loop sees the surrender and reports it once; a battle already decided
+				// stays as it ended.
+				if ( !this.IsMatchComplete )
+				{
+					this.TrackingData.IsSurrender = true;
+				}
 			} );
 		}
 	}

@@ -230,8 +230,12 @@ namespace Tests {
 			DropCard(13);
 			Assert.Contains(13, PlayerUnits());
 			Assert.Null(HandCard(13));
+			PressBackKey();
 			PlayRealtimeUntil(() => CallCount("endBattle") == 1);
+			Do("ConfirmPopup.Confirm");
+			Run(2f);
 
+			Assert.Equal(1, CallCount("endBattle"));
 			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
 			Assert.False(Field.EnemyPanel.Riftstone.IsAlive);
 		}
@@ -244,6 +248,21 @@ namespace Tests {
 			PlayRealtimeUntil(() => first.All(e => e == null));
 			RunUntil(() => Field.EntityList.Count(e => !e.IsPlayerEntity) == 2, 20f);
 			Assert.Equal(0, CallCount("endBattle"));
+		}
+
+		[Fact]
+		public void ARealtimeSurrenderIsSentOnceAndShowsOneResult() {
+			BootToHideout();
+			StartRealtimeBattle();
+			RunUntil(() => Live<VSPopup>() == null);
+			PressBackKey();
+			Do("ConfirmPopup.Confirm");
+			RunUntil(() => Live<CombatResultsPopup>() != null);
+			Run(2f);
+
+			Assert.Equal(1, CallCount("endBattle"));
+			Assert.Equal("0", Sent("endBattle")["is_win"].ToString());
+			Assert.Single(Object.FindObjectsOfType<CombatResultsPopup>());
 		}
 	}
 
