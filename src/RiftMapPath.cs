@@ -86,8 +86,8 @@ public class RiftMapPath : MonoBehaviour {
 			shipObject.transform.position = Vector3.MoveTowards(shipObject.transform.position, end, step);
 		}
 		else {
-			// Reached destination
-			if (path.IsReturning) {
+			// Reached destination; a trip the manager has turned home already goes on to its return leg
+			if (path.IsReturning && path.EndTime <= endTime) {
 				RemovePath();
 			}
 			else {

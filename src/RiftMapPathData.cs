@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// One trip of a ship on the rift map: out from the player's base to a node between the ship's
-/// launch and arrival times, then back home until its return time. LineFrom stays at the base, so
-/// the whole route is drawn on both legs.
+/// launch and arrival times, then back home until its return time. The line runs from LineFrom to
+/// To: base to node on the way out, node to base on the way home, so the whole route is drawn on
+/// both legs.
 /// </summary>
 public class RiftMapPathData {
 	public ServiceUserVehicleData Vehicle { get; private set; }
@@ -58,7 +59,10 @@ public class RiftMapPathData {
 			StartTime = EndTime;
 			EndTime = Vehicle.ReturnTime > StartTime ? Vehicle.ReturnTime : StartTime + outFor;
 		}
-		To = LineFrom;
+		if (!IsReturning) {
+			To = LineFrom;
+			LineFrom = destination;
+		}
 		IsReturning = true;
 	}
 }

@@ -341,6 +341,31 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void ATripOnTheMapDrawsItsWayHomeUntilTheShipIsHome() {
+			BootToHideout();
+			OpenRiftMap();
+			PrepareLaunch();
+			long now = Now;
+			Server.SetReply("sendVehicleToDestination", new JObject { ["user_vehicle_data"] = new JArray(ShipOut(now, now + 2, now + 4), DataShip(1)) });
+			Do("LaunchPrepPopup.OnLaunchTapped");
+			RiftMapPath path = Open<RiftMapPath>();
+			int labels = Labels().Length;
+
+			RunUntil(() => { Thread.Sleep(10); return CallCount("getVehicleStatusUpdate") == 1 && Now > now + 2; });
+			Run(0.5f);
+			LineRenderer line = path.GetComponent<LineRenderer>();
+			Assert.True(path != null && path.PathData.IsReturning);
+			Assert.Equal(new Vector3(60f, -5f, 40f), line.GetPosition(0));
+			Assert.Equal(new Vector3(0f, -5f, 0f), line.GetPosition(1));
+			Assert.Equal(labels, Labels().Length);
+
+			RunUntil(() => { Thread.Sleep(10); return path == null; });
+			Assert.True(Now > now + 4);
+			Assert.Equal(labels - 1, Labels().Length);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void TheReturnedShipToastOpensTheYardWhereResultsAreViewedWithoutTheReplay() {
 			JObject emptied = (JObject)DataShip(1);
 			emptied["cargo"] = new JArray();
