@@ -101,7 +101,9 @@ public class BattleResultsPopup : MonoBehaviour
 	{
 		// The rewards popup opens only when reward data exists and is not empty, and its callback
 		// goes to the rift map. Otherwise the player goes there directly. The data is cleared once
-		// it has been handed over.
+		// it has been handed over. The rift map loads itself too, which flushes the popups when the
+		// results were viewed on it.
+		ScreenManager.ScreenLoadOptions riftMap = new ScreenManager.ScreenLoadOptions { LoadSelf = true };
 		if (Managers.Vehicle.RewardData != null)
 		{
 			if (!Managers.Vehicle.RewardData.IsEmpty)
@@ -111,19 +113,19 @@ public class BattleResultsPopup : MonoBehaviour
 				{
 					rewardPopup.Populate (Managers.Vehicle.RewardData, () =>
 						{
-							Managers.Display.NavigateTo (TScreen.RiftMap, null);
+							Managers.Display.NavigateTo (TScreen.RiftMap, riftMap, null);
 						}, CombatData.IsWin);
 				}
 				Managers.Vehicle.RewardData = null;
 			}
 			else
 			{
-				Managers.Display.NavigateTo (TScreen.RiftMap, null);
+				Managers.Display.NavigateTo (TScreen.RiftMap, riftMap, null);
 			}
 		}
 		else
 		{
-			Managers.Display.NavigateTo (TScreen.RiftMap, null);
+			Managers.Display.NavigateTo (TScreen.RiftMap, riftMap, null);
 		}
 	}
 }

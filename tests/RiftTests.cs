@@ -366,7 +366,7 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void TheReturnedShipToastOpensTheYardWhereResultsAreViewedWithoutTheReplay() {
+		public void TheReturnedShipToastOpensTheYardWhereResultsAreViewedWithoutTheReplayAndCloseBackToTheMap() {
 			JObject emptied = (JObject)DataShip(1);
 			emptied["cargo"] = new JArray();
 			Server.SetReply("getRiftMap", MapWithShips(DataShip(0), emptied));
@@ -388,6 +388,13 @@ namespace Tests {
 			string results = Do("show");
 			Assert.Contains("RemainingChargeLabel: 5", results);
 			Assert.Contains("chargeLabel: 0 / 4", results);
+
+			Do("BattleResultsPopup.OnClose");
+			Open<RewardsPopup>();
+			Do("RewardsPopup.OnClose");
+			Run(1f);
+			Assert.False(DorvaDex.AbstractManagers.Popup.IsAnyPopupOpen());
+			Assert.Equal(TScreen.RiftMap, Managers.Display.CurrentScreen);
 			Assert.Empty(Errors);
 		}
 
