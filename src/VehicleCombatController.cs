@@ -97,6 +97,7 @@ public class VehicleCombatController : MonoBehaviour
     private ServiceVehicleCombatData CombatData;
 
     private bool isBattleOver = false;
+    private Coroutine outcome;
 
     private float CurrentCameraShotTime;
 
@@ -218,7 +219,7 @@ public class VehicleCombatController : MonoBehaviour
         if (!isPaused) {
             // isBattleOver stops the outcome coroutine from starting again on the next frame.
             if (!isBattleOver && BattleData != null && currentRound >= BattleData.Count) {
-                StartCoroutine(HasOutcome());
+                outcome = StartCoroutine(HasOutcome());
             }
             if (CurrentCameraShotTime > CameraCutTimer && !isAR) {
                 SwapCamera();
@@ -288,10 +289,14 @@ public class VehicleCombatController : MonoBehaviour
     }
 
     /// <summary>
-    /// Skipping only sets isBattleOver and shows results; turn coroutines keep running.
+    /// Skipping sets isBattleOver, stops an outcome already under way and shows results; turn
+    /// coroutines keep running.
     /// </summary>
     public void OnTapSkip() {
         isBattleOver = true;
+        if (outcome != null) {
+            StopCoroutine(outcome);
+        }
         BattleResultsPopup popup = ResourcePopup.StaticLoadAndOpenPopup<BattleResultsPopup>();
         if (popup) {
             popup.Populate(CombatData);

@@ -428,6 +428,22 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void SkippingAShipBattleAfterItsLastTurnShowsOneResultsPopup() {
+			BootToHideout();
+			OpenYard();
+			Do("tap UserVehicleElement:Sweet Pine");
+			Do("VehicleYardPopup.OnClaim");
+			RunUntil(() => Object.FindObjectsOfType<CombatLogItem>().Length == 3, 30f);
+			Run(1f);
+			Do("VehicleCombatController.OnTapSkip");
+			Run(6f);
+
+			Assert.Single(Object.FindObjectsOfType<BattleResultsPopup>());
+			Assert.Contains("LostChargeLabel: 4", Do("show"));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void ABattleReportFromTheMailboxReplaysItsBattle() {
 			Server.SetReply("getMailMessages", new JObject { ["user_mail"] = new JArray(new JObject {
 				["mail_id"] = 501, ["mail_type"] = 4, ["status"] = 1, ["title"] = "Ship battle", ["time"] = 1700000300, ["battle_id"] = "rift-battle-1"
