@@ -61,6 +61,11 @@ public class ConfirmPopup : MonoBehaviour
 	/// </summary>
 	public void PopulateRequirementAction(ServiceCostRequirementSetData requirements)
 	{
+		// A set whose stored requirement was cleared when it was gone to is checked again.
+		if (requirements.GetMostImportantUnmetRequirement() == null)
+		{
+			requirements.MeetsRequirements();
+		}
 		string message = Localization.Lookup(LocalizationKeys.MISSING_REQUIREMENTS);
 		string requirement = DescribeRequirement(requirements.GetMostImportantUnmetRequirement());
 		if (!string.IsNullOrEmpty(requirement))

@@ -213,6 +213,21 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void ARefusalAskedAgainAfterGoingToThePurchaseShowsItsReasonAndLeadsThereAgain() {
+			BootToHideout();
+			RunUntilBuildingsShown();
+			OpenShortfallPurchase();
+			PressBackKey();
+			Run(0.5f);
+			Assert.Null(Object.FindObjectOfType<PurchaseResourcesPopup>());
+
+			Do("CostDetail.OnActionButtonPressed");
+			Assert.Contains("Cash", Text(Open<ConfirmPopup>(), "MessageLabel"));
+			Do("ConfirmPopup.Confirm");
+			Assert.NotNull(Open<PurchaseResourcesPopup>());
+		}
+
+		[Fact]
 		public void BuyingWithTooFewGemsIsRefusedAndPointsToTheGemStore() {
 			BootToHideout(init => UserItem(init, 4)["quantity"] = 1);
 			RunUntilBuildingsShown();
