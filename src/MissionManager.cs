@@ -157,9 +157,12 @@ public class MissionManager : AbstractManager {
 
 	/// <summary>
 	/// Reports the end of a battle ("endBattle"); the reply updates the missions before callback
-	/// runs.
+	/// runs. The player's first won battle sets "FirstWin", so the hideout plays the invasion
+	/// cutscene; the key stays (at 0) once it has played, so later wins leave it.
 	/// </summary>
 	public void CompletedBattle(ServiceCombatData combatData, CombatTrackingData trackingData, APICallback callback) {
+		if (trackingData.IsWinner && !UnityEngine.PlayerPrefs.HasKey("FirstWin"))
+			UnityEngine.PlayerPrefs.SetInt("FirstWin", 1);
 		StartCoroutine(ServerAPI.EndBattle(trackingData, callback));
 	}
 }

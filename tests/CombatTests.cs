@@ -158,6 +158,27 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheFirstWonBattlePlaysTheInvasionCutsceneBackAtTheHideout() {
+			BootToHideout();
+			StartLaneBattle();
+			PlayCard(12, 1);
+			PlayCard(11, 2);
+			PlayCard(13, 0);
+			RunUntil(() => Object.FindObjectOfType<CombatResultsPopup>() != null, 120f);
+			Do("CombatResultsPopup.ContinueButtonPressed");
+			RunUntil(() => Live<MapController>() != null && Managers.Display.CurrentScreen == TScreen.WorldMap);
+			Do("MapController.OnTapBackButton");
+
+			RunUntil(() => Live<InvasionCutsceneController>() != null);
+			Do("InvasionCutsceneController.OnPressContinue");
+			Do("InvasionCutsceneController.OnPressContinue");
+			RunUntil(() => Managers.Display.CurrentScreen == TScreen.Hideout && Live<HideoutController>() != null);
+			Run(1f);
+			Assert.Null(Live<InvasionCutsceneController>());
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void TheTacticsModeIsSwitchedInTheSettingsAndItsBattleIsWonByStrikingTheEnemyCommander() {
 			Random.InitState(9);
 			BootToHideout();
