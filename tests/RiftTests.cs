@@ -339,7 +339,32 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void TheReturnedShipToastOpensTheYardWhereResultsAreViewedWithoutTheReplay() {
+		public void ATripOnTheMapDrawsItsWayHomeUntilTheShipIsHome() {
+			BootToHideout();
+			OpenRiftMap();
+			PrepareLaunch();
+			long now = Now;
+			Server.SetReply("sendVehicleToDestination", new JObject { ["user_vehicle_data"] = new JArray(ShipOut(now, now + 2, now + 4), DataShip(1)) });
+			Do("LaunchPrepPopup.OnLaunchTapped");
+			RiftMapPath path = Open<RiftMapPath>();
+			int labels = Labels().Length;
+
+			RunUntil(() => { Thread.Sleep(10); return CallCount("getVehicleStatusUpdate") == 1 && Now > now + 2; });
+			Run(0.5f);
+			LineRenderer line = path.GetComponent<LineRenderer>();
+			Assert.True(path != null && path.PathData.IsReturning);
+			Assert.Equal(new Vector3(60f, -5f, 40f), line.GetPosition(0));
+			Assert.Equal(new Vector3(0f, -5f, 0f), line.GetPosition(1));
+			Assert.Equal(labels, Labels().Length);
+
+			RunUntil(() => { Thread.Sleep(10); return path == null; });
+			Assert.True(Now > now + 4);
+			Assert.Equal(labels - 1, Labels().Length);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheReturnedShipToastOpensTheYardWhereResultsAreViewedWithoutTheReplayAndCloseBackToTheMap() {
 			JObject emptied = (JObject)DataShip(1);
 			emptied["cargo"] = new JArray();
 			Server.SetReply("getRiftMap", MapWithShips(DataShip(0), emptied));
@@ -362,6 +387,13 @@ namespace Tests {
 			Assert.Contains("RemainingChargeLabel: 5", results);
 			Assert.Contains("chargeLabel: 0 / 4", results);
 			Assert.Null(Live<RewardsPopup>());
+
+			Do("BattleResultsPopup.OnClose");
+			Open<RewardsPopup>();
+			Do("RewardsPopup.OnClose");
+			Run(1f);
+			Assert.False(DorvaDex.AbstractManagers.Popup.IsAnyPopupOpen());
+			Assert.Equal(TScreen.RiftMap, Managers.Display.CurrentScreen);
 			Assert.Empty(Errors);
 		}
 
@@ -409,6 +441,22 @@ namespace Tests {
 			Assert.Null(Object.FindObjectOfType<BattleResultsPopup>());
 			Do("tap Pause");
 			RunUntil(() => Object.FindObjectOfType<BattleResultsPopup>() != null, 15f);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void SkippingAShipBattleAfterItsLastTurnShowsOneResultsPopup() {
+			BootToHideout();
+			OpenYard();
+			Do("tap UserVehicleElement:Sweet Pine");
+			Do("VehicleYardPopup.OnClaim");
+			RunUntil(() => Object.FindObjectsOfType<CombatLogItem>().Length == 3, 30f);
+			Run(1f);
+			Do("VehicleCombatController.OnTapSkip");
+			Run(6f);
+
+			Assert.Single(Object.FindObjectsOfType<BattleResultsPopup>());
+			Assert.Contains("LostChargeLabel: 4", Do("show"));
 			Assert.Empty(Errors);
 		}
 
