@@ -133,10 +133,7 @@ namespace Tests {
 
 		[Fact]
 		public void ALeaderSavesTheGuildsSettingsWithItsOwnStrengthThreshold() {
-			BootToHideout(init => {
-				init["max_player_level"] = 50;
-				init["max_unit_power"] = 5000;
-			});
+			BootToHideout();
 			CreateGuild("Dawn Patrol");
 			Do("GuildPopup.OnEdit");
 			Run(0.5f);
