@@ -46,23 +46,23 @@ public class RiftMapPathData {
 		ServiceUserVehicleData latest = Managers.Vehicle.GetUserVehicle(Vehicle.ID);
 		if (latest != null)
 			Vehicle = latest;
-		if (recalled && !IsReturning) {
+		if (IsReturning)
+			return;
+		if (recalled) {
 			float done = EndTime > StartTime ? Mathf.Clamp01((float)(now - StartTime) / (EndTime - StartTime)) : 1f;
 			ShipFrom = Vector3.Lerp(ShipFrom, To, done);
 			long outFor = System.Math.Max(0L, now - StartTime);
 			StartTime = now;
 			EndTime = now + outFor;
 		}
-		else if (!IsReturning) {
+		else {
 			long outFor = EndTime - StartTime;
 			ShipFrom = destination;
 			StartTime = EndTime;
 			EndTime = Vehicle.ReturnTime > StartTime ? Vehicle.ReturnTime : StartTime + outFor;
 		}
-		if (!IsReturning) {
-			To = LineFrom;
-			LineFrom = destination;
-		}
+		To = LineFrom;
+		LineFrom = destination;
 		IsReturning = true;
 	}
 }
