@@ -434,8 +434,8 @@ public class BattleController : MonoBehaviour, IEscapeButtonHandler {
 		if (popup != null)
 		{
 			// Surrender skips the phase loop's own outcome check and reports the result
-			// immediately.
-			popup.PopulateConfirmation("Surrender this battle?", () => { TrackingData.IsSurrender = true; HasOutcome(); } );
+			// immediately; a battle already decided stays as it ended.
+			popup.PopulateConfirmation("Surrender this battle?", () => { if (!IsMatchComplete) { TrackingData.IsSurrender = true; HasOutcome(); } } );
 		}
 	}
 

@@ -9,7 +9,7 @@ using DorvaDex.Data;
 /// End-of-battle popup showing victory or defeat; after a defeat it also shows one tip pointing to
 /// the most useful next step.
 /// </summary>
-public class CombatResultsPopup : MonoBehaviour
+public class CombatResultsPopup : MonoBehaviour, IPopupCloseHandler
 {
     public class HeroXPData : DataObject
     {
@@ -276,6 +276,13 @@ public class CombatResultsPopup : MonoBehaviour
 
     }
 
+
+    /// <summary>
+    /// The back key leaves the results open: the battle is over, and Continue leads on.
+    /// </summary>
+    public void OnClose()
+    {
+    }
 
     public void ContinueButtonPressed()
     {

@@ -414,8 +414,11 @@ public class TacticsBattleController : MonoBehaviour, IEscapeButtonHandler {
 		var confirmPopup = ResourcePopup.StaticLoadAndOpenPopup<ConfirmPopup>();
 		if (confirmPopup) {
 			confirmPopup.PopulateConfirmation("Surrender this battle?", delegate {
-				TrackingData.IsSurrender = true;
-				HasOutcome();
+				// A battle already decided stays as it ended.
+				if (!IsMatchComplete) {
+					TrackingData.IsSurrender = true;
+					HasOutcome();
+				}
 			});
 		}
 	}

@@ -165,6 +165,28 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheBackKeyLeavesTheResultsOfAWonBattleOpenUntilContinueLeadsToTheMap() {
+			BootToHideout();
+			StartLaneBattle();
+			PlayCard(12, 1);
+			PlayCard(11, 2);
+			PlayCard(13, 0);
+			RunUntil(() => Lanes.IsMatchComplete, 120f);
+			PressBackKey();
+			Do("ConfirmPopup.Confirm");
+			RunUntil(() => Object.FindObjectOfType<CombatResultsPopup>() != null);
+			PressBackKey();
+			PressBackKey();
+			Run(1f);
+			Assert.Contains("Continue", Do("show"));
+			Assert.Equal(1, CallCount("endBattle"));
+			Assert.Equal("1", Sent("endBattle")["is_win"].ToString());
+
+			Do("CombatResultsPopup.ContinueButtonPressed");
+			RunUntil(() => Live<MapController>() != null && Managers.Display.CurrentScreen == TScreen.WorldMap);
+		}
+
+		[Fact]
 		public void TheFirstWonBattlePlaysTheInvasionCutsceneBackAtTheHideout() {
 			BootToHideout();
 			StartLaneBattle();
