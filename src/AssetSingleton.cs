@@ -145,27 +145,31 @@ public class AssetSingleton : SynapseBehaviourSingleton<AssetSingleton>
 			AssetBundles.LoadAsset<TAssetType>( data.assetName, data.assetBundleID, delegate(TAssetType obj)
 			{
 				// If the load fails, the placeholder is cached instead. If there is no
-				// placeholder, the cached entry stays null and any waiters keep polling every
-				// frame.
+				// placeholder, the entry is removed so waiters receive null and a later call
+				// can load again.
 				TAssetType newObj = obj ?? placeholderAsset;
-				cache[key] = newObj;
+				if(newObj == null)
+					cache.Remove( key );
+				else
+					cache[key] = newObj;
 				OnLoaded( newObj );
 			});
 		}
 	}
 
 	/// <summary>
-	/// Polls once per frame until the first load fills in the entry, then passes that same asset to
-	/// this caller.
+	/// Polls once per frame until the first load fills in or removes the entry, then passes that same
+	/// asset (or null) to this caller.
 	/// </summary>
 	IEnumerator WaitForOtherLoadCallToComplete<TKey, TAssetType>( System.Action<TAssetType> OnLoaded, TKey key, Dictionary<TKey, TAssetType> cache )
 	{
-		while(cache[key] == null)
+		TAssetType loaded;
+		while(cache.TryGetValue( key, out loaded ) && loaded == null)
 		{
 			yield return null;
 		}
 
-		OnLoaded( cache[key] );
+		OnLoaded( loaded );
 	}
 
 }
