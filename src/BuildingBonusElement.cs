@@ -55,6 +55,15 @@ public class BuildingBonusElement : MonoBehaviour, IDataElement
     {
         ServiceIconUpgradeValueLabelData iconUpgradeValueLabelData = data as ServiceIconUpgradeValueLabelData;
 
+        // Without icon/value data the row is cleared.
+        if (iconUpgradeValueLabelData == null) {
+            if (Icon) Icon.enabled = false;
+            if (Label) Label.text = string.Empty;
+            if (TitleLabel) TitleLabel.text = string.Empty;
+            if (ArrowImage) ArrowImage.SetActive(false);
+            return;
+        }
+
         // If the icon data uses a sprite, populate it to the icon.
         if (Icon) {
             // A sprite already on the data takes priority over loading an asset by name.
@@ -89,7 +98,7 @@ public class BuildingBonusElement : MonoBehaviour, IDataElement
         }
 
         if (ArrowImage) {
-            // The arrow is switched on here and nothing in this class ever hides it again.
+            // The arrow is switched on here and is hidden only when the row is cleared.
             ArrowImage.SetActive(true);
         }
     }
