@@ -123,7 +123,7 @@ public class BuildingElement : MonoBehaviour, IDataElement
 
         if (Bonus)
         {
-            List<ServiceData> dataList = levelData.GetResults(levelData);
+            List<ServiceData> dataList = levelData ? levelData.GetResults(levelData) : null;
             if (!AssetUtils.IsNullOrEmpty(dataList))
             {
                 Bonus.gameObject.SetActive(true);
