@@ -80,7 +80,7 @@ public class BuildingUpgradePopup : MonoBehaviour, IPopulateFromCell
         ServiceBuildingUpgradeDefinition upgrade = building.GetLevel(cell.Level);
         ServiceBuildingUpgradeDefinition nextUpgrade = building.GetLevel(cell.Level + 1);
 
-        if (CostPanel) {
+        if (CostPanel && nextUpgrade != null) {
             CostPanel.Populate(nextUpgrade.CostSet);
         }
 
@@ -88,7 +88,7 @@ public class BuildingUpgradePopup : MonoBehaviour, IPopulateFromCell
             CurrentLevelLabel.text = cell.Level.ToString();
         }
 
-        if(NextLevelLabel) {
+        if(NextLevelLabel && nextUpgrade != null) {
             // The next level number is taken from the cost set of the next upgrade rather than
             // computed as the current level plus one.
             NextLevelLabel.text = nextUpgrade.CostSet.LevelID.ToString();
