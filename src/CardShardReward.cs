@@ -75,7 +75,7 @@ public class CardShardReward : MonoBehaviour, IDataElement
             barRoot.gameObject.SetActive(true);
         }
 
-        if (fill)
+        if (fill && cardData)
         {
             // iTween calls UpdateShardQuantityVisual by name with values from the current shards
             // up to current plus reward over one second; with 8 shards plus 4 it counts from 8 to
