@@ -56,9 +56,11 @@ public class ChampionPopup : MonoBehaviour, IPopupCloseHandler
 
     /// <summary>
     /// This is the manager's live object, not a copy. Next, Previous and RerollVisual change
-    /// ChampionData directly, even if the popup is closed without saving.
+    /// ChampionData directly; closing without saving restores the values from savedVisual.
     /// </summary>
     private ServiceChampionData championDataRef;
+
+    private int[] savedVisual;
 
     private string champTempName;
 
@@ -115,6 +117,8 @@ public class ChampionPopup : MonoBehaviour, IPopupCloseHandler
         requireCreation = forceCreation;
 
         championDataRef = Managers.Champion.ChampionData;
+        savedVisual = new int[] { championDataRef.HeadAsset, championDataRef.HairAsset, championDataRef.BodyAsset, championDataRef.WeaponAsset,
+            championDataRef.EyeColor, championDataRef.HairColor, championDataRef.SkinColor, championDataRef.WeaponColor };
         // A champion with no name gets a generated one, so the name field is never empty on the
         // first show.
         champTempName = string.IsNullOrEmpty(championDataRef.Name) ? ChampionManager.GenerateRandomName() : championDataRef.Name;
@@ -292,6 +296,7 @@ public class ChampionPopup : MonoBehaviour, IPopupCloseHandler
     {
         if (!requireCreation)
         {
+            RestoreVisual();
             ClosePopup();
         }
         else
@@ -305,6 +310,23 @@ public class ChampionPopup : MonoBehaviour, IPopupCloseHandler
                     AppUtil.QuitGame);
             }
         }
+    }
+
+    private void RestoreVisual()
+    {
+        if (championDataRef == null || savedVisual == null)
+        {
+            return;
+        }
+
+        championDataRef.HeadAsset = savedVisual[0];
+        championDataRef.HairAsset = savedVisual[1];
+        championDataRef.BodyAsset = savedVisual[2];
+        championDataRef.WeaponAsset = savedVisual[3];
+        championDataRef.EyeColor = savedVisual[4];
+        championDataRef.HairColor = savedVisual[5];
+        championDataRef.SkinColor = savedVisual[6];
+        championDataRef.WeaponColor = savedVisual[7];
     }
 
     #region MVPs
