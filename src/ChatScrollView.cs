@@ -77,13 +77,21 @@ public class ChatScrollView : MonoBehaviour
     private void ShowChatView()
     {
         // After the first setup this only refreshes, falling back to global if the team room has
-        // gone.
+        // gone, and hiding the panel until a room comes back if no room is left.
         if(viewOn)
         {
             if (usingGuildChat && Managers.Chat.GuildRoom == null)
             {
                 usingGuildChat = false;
                 roomData = Managers.Chat.GlobalRoom;
+            }
+            if (roomData == null)
+            {
+                ELVONOEvents.OnChatMessageAction -= OnChatMessageAction;
+                ELVONOEvents.OnRoomHistoryUpdate -= OnRoomHistoryUpdate;
+                this.container.SetActive(false);
+                viewOn = false;
+                return;
             }
             this.Populate();
             return;
