@@ -61,6 +61,8 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
     private SkillInstanceTracker statusTracker;
     private bool _isPlayerSlot;                             // true if this is a player-owned field slot
     private Action<IFieldEntity> callback;
+    private Transform healthBarInstance;
+    private bool lowHealthLit;                              // true while the low-health red light runs
     [SerializeField]
     private GameObject TargetReticle;
     [SerializeField]
@@ -147,6 +149,7 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
         // existing bar.
         if (cardVisual != null && cardVisual.HealthBar == null) { 
             Transform hbarTransform = Instantiate(HealthBarPrefab, transform.position, HealthBarPrefab.rotation, HealthBarPrefab.parent);
+            healthBarInstance = hbarTransform;
             if (!IsPlayerSlot)
             {
               Vector3 r = HealthBarPrefab.localRotation.eulerAngles;
@@ -345,6 +348,12 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
         {
             LowHealthRedLight();
         }
+        else if (lowHealthLit)
+        {
+            lowHealthLit = false;
+            iTween.StopByName(gameObject, "LowHealthRedLight");
+            if (_visual) { OnRedFlashUpdate(0); }
+        }
 
         RefreshStatuses();                                  // refresh
     }
@@ -423,9 +432,11 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
 
     public void LowHealthRedLight()
     {
-        // This ping-pong tween repeats until OnRedFlashUpdate finds no visual and stops every
-        // iTween on this object.
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", 1, "time", 0.6f, "easetype", iTween.EaseType.linear, "onupdate", "OnRedFlashUpdate", "onupdatetarget", gameObject,
+        // This ping-pong tween repeats until health recovers, or until OnRedFlashUpdate finds no
+        // visual and stops every iTween on this object.
+        lowHealthLit = true;
+        iTween.StopByName(gameObject, "LowHealthRedLight");
+        iTween.ValueTo(this.gameObject, iTween.Hash("name", "LowHealthRedLight", "from", 0, "to", 1, "time", 0.6f, "easetype", iTween.EaseType.linear, "onupdate", "OnRedFlashUpdate", "onupdatetarget", gameObject,
             "looptype", iTween.LoopType.pingPong));
     }
 
@@ -638,7 +649,8 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
         IsCardAlive = false;                                
         statusTracker.ClearStatus();
         playedOnTurn = 0;                                   // reset turn
-        if (_visual) { Destroy(_visual); }                  // destroy visuals
+        if (_visual) { activeHero.transform.SetParent(transform); Destroy(_visual.gameObject); }  // destroy visuals
+        if (healthBarInstance) { Destroy(healthBarInstance.gameObject); }    // destroy health bar
         if (_visual is CardSprite) { (_visual as CardSprite).HealthBar.SetStatuses(new List<CombatStatusDefinition>()); }    // clear health bar
     }
 
