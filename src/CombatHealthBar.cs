@@ -129,7 +129,7 @@ public class CombatHealthBar : MonoBehaviour
         if (healthLabel != null)
         {
             // Label shows health recovered from the fraction, e.g. 0.25 of 120 gives 30.
-            healthLabel.text = Mathf.RoundToInt(p * maxHealth).ToString();
+            healthLabel.text = Mathf.Max(0, Mathf.RoundToInt(p * maxHealth)).ToString();
         }
     }
 
@@ -184,7 +184,7 @@ public class CombatHealthBar : MonoBehaviour
         chipFill.fillAmount = percent;
 
         //Remove
-        if (percent == 0)
+        if (percent <= 0)
         {
             yield return new WaitForSeconds(0.2f);
             Destroy(gameObject);
