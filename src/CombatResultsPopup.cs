@@ -254,7 +254,8 @@ public class CombatResultsPopup : MonoBehaviour, IPopupCloseHandler
         if (GoToButton)
         {
             // AddListener stacks, so each call adds another listener to this button; earlier
-            // listeners are not removed here.
+            // listeners are removed first.
+            GoToButton.onClick.RemoveAllListeners();
             GoToButton.onClick.AddListener(() => {
                 Managers.Display.NavigateTo(screen, goToAction);
                 Managers.Audio.PlayMusic(AudioKeys.MUSIC_MAIN, false);
