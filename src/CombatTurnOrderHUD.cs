@@ -95,7 +95,14 @@ public class CombatTurnOrderHUD : MonoBehaviour
 			// the card, so the layout shows its place by speed. An empty order gives index 0.
 			int insertIndex = (_speedOrder.IsNullOrEmpty() ? 0 : _speedOrder.FindIndex((CombatTurnOrderElement.SpeedData s) => s.CompareTo(populationData) > 0));
 			TurnOrderPreviewElement.transform.SetParent(base.transform, false);
-			TurnOrderPreviewElement.transform.SetSiblingIndex(insertIndex);
+			if (insertIndex < 0)
+			{
+				TurnOrderPreviewElement.transform.SetAsLastSibling();
+			}
+			else
+			{
+				TurnOrderPreviewElement.transform.SetSiblingIndex(insertIndex);
+			}
 		}
 	}
 
