@@ -261,12 +261,12 @@ public class CostElement : MonoBehaviour, IDataElement {
 		switch ( def.RewardType ) {
 			case ServiceItemDefinition.ItemRewardType.resource: {
 				// This must match PopulateItem's rule: item 1 is not multiplied. The shortfall
-				// sent is the needed amount minus the amount owned.
+				// sent is the needed amount minus the amount owned, or minus spare capacity for item 1.
 				long currentAmount = itemReq.ItemID == 1 ? itemReq.Quantity : itemReq.Quantity * multiplier;			
 				PurchaseResourcesPopup popup = ResourcePopup.StaticLoadAndOpenPopup<PurchaseResourcesPopup>();
 				if ( popup != null ) {
 					ServiceUserItemData userData = Managers.Inventory.GetUserItem( itemReq.ItemID );
-					long ownedAmount = (userData != null) ? userData.Quantity : 0;
+					long ownedAmount = itemReq.ItemID == 1 ? Managers.User.GetPowerCapacity() - Managers.User.GetPowerUsage() : ((userData != null) ? userData.Quantity : 0);
                     // Item Necessary
 					List<ServiceUserItemData> items = new List<ServiceUserItemData> ();
 					items.Add ( new ServiceUserItemData (itemReq.ItemID, currentAmount - ownedAmount ));
