@@ -58,6 +58,8 @@ public class DataListFilter : MonoBehaviour
     private int isRarityAscending = -1;
     private int isXPLevelAscending = -1;
 
+    private bool defaultArrowRotated = false;
+
     private void OnEnable()
     {
         //Add listern to all buttons
@@ -80,8 +82,8 @@ public class DataListFilter : MonoBehaviour
         currentFilter = prevOption.filterType;
         dropdownArea.SetActive(false);
 
-        // SortByDefault also rotates the order arrow once, so the arrow's state follows how often
-        // the list was sorted and not the filter.
+        // SortByDefault rotates the order arrow only on its first run, so later calls leave the
+        // arrow in step with the sort direction toggles.
         SortByDefault();
     }
 
@@ -223,7 +225,11 @@ public class DataListFilter : MonoBehaviour
         MoveLockedtoEnd();
 
         list.Populate(sortingList.AsReadOnly());
-        sortingOrderButtonImage.transform.Rotate(0.0f, 0.0f, 180.0f);
+        if (!defaultArrowRotated)
+        {
+            sortingOrderButtonImage.transform.Rotate(0.0f, 0.0f, 180.0f);
+            defaultArrowRotated = true;
+        }
     }
 
     /// <summary>
