@@ -140,6 +140,9 @@ public class DebugController : ZaldatraBehaviourSingleton<DebugController> {
 			foreach (string info in savedUserInfo) {
 				if (!string.IsNullOrEmpty(info)) {
 					string[] user = info.Split(',');
+					if (user.Length < 2) {
+						continue;
+					}
 					string userid = user[0];
 					string password = user[1];
 					//typing in the last value that was a note if else amke the label empty
