@@ -33,6 +33,7 @@ public class DialoguePopup : UIBehaviour {
     int                                         prevHeroID          = 0;
     bool                                        wasAborted          = false;
     IEnumerator                                 focusCoroutine      = null;
+    IEnumerator                                 waitCoroutine       = null;
 
     enum EMessageBackground {
         CaptionBox,
@@ -193,8 +194,13 @@ public class DialoguePopup : UIBehaviour {
 
         // With WaitType None, isReadyToAdvance is set only by a tap, by the restricted object, or
         // by losing the focus anchor.
+        if ( waitCoroutine != null ) {
+            StopCoroutine( waitCoroutine );
+            waitCoroutine = null;
+        }
         if ( line.WaitType != ServiceDialogueData.EWaitType.None ) {
-            StartCoroutine( Wait( line ) );
+            waitCoroutine = Wait( line );
+            StartCoroutine( waitCoroutine );
         }
     }
 
@@ -341,7 +347,7 @@ public class DialoguePopup : UIBehaviour {
         pointer.gameObject.SetActive( line.FocusType == ServiceDialogueData.EFocusType.Pointer );
         shadowCutout.gameObject.SetActive( line.FocusType == ServiceDialogueData.EFocusType.ShadowCutout );
 
-        if ( line.FocusType == ServiceDialogueData.EFocusType.Pointer ) {
+        if ( line.FocusType == ServiceDialogueData.EFocusType.Pointer || line.FocusType == ServiceDialogueData.EFocusType.ShadowCutout ) {
             // Flips the pointer when it is within 300 units of the right or bottom edge, so it
             // points inward.
             float             tooCloseDistance  = 300f;
