@@ -56,6 +56,8 @@ public class EditDeckPopup : MonoBehaviour, IDeckEditingPopup, IPopupCloseHandle
 
 	private DeckEditState currentState;
 	private Coroutine transferCoroutine;
+	private RectTransform transferTo;
+	private RectTransform transferFrom;
 	private Vector2 oldScrollRectVal;
 
 	void Start()
@@ -179,6 +181,7 @@ public class EditDeckPopup : MonoBehaviour, IDeckEditingPopup, IPopupCloseHandle
 		if (transferCoroutine != null)
 		{
 			StopCoroutine(transferCoroutine);
+			ResetTransferSlots();
 		}
 
 		SelectedSlot.Populate(highlightedSelection);
@@ -224,12 +227,29 @@ public class EditDeckPopup : MonoBehaviour, IDeckEditingPopup, IPopupCloseHandle
 		{
 			StopCoroutine(transferCoroutine);
 		}
+		transferTo = to.transform as RectTransform;
+		transferFrom = from.transform as RectTransform;
 		transferCoroutine = StartCoroutine(
 			TransferTweenValueTo(to.transform as RectTransform,
 			                     from.transform as RectTransform));
 
 		Deselect();
 		Refresh();
+	}
+
+	private void ResetTransferSlots()
+	{
+		if (transferTo)
+		{
+			transferTo.anchoredPosition = Vector2.zero;
+			transferTo.sizeDelta = Vector2.zero;
+		}
+
+		if (transferFrom)
+		{
+			transferFrom.anchoredPosition = Vector2.zero;
+			transferFrom.sizeDelta = Vector2.zero;
+		}
 	}
 
 	/// <summary>
@@ -282,15 +302,18 @@ public class EditDeckPopup : MonoBehaviour, IDeckEditingPopup, IPopupCloseHandle
 			// Either slot may be destroyed mid-tween; Unity's null check skips it.
 			if (to)
 			{
-				to.anchoredPosition = Vector2.Lerp(fromOriginalAP, Vector2.zero, percent); 
-				to.sizeDelta = Vector2.Lerp(fromOriginalSD, Vector2.zero, percent);
+				to.anchoredPosition = Vector2.Lerp(toOriginalAP, Vector2.zero, percent); 
+				to.sizeDelta = Vector2.Lerp(toOriginalSD, Vector2.zero, percent);
 			}
             
 			if (from)
 			{
-				from.anchoredPosition = Vector2.Lerp(toOriginalAP, Vector2.zero, percent);
-				from.sizeDelta = Vector2.Lerp(toOriginalSD, Vector2.zero, percent);
+				from.anchoredPosition = Vector2.Lerp(fromOriginalAP, Vector2.zero, percent);
+				from.sizeDelta = Vector2.Lerp(fromOriginalSD, Vector2.zero, percent);
 			}
+
+			if (percent >= 1f)
+				break;
 			
 			percent = Mathf.Clamp01(percent + Time.deltaTime / time);
 
