@@ -110,7 +110,7 @@ public class GoToManager : AbstractManager
 
 				// A vehicle requirement is checked before an equipment one, so a quest carrying
 				// both opens the vehicle yard. If neither is set, action stays null and is passed
-				// on or invoked as null.
+				// on as null but never invoked.
 				if (quest.VehicleReq != null)
 				{
 					action = () =>
@@ -145,7 +145,7 @@ public class GoToManager : AbstractManager
 				{
 					Managers.Display.NavigateTo(TScreen.Hideout, action);
 				}
-				else
+				else if (action != null)
 				{
 					action();
 				}
