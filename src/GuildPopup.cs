@@ -57,11 +57,13 @@ public class GuildPopup : MonoBehaviour{
         ActiveMembersBar.fillAmount = (float)guildData.ActiveMembers / Managers.Guild.MaxMembers;
 
         var player = Managers.Guild.PlayersGuildRankData;
+        var ownGuild = Managers.Guild.GuildData;
+        bool isOwnGuild = ownGuild != null && ownGuild.GuildID == guildData.GuildID;
 
-        // PowerID is compared as an int rank, so edit appears only at rank value 5 or above and
-        // leave at any non-negative rank.
-        EditButton.SetActive(player != null && (int)player.PowerID >= 5);
-        LeaveButton.SetActive(player != null && (int)player.PowerID >= 0);
+        // PowerID is compared as an int rank, so on the player's own guild edit appears only at
+        // rank value 5 or above and leave at any non-negative rank.
+        EditButton.SetActive(isOwnGuild && player != null && (int)player.PowerID >= 5);
+        LeaveButton.SetActive(isOwnGuild && player != null && (int)player.PowerID >= 0);
         // A null rank record is treated the same as NonMember, so a player with no guild data
         // still sees Join.
         JoinButton.SetActive(player == null || player.PowerID == GuildManager.GuildOffice.NonMember);
