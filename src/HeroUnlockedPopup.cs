@@ -48,11 +48,11 @@ public class HeroUnlockedPopup : MonoBehaviour,IPopupCloseHandler
 
         rewardsPopup = rewards;
 
-        // Clearing happens before reassignment because the field may hold the deck's own list from
-        // an earlier call, and clearing it empties that shared list too.
+        // The field is reset before reassignment; it may hold the deck's own list from an earlier
+        // call, so it is replaced rather than cleared to leave that shared list intact.
         if (!unlockedHeroes.IsNullOrEmpty())
         {
-            unlockedHeroes.Clear();
+            unlockedHeroes = new List<int>();
         }
 
         // The deck's list is used directly rather than copied, so LoadNextHero's RemoveAt also
