@@ -590,8 +590,9 @@ public class HideoutController : SynapseBehaviourSingleton<HideoutController>
         // If the target already has a follower component, it is pointed at the new object.
         if(existingWTC)
         {
-            // The new object is destroyed after one second.
-            Destroy(heroPopupFollower, 1);
+            // The previous follower object is destroyed after one second.
+            if (existingWTC.follower)
+                Destroy(existingWTC.follower.gameObject, 1);
             existingWTC.follower = heroPopupFollower.transform;
         }
         else
