@@ -15,6 +15,7 @@ public class HideoutHeroController : MonoBehaviour {
     }
 
 	private int targetInt;
+	private int wanderArrivals;
 	[SerializeField]
 	private HeroState heroState;
 	[SerializeField]
@@ -66,8 +67,8 @@ public class HideoutHeroController : MonoBehaviour {
         h.transform.Identity();
 		// Sets layer 8 on the hero, recursively.
 		AssetUtils.SetLayer (h, 8, true);
-		StartCoroutine(PlayTheTrainingAnimation());
 		animator = h.GetComponent<Animator> ();
+		StartCoroutine(PlayTheTrainingAnimation());
 		animator.SetBool ("train", true);
 	}
 
@@ -111,10 +112,16 @@ public class HideoutHeroController : MonoBehaviour {
     }
 
     /// <summary>
-    /// iTween runs this as a coroutine: idle for 3 to 5 seconds, then wander again.
+    /// iTween runs this as a coroutine: once every hero has arrived, idle for 3 to 5 seconds, then wander again.
     /// </summary>
     public System.Collections.IEnumerator OnWanderComplete()
     {
+        wanderArrivals++;
+        if (wanderArrivals < heros.Count)
+        {
+            yield break;
+        }
+        wanderArrivals = 0;
         foreach (Animator a in animators)
         {
             a.SetTrigger("idle");
