@@ -325,9 +325,9 @@ public class HideoutManager : AbstractManager
 	public bool CanBuild(ServiceHideoutBuildingDefinition building, int level = 1, bool ignoreItemReqs = false)
 	{
 		ServiceBuildingUpgradeDefinition upgrade = building.GetLevel(level);
-		// The power check applies only at level 0; upgrade being null at any level makes the
+		// The power check applies at every level; upgrade being null at any level makes the
 		// result false.
-		bool b = (upgrade != null) && (level != 0 || (upgrade.CostSet.PowerCost <= Managers.User.GetPowerCapacity() - Managers.User.GetPowerUsage()));
+		bool b = (upgrade != null) && (upgrade.CostSet.PowerCost <= 0 || upgrade.CostSet.PowerCost <= Managers.User.GetPowerCapacity() - Managers.User.GetPowerUsage());
 		if (b && (building != null) && ! ignoreItemReqs)
 		{
 			foreach (ServiceUserItemData cost in upgrade.CostSet.ItemCostList)
