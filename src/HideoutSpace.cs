@@ -58,7 +58,7 @@ public class HideoutSpace : MonoBehaviour, IHideoutSelectable, IDataElement
 
 		if (task != null)
 		{
-			var hhc = _visual.GetComponentInChildren<HideoutHeroController>();
+			var hhc = _visual != null ? _visual.GetComponentInChildren<HideoutHeroController>() : null;
 			if (hhc != null && !hhc.heroLoaded)
 			{
 				Managers.Card.LoadHeroModel(hhc.trainingPoint.gameObject, unitID, (h) =>
@@ -190,6 +190,11 @@ public class HideoutSpace : MonoBehaviour, IHideoutSelectable, IDataElement
 			if (prefab != null)
 			{
 				_visual = AssetUtils.CreateChild<Transform>(visualSlot, prefab);
+				var hero = Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, Cell.CellID, null);
+				if (hero != null)
+				{
+					HeroAssigned(hero.TaskID2);
+				}
 				if (id > 0 && garageDoor != null)
 				{
 					garageDoor.SetTrigger("open");
@@ -301,7 +306,7 @@ public class HideoutSpace : MonoBehaviour, IHideoutSelectable, IDataElement
 
 		if (task != null)
 		{
-			HideoutHeroController hhc = _visual.GetComponentInChildren<HideoutHeroController>();
+			HideoutHeroController hhc = _visual != null ? _visual.GetComponentInChildren<HideoutHeroController>() : null;
 			if (hhc != null && hhc.trainingPoint != null && hhc.trainingPoint.gameObject != null)
 			{
 				if (hhc.trainingProp != null)
@@ -325,7 +330,7 @@ public class HideoutSpace : MonoBehaviour, IHideoutSelectable, IDataElement
 		}
 		else
 		{
-			HideoutHeroController hhc = _visual.GetComponentInChildren<HideoutHeroController>();
+			HideoutHeroController hhc = _visual != null ? _visual.GetComponentInChildren<HideoutHeroController>() : null;
 			if (hhc != null)
 			{
 				if (hhc.heroLoaded)
