@@ -19,6 +19,7 @@ public class IconLabelElement : MonoBehaviour, IDataElement
 			if (label.Icon != null)
 			{
 				Icon.sprite = label.Icon;
+				Icon.enabled = true;
 			}
 			else if(label.Asset != null)
 			{
