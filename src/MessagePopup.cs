@@ -51,15 +51,19 @@ public class MessagePopup : MonoBehaviour
         }
         TitleLabel.text = title;
         MessageLabel.text = message;
+        ButtonLabel.enabled = true;
         ButtonLabel.text = buttonText;
     }
 
     /// <summary>
-    /// Listeners are added and never removed, so reusing one instance stacks button actions from
-    /// every earlier call.
+    /// A new button action replaces the listeners added by earlier calls on the same instance.
     /// </summary>
     public void ShowMessage(string title, string message, string buttonText, bool showClose, bool showIcon, UnityEngine.Events.UnityAction buttonAction = null)
 	{
+		if(CloseButton)
+		{
+			CloseButton.SetActive(showClose);
+		}
 		if(showIcon && AttackIcon != null)
 		{
 			// With the icon shown, the button text is hidden and buttonText is never applied.
@@ -68,10 +72,12 @@ public class MessagePopup : MonoBehaviour
 		}
 		else
 		{
+			ButtonLabel.enabled = true;
 			ButtonLabel.text = buttonText;
 		}
 		if(Button && buttonAction != null)
 		{
+			Button.onClick.RemoveAllListeners();
 			Button.onClick.AddListener( buttonAction );
 		}
         TitleLabel.text = title;
