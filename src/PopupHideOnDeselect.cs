@@ -33,11 +33,11 @@ public class PopupHideOnDeselect : MonoBehaviour
 		// Only a single touch is tested; multi-touch never closes the popup.
 		if(Input.touches.Length == 1)
 		{
-			// Convert to world point for our 3d ui.
+			// Screen point is tested against our 3d ui through the main camera.
 			Vector2 pos = Input.GetTouch(0).position;
-			// The touch is turned into a world point at the near clip plane before the rectangle
+			// The touch stays a screen point for the rectangle
 			// test.
-			if(OutsidePopup(Camera.main.ScreenToWorldPoint(new Vector3(pos.x,pos.y,Camera.main.nearClipPlane))))
+			if(OutsidePopup(pos))
 			{
 				popup.TriggerClosePopup();
 			}
@@ -46,6 +46,6 @@ public class PopupHideOnDeselect : MonoBehaviour
 
 	private bool OutsidePopup(Vector2 pos)
 	{
-		return !RectTransformUtility.RectangleContainsScreenPoint(popupTransform, pos);
+		return !RectTransformUtility.RectangleContainsScreenPoint(popupTransform, pos, Camera.main);
 	}
 }
