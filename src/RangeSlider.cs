@@ -171,13 +171,17 @@ public class RangeSlider : Selectable, IDragHandler, IInitializePotentialDragHan
             }
             else
             {
-                oldValue = new Vector2(1 - fillRect.anchorMin[(int)axis], fillRect.anchorMax[(int)axis]);
+                oldValue = reverseValue
+                    ? new Vector2(1 - fillRect.anchorMax[(int)axis], 1 - fillRect.anchorMin[(int)axis])
+                    : new Vector2(fillRect.anchorMin[(int)axis], fillRect.anchorMax[(int)axis]);
             }
 
         }
         else if (m_MinHandleContainerRect != null)
         {
-            oldValue = new Vector2(1 - minHandleRect.anchorMin[(int)axis], minHandleRect.anchorMin[(int)axis]);
+            oldValue.x = reverseValue ? 1 - minHandleRect.anchorMin[(int)axis] : minHandleRect.anchorMin[(int)axis];
+            if (m_MaxHandleContainerRect != null)
+                oldValue.y = reverseValue ? 1 - maxHandleRect.anchorMin[(int)axis] : maxHandleRect.anchorMin[(int)axis];
         }
 
         UpdateVisuals();
@@ -270,7 +274,7 @@ public class RangeSlider : Selectable, IDragHandler, IInitializePotentialDragHan
     protected virtual void Set(Vector2 input, bool sendCallback)
     {
         //purposely not using utility class here
-        Vector2 newValue = Vector2Extentions.Clamp(input, Extremes);
+        Vector2 newValue = ClampValue(input);
 
         // If the stepped value doesn't match the last one, it's time to update
         if (value == newValue)
@@ -376,6 +380,8 @@ public class RangeSlider : Selectable, IDragHandler, IInitializePotentialDragHan
 
             // convert to percentage based on fill container
             float valueSwap = Mathf.Clamp01((localMousePos - offset)[(int)axis] / m_FillContainerRect.rect.size[(int)axis]);
+            if (reverseValue)
+                valueSwap = 1 - valueSwap;
 
             // The offset keeps the grab point under the pointer. With a width of 200, a local
             // position of 120 and an offset of 20, valueSwap is 0.5.
