@@ -413,7 +413,7 @@ public class RealtimeBattleController : MonoBehaviour, IEscapeButtonHandler
 	{
 		// The template's own parent is used as the parent, so spawned text shares the template's
 		// place in the hierarchy.
-		FloatingCombatText effect = this.SpawnEffectText( this.effectTextTemplate.transform.parent, this.effectTextTemplate.transform, trans );
+		FloatingCombatText effect = this.SpawnEffectText( this.effectTextTemplate.transform.parent, this.effectTextTemplate.transform, trans != null ? trans : this.transform );
 		effect.Initialize( damage, icon, false, statusName );
 	}
 
