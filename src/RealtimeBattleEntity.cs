@@ -108,6 +108,8 @@ public class RealtimeBattleEntity : MonoBehaviour , RealtimeBattle.IEntityTarget
 	}
 
 
+	private readonly Dictionary<Renderer, Material> originalMaterials = new Dictionary<Renderer, Material>();
+
 	public IEnumerator SwapMaterial( EffectDescription effectDescription)
 	{
 		List<Material> mats = new List<Material>();
@@ -122,7 +124,13 @@ public class RealtimeBattleEntity : MonoBehaviour , RealtimeBattle.IEntityTarget
 				// Renderers named "shadow" keep their material.
 				if (rend.gameObject.name != "shadow")
 				{
-					lookup[rend] = rend.material;
+					Material original;
+					if (!this.originalMaterials.TryGetValue(rend, out original))
+					{
+						original = rend.material;
+						this.originalMaterials[rend] = original;
+					}
+					lookup[rend] = original;
 					rend.material = effectDescription.mat;
 				}
 			}
