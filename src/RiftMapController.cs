@@ -120,9 +120,9 @@ public class RiftMapController : MonoBehaviour
                 // Null entries and nodes already spawned since this enable are skipped.
                 if (node != null && !mapNodes.ContainsKey(node.Id))
                 {
-                    // No node is spawned on the current user's own tile. CurrentUser must be
-                    // non-null here.
-                    if (node.X != Managers.RiftMap.CurrentUser.X || node.Y != Managers.RiftMap.CurrentUser.Y)
+                    // No node is spawned on the current user's own tile. With no current user,
+                    // every node is spawned.
+                    if (Managers.RiftMap.CurrentUser == null || node.X != Managers.RiftMap.CurrentUser.X || node.Y != Managers.RiftMap.CurrentUser.Y)
                     {
                         // Templates are cloned under their own parent, so clones share the
                         // template's hierarchy and canvas.
