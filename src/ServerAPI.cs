@@ -392,7 +392,7 @@ public class ServerAPI : SynapseBehaviourSingleton<ServerAPI>
 	public static IEnumerator GetStoreData(APICallback callback = null)
 	{
 		Hashtable args = new Hashtable();
-		return ServerAPI.callAPI("getStoreData", args, null);
+		return ServerAPI.callAPI("getStoreData", args, callback);
 	}
 
 	public static IEnumerator VerifyPurchaseKong(int storeItemID, string platform, string receiptData, string authToken, APICallback callback)
