@@ -122,7 +122,7 @@ public class ServiceBuildingUpgradeDefinition : ServiceData {
 						LocalizationKeys.FMT_BUILDING_RESULTS_ITEM_GEN,
 						item.Name,
 						string.Empty),
-					FormatUtils.FormatLargeNumberAsString(lastLevel.ItemGen.GetQuantityPerHour (), false, 1),
+					FormatUtils.FormatLargeNumberAsString(lastLevel.ItemGen != null ? lastLevel.ItemGen.GetQuantityPerHour () : 0, false, 1),
 					FormatUtils.FormatLargeNumberAsString(ItemGen.GetQuantityPerHour (), false, 1),
 					"ItemIcons/"
 				));
