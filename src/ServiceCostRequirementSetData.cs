@@ -471,13 +471,12 @@ public class ServiceCostRequirementSetData : ServiceData
 		}
 		if (!AssetUtils.IsNullOrEmpty(ItemCostList))
 		{
-			list.AddRange(ItemCostList.ConvertAll<ServiceData>(input => input));
+			list.AddRange(ItemCostList.ConvertAll<ServiceData>(input => multiplier == 1 ? input : new ServiceUserItemData(input.ItemID, input.Quantity * multiplier)));
 		}
-		// Power is listed as a separate item 1 entry, scaled by nothing; multiplier is not applied
-		// here.
+		// Power is listed as a separate item 1 entry, scaled by the multiplier.
 		if (PowerCost != 0)
 		{
-			list.Add(new ServiceUserItemData(1, PowerCost));
+			list.Add(new ServiceUserItemData(1, PowerCost * multiplier));
 		}
 		return list;
 	}
