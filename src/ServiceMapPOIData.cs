@@ -66,6 +66,6 @@ public class ServiceMapPOIData : ServiceData
 	
 	public override int GetHashCode() 
 	{
-		return base.GetHashCode();
+		return unchecked(POIID * 31 + (LocationID != null ? LocationID.GetHashCode() : 0));
 	}
 }
