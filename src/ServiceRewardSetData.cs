@@ -42,8 +42,8 @@ public class ServiceRewardSetData : ServiceData
 	{
 		get
 		{
-			return(Items.Count + Units.Count + Chests.Count == 0
-			|| Items.TrueForAll( delegate(ServiceUserItemData e) {return e == null;}) && Units.TrueForAll(delegate(ServiceUnitShardData e){return e == null; }) && Chests.TrueForAll(delegate(ServiceUserChestData e) {return e == null;}));
+			return((Items == null ? 0 : Items.Count) + (Units == null ? 0 : Units.Count) + (Chests == null ? 0 : Chests.Count) == 0
+			|| (Items == null || Items.TrueForAll( delegate(ServiceUserItemData e) {return e == null;})) && (Units == null || Units.TrueForAll(delegate(ServiceUnitShardData e){return e == null; })) && (Chests == null || Chests.TrueForAll(delegate(ServiceUserChestData e) {return e == null;})));
 		}
 	}
 
