@@ -25,9 +25,11 @@ public class ServiceUnitShardData : ServiceData, ITooltipInfoSource
 	}
 	public ServiceUnitShardData(JSONObject json) : base()
 	{
-		// Prefers unit_id and number, falling back to id and quantity.
+		// Prefers unit_id (or item_id) and number, falling back to id and quantity.
 		if (json.HasField("unit_id"))
 			json.FieldValue("unit_id", out UnitID);
+		else if (json.HasField("item_id"))
+			json.FieldValue("item_id", out UnitID);
 		else
 			json.FieldValue("id", out UnitID);
 		if (json.HasField("number"))
