@@ -55,7 +55,7 @@ public class ServiceUserChestData : ServiceData, ITooltipItemListSource
 			json.FieldValue("empty", out e);
 			IsEmpty = e != 0;
 		}
-		else
+		if (!IsEmpty)
 		{
 			// For arena chests this field holds the arena tier index that Title passes to the tier
 			// lookup.
@@ -98,9 +98,9 @@ public class ServiceUserChestData : ServiceData, ITooltipItemListSource
 
 	public List<ServiceUserItemData> GetItemList()
 	{
-		// Any chest without a positive mission ID, arena ones included, lists the rewards of the
+		// Arena chests, and any chest without a positive mission ID, list the rewards of the
 		// player's current arena tier, not a tier taken from the chest.
-		if (MissionID > 0)
+		if (ChestType != CHEST_TYPE_ARENA && MissionID > 0)
 			return Managers.Missions.GetMission(MissionID).Difficulty[Difficulty].ChestItemRewards;
 		else
 			return Managers.Arena.ArenaTiers[Managers.Arena.Tier].ChestRewards.Items;
