@@ -189,9 +189,9 @@ public class SynapseInputModule : StandaloneInputModule
 				eventReceiver = GetEventReceiver<Button>(rootGameObject);
 			}
 		}
-		// The callback runs only when the receiver is the target itself, so a target that sits
-		// inside a Button does not fire it.
-		if (restrictedInputCallback != null && validRestrictedClick && eventReceiver == restrictedInputTarget)
+		// The callback runs only when the receiver is the restricted target's receiver, so a target
+		// that sits inside a Button fires it through that Button.
+		if (restrictedInputCallback != null && validRestrictedClick && eventReceiver == restrictedReciever)
 		{
 			restrictedInputCallback();
 		}
