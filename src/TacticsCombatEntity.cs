@@ -55,6 +55,7 @@ public class TacticsCombatEntity : MonoBehaviour, IHandleCardStatDisplay, IField
 	
 	[SerializeField] private Transform grid;
 	public HashSet<TacticsCombatFieldSlot> validMoveTiles = new HashSet<TacticsCombatFieldSlot>();
+	private Dictionary<TacticsCombatFieldSlot, int> bestDistanceRemaining = new Dictionary<TacticsCombatFieldSlot, int>();
 	private static Dictionary<string, int> ags;
 
 	SkillInstanceTracker IFieldEntity.Tracker
@@ -97,6 +98,7 @@ public class TacticsCombatEntity : MonoBehaviour, IHandleCardStatDisplay, IField
 	public void UpdateValidMoveTiles()
 	{
 		validMoveTiles.Clear();
+		bestDistanceRemaining.Clear();
 		// Fills validMoveTiles by flood fill from the slot where this turn's move started, not the
 		// current slot, so a tentative move never shrinks or shifts the reachable area.
 		AddValidMoveTiles(StartFieldSlot, EntityData.GetMovement());
@@ -104,13 +106,19 @@ public class TacticsCombatEntity : MonoBehaviour, IHandleCardStatDisplay, IField
 
 	private void AddValidMoveTiles(TacticsCombatFieldSlot slot, int distanceRemaining)
 	{
-		// A slot already in the set is never expanded again, even if it is reached later with more
-		// distance left. This is a depth-first search, so a longer path that arrives first can cut
-		// off tiles a shorter path would reach.
-		if (slot == null || validMoveTiles.Contains(slot))
+		// A slot is expanded again only when it is reached with more distance left than before, so
+		// a longer path that arrives first cannot cut off tiles a shorter path would reach.
+		if (slot == null)
 		{
 			return;
 		}
+
+		int bestRemaining;
+		if (bestDistanceRemaining.TryGetValue(slot, out bestRemaining) && bestRemaining >= distanceRemaining)
+		{
+			return;
+		}
+		bestDistanceRemaining[slot] = distanceRemaining;
 
 		if (!slot.Walkable)
 		{
