@@ -135,7 +135,7 @@ public class TacticsCombatPlayer : MonoBehaviour
 	{
 		int fromHP = StartingHealth;
 		int toHP = StartingHealth;
-		return Mathf.Max(fromHP, 0);
+		return Mathf.Max(Health, 0);
 	}
 
 	#region draw cards
