@@ -115,9 +115,9 @@ public class UserVehicleElement : MonoBehaviour, IDataElement
          TimerLabel?.SetText(FormatUtils.TimeDigital(yardSlotData.AssociatedTask.EndTime - GameTime.seconds));
       }
 
-      if (yardSlotData.InLaunchMode)
+      if (yardSlotData != null && yardSlotData.InLaunchMode)
       {
-         if (userVehicleData.ReturnTime != 0 && userVehicleData.ReturnTime > GameTime.seconds)
+         if (userVehicleData != null && userVehicleData.ReturnTime != 0 && userVehicleData.ReturnTime > GameTime.seconds)
          {
             TimerLabel?.SetText(FormatUtils.TimeDigital(userVehicleData.ReturnTime - GameTime.seconds));
          }
