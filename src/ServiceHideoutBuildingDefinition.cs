@@ -165,8 +165,9 @@ public class ServiceHideoutBuildingDefinition : ServiceData
 			return null;
 		}
 		
-		// An unknown level throws KeyNotFoundException instead of returning null.
-		return Levels[level];
+		// An unknown level, such as the one past the maximum, gives null.
+		ServiceBuildingUpgradeDefinition upgrade;
+		return Levels.TryGetValue(level, out upgrade) ? upgrade : null;
 	}
 
 	#endregion
