@@ -460,11 +460,10 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
         }
     }
 
+    private readonly Dictionary<Renderer, Material> originalMaterials = new Dictionary<Renderer, Material>();
+
     public IEnumerator MaterialSwap(Material newMat, float duration)
     {
-        // Only the first saved material is put back on every renderer, so this assumes the swapped
-        // renderers all share one material.
-        List<Material> mats = new List<Material>();
         foreach (Transform child in _visual.transform)
         {
             foreach (Renderer rend in child.GetComponentsInChildren<Renderer>())
@@ -472,7 +471,8 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
                 // Renderers named "shadow" keep their material.
                 if (rend.gameObject.name != "shadow")
                 {
-                    mats.Add(rend.material);
+                    if (!originalMaterials.ContainsKey(rend))
+                        originalMaterials[rend] = rend.material;
                     rend.material = newMat;
                 }
             }
@@ -481,9 +481,9 @@ public class CombatFieldSlot : MonoBehaviour, IHandleCardStatDisplay, IFieldEnti
 
             foreach (Renderer rend in child.GetComponentsInChildren<Renderer>())
             {
-                if (rend.gameObject.name != "shadow")
+                if (rend.gameObject.name != "shadow" && originalMaterials.ContainsKey(rend))
                 {
-                    rend.material = mats[0];
+                    rend.material = originalMaterials[rend];
                 }
             }
         }
