@@ -480,7 +480,7 @@ public class BattleController : MonoBehaviour, IEscapeButtonHandler {
 		}
 		// The text is parented to SelectionTemplate's parent, so that template must stay in the
 		// canvas.
-		FloatingCombatText floatingText = SpawnEffectText(SelectionTemplate.transform.parent, effectTextTemplate.transform, trans);
+		FloatingCombatText floatingText = SpawnEffectText(SelectionTemplate.transform.parent, effectTextTemplate.transform, trans != null ? trans : PlayerPanel.transform);
 		floatingText.Initialize(damage, icon, false, statusName);
     }
 
