@@ -12,10 +12,6 @@ public class StoreSectionElement : MonoBehaviour, IDataElement
     public int ID;
     ServiceStoreCategoryData storeCategory;
 
-    /// <summary>
-    /// Each call adds another click listener, so repopulating the same element runs OnTap several
-    /// times per tap.
-    /// </summary>
     public void Populate(DataObject data) {
         storeCategory = data as ServiceStoreCategoryData;
 
@@ -31,6 +27,7 @@ public class StoreSectionElement : MonoBehaviour, IDataElement
             });
         }
 
+        GetComponent<Button>().onClick.RemoveListener(OnTap);
         GetComponent<Button>().onClick.AddListener(OnTap);
     }
 
