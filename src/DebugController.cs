@@ -170,6 +170,7 @@ public class DebugController : ZaldatraBehaviourSingleton<DebugController> {
 				previousUsersLable.text = "No Previous Users Found";
 			}
 		}
+		accountEnter.onClick.RemoveAllListeners();
 		accountEnter.onClick.AddListener(() => ChangeInfoAndQuit(userIdField.text, passwordField.text));
 	} //ChangeAccountSetup
 
