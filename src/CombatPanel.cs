@@ -270,8 +270,7 @@ public class CombatPanel : MonoBehaviour, IFieldEntity
 				: CombatTrackingData.CombatStatus.PlayerWon);
 		}
 
-		// Below 30% and still alive starts a looping red pulse; every further hit in that range
-		// starts another.
+		// Below 30% and still alive (re)starts the one looping red pulse.
 		if (((float) Health / StartingHealth) < 0.3f && Health > 0)
 		{
 			LowHealthRedLight();
@@ -509,7 +508,8 @@ public class CombatPanel : MonoBehaviour, IFieldEntity
 	}
 	
 	public void LowHealthRedLight(){
-		iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", 1, 
+		iTween.StopByName(gameObject, "LowHealthRedLight");
+		iTween.ValueTo(this.gameObject, iTween.Hash("name", "LowHealthRedLight", "from", 0, "to", 1, 
 			"time", 0.6f, "easetype", iTween.EaseType.linear, 
 			"onupdate", "OnRedFlashUpdate", 
 			"onupdatetarget", this.gameObject,
