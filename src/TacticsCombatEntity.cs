@@ -735,9 +735,10 @@ public class TacticsCombatEntity : MonoBehaviour, IHandleCardStatDisplay, IField
 	// red light @ low hp
 	public void LowHealthRedLight()
 	{
-		// The ping-pong loop never stops on its own. It ends only through OnRedFlashUpdate once
-		// the visual is gone.
-		iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 0.6f, "easetype", iTween.EaseType.linear, "onupdate", "OnRedFlashUpdate", "onupdatetarget", gameObject, "looptype", iTween.LoopType.pingPong));
+		// One named ping-pong loop at a time; it ends only through OnRedFlashUpdate once the
+		// visual is gone.
+		iTween.StopByName(gameObject, "LowHealthRedLight");
+		iTween.ValueTo(gameObject, iTween.Hash("name", "LowHealthRedLight", "from", 0, "to", 1, "time", 0.6f, "easetype", iTween.EaseType.linear, "onupdate", "OnRedFlashUpdate", "onupdatetarget", gameObject, "looptype", iTween.LoopType.pingPong));
 	}
 
 	public void OnRedFlashUpdate(float f)
