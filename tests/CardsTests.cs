@@ -26,6 +26,18 @@ namespace Tests {
 			Do("HideoutSelectionUI.ChampionEditorSelected");
 			Open<ChampionPopup>();
 
+			// A change closed without saving is dropped.
+			int head = Managers.Champion.ChampionData.HeadAsset;
+			int saves = CallCount("setAvatarData");
+			Do("ChampionPopup.Next HeadAsset");
+			Do("ChampionPopup.OnClose");
+			Run(0.5f);
+			Assert.Equal(head, Managers.Champion.ChampionData.HeadAsset);
+			Assert.Equal(saves, CallCount("setAvatarData"));
+			Tap(Building(5));
+			Do("HideoutSelectionUI.ChampionEditorSelected");
+			Open<ChampionPopup>();
+
 			Do("ChampionPopup.Next HeadAsset");
 			Do("ChampionPopup.Next SkinColor");
 			Do("ChampionPopup.Save");
@@ -233,6 +245,22 @@ namespace Tests {
 			Run(0.5f);
 			Assert.Null(Object.FindObjectOfType<HeroUnlockedPopup>());
 			Assert.Null(Object.FindObjectOfType<RewardsPopup>());
+		}
+
+		[Fact]
+		public void ShardsOfAHeroNotYetOwnedShowOnTheReward() {
+			BootToHideout();
+			Server.SetReply("claimMessageRewards", new JObject());
+			OpenMailbox();
+			Do("MailboxPopup.OnClaimButtonPressed");
+			RewardsPopup rewards = Open<RewardsPopup>();
+			Do("RewardsPopup.OnTapScreen");
+			Run(1.5f);
+
+			CardShardReward shards = rewards.GetComponentInChildren<CardShardReward>();
+			Assert.Equal("Nova", Text(shards, "nameLabel"));
+			Assert.StartsWith("10", Text(shards, "countLabel"));
+			Assert.Empty(Errors);
 		}
 
 		[Fact]

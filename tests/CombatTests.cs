@@ -378,6 +378,12 @@ namespace Tests {
 			Assert.True(nova.CanAttack(field.GetSlot(2, 3)));
 			Assert.Equal(14 - 2, field.GetSlot(2, 3).ActiveEntity.GetAttackDamageFromEntity(nova));
 			Assert.Equal(14, Grid.GetPlayer(false).Commander.GetAttackDamageFromEntity(nova));
+
+			// Every square within reach counts, however the search first came to it.
+			Grid.PlayCard(Grid.GetPlayer(false), Grid.GetCardFromCombatUID(21), 4, 2);
+			TacticsCombatEntity rat = field.GetSlot(4, 2).ActiveEntity;
+			rat.UpdateValidMoveTiles();
+			Assert.True(rat.IsValidMoveTile(field.GetSlot(4, 4)));
 		}
 
 		[Fact]

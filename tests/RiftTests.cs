@@ -100,6 +100,15 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void WithNoBaseOnTheRiftTheMapStillShowsItsNodes() {
+			BootToHideout(init => init.Remove("rift_map_home"));
+			OpenRiftMap();
+
+			Assert.Equal(3, Object.FindObjectsOfType<RiftMapNode>().Length);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void ANodeShowsAnOutpostsDetailsOrAnotherPlayersBase() {
 			BootToHideout();
 			OpenRiftMap();

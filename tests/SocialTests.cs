@@ -65,6 +65,18 @@ namespace Tests {
 			Assert.False(Shown(popup, "JoinButton"));
 			Assert.True(Shown(popup, "LeaveButton"));
 			Assert.False(Shown(popup, "EditButton"));
+
+			// Another guild, viewed from the search behind, offers no Leave that would leave this one.
+			JObject other = Server.Reply("getGuildData");
+			other["guild_data"]["guild_id"] = "704";
+			other["guild_data"]["name"] = "Sky Raiders";
+			Server.SetReply("getGuildData", other);
+			PressBackKey();
+			Do("tap GuildElement:Sky Raiders/View");
+			RunUntil(() => Live<GuildPopup>() != null && Live<GuildPopup>() != popup);
+			Run(0.5f);
+			Assert.False(Shown(Live<GuildPopup>(), "LeaveButton"));
+			Assert.False(Shown(Live<GuildPopup>(), "EditButton"));
 		}
 
 		[Fact]
