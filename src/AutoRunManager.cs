@@ -99,7 +99,7 @@ public class AutoRunManager : AbstractManager
 
             // Skip a tick while the debug panel is shown or a scene is loading, so neither is
             // clicked into or acted on mid-load.
-            if (SRDebug.Instance.IsDebugPanelVisible || CylaRia.IsAnySceneLoading) {
+            if (SRDebug.Instance.IsDebugPanelVisible || ExtendedSceneManager.IsAnySceneLoading) {
                 continue;
             }
 

@@ -60,7 +60,7 @@ public class DialoguePopup : UIBehaviour {
             if ( elapsed >= duration ) {
                 return false;
             }
-            if ( !DorvaDex.CylaRia.IsAnySceneLoading ) {
+            if ( !DorvaDex.ExtendedSceneManager.IsAnySceneLoading ) {
                 elapsed += Time.deltaTime;
             }
             return true;

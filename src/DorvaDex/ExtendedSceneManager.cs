@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 
 namespace DorvaDex
 {
-	public class CylaRia : SceneManager
+	public class ExtendedSceneManager : SceneManager
 	{
 		public static bool IsAnySceneLoading {
 			get {
