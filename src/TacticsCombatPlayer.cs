@@ -133,8 +133,6 @@ public class TacticsCombatPlayer : MonoBehaviour
 
 	public int GetHealth()
 	{
-		int fromHP = StartingHealth;
-		int toHP = StartingHealth;
 		return Mathf.Max(Health, 0);
 	}
 
