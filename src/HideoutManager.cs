@@ -327,7 +327,7 @@ public class HideoutManager : AbstractManager
 		ServiceBuildingUpgradeDefinition upgrade = building.GetLevel(level);
 		// The power check applies at every level; upgrade being null at any level makes the
 		// result false.
-		bool b = (upgrade != null) && (upgrade.CostSet.PowerCost <= 0 || upgrade.CostSet.PowerCost <= Managers.User.GetPowerCapacity() - Managers.User.GetPowerUsage());
+		bool b = (upgrade != null) && upgrade.CostSet.PowerReqMet;
 		if (b && (building != null) && ! ignoreItemReqs)
 		{
 			foreach (ServiceUserItemData cost in upgrade.CostSet.ItemCostList)

@@ -414,7 +414,7 @@ public class ServiceCostRequirementSetData : ServiceData
 	// Utility Methods
 	//=========================================================================
 
-	private bool PowerReqMet
+	public bool PowerReqMet
 	{
 		// Free power is capacity minus usage. Example: capacity 100, usage 70, cost 30 is met and
 		// cost 31 is not.
