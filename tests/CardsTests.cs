@@ -222,14 +222,20 @@ namespace Tests {
 			Assert.Empty(Managers.Deck.UnlockedHeroes);
 		}
 
-		[Fact]
-		public void AMailsRewardIsShownThenTheHeroItsShardsUnlocked() {
-			BootToHideout();
+		/// <summary>The mailbox's mail claimed and its rewards popup tapped open.</summary>
+		RewardsPopup ClaimMailRewards() {
 			OpenMailbox();
 			Do("MailboxPopup.OnClaimButtonPressed");
 			RewardsPopup rewards = Open<RewardsPopup>();
 			Do("RewardsPopup.OnTapScreen");
 			Run(1.5f);
+			return rewards;
+		}
+
+		[Fact]
+		public void AMailsRewardIsShownThenTheHeroItsShardsUnlocked() {
+			BootToHideout();
+			RewardsPopup rewards = ClaimMailRewards();
 
 			ItemInvElement item = rewards.GetComponentInChildren<ItemInvElement>();
 			Assert.Equal("Energy", Text(item, "Name"));
@@ -251,11 +257,7 @@ namespace Tests {
 		public void ShardsOfAHeroNotYetOwnedShowOnTheReward() {
 			BootToHideout();
 			Server.SetReply("claimMessageRewards", new JObject());
-			OpenMailbox();
-			Do("MailboxPopup.OnClaimButtonPressed");
-			RewardsPopup rewards = Open<RewardsPopup>();
-			Do("RewardsPopup.OnTapScreen");
-			Run(1.5f);
+			RewardsPopup rewards = ClaimMailRewards();
 
 			CardShardReward shards = rewards.GetComponentInChildren<CardShardReward>();
 			Assert.Equal("Nova", Text(shards, "nameLabel"));
