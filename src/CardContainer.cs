@@ -51,8 +51,7 @@ public class CardContainer : MonoBehaviour, IDataElement
             Unit = null;
         }
 
-        // With ShowTask on, Unit.UnitID is read even when data was null.
-        Task = ShowTask ? Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: Unit.UnitID) : null;
+        Task = ShowTask && Unit != null ? Managers.Task.GetTask(ServiceTaskData.TaskType.HeroAssignment, id2: Unit.UnitID) : null;
 
         if(Task != null)
         {
