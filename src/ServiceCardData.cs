@@ -190,16 +190,15 @@ public class ServiceCardData : ServiceData
 		else
 			this._xp += xp;
 		var req = Managers.Card.GetXPReqForLevel(this.Level);
-		// Checks the current level's requirement, but the next level's requirement is subtracted
-		// after levelling.
+		// Each level gained spends the requirement of the level just finished.
 		while (this._xp >= req)
 		{
 			this.LevelUp();
-			req = Managers.Card.GetXPReqForLevel(this.Level);
 			if (this._level >= Managers.User.GetMaxHeroLevel())
 				this._xp = 0;
 			else
 				this._xp -= req;
+			req = Managers.Card.GetXPReqForLevel(this.Level);
 		}
 	}
 	public virtual void AddShards(int shards)
