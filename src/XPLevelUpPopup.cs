@@ -51,6 +51,7 @@ public class XPLevelUpPopup : MonoBehaviour
 			resp.FieldValue("error", out message);
 			if(!string.IsNullOrEmpty(message))
 			{
+				Managers.Display.Say("Oops!", message);
 			}
 		}
 	}

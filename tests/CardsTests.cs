@@ -137,6 +137,22 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AnXPFeedTheServerRefusesShowsItsErrorAndLeavesThePopupOpen() {
+			Server.SetReply("addUnitXP", new JObject { ["error"] = "Not enough cash" });
+			OpenHero("Tide");
+			Do("CardDetail.OnXPItemsTapped");
+			Open<XPLevelUpPopup>();
+			Do("XPLevelUpPanel.OnPlusButtonPressed");
+			Run(1f);
+			Do("XPLevelUpPanel.OnUseButtonPressed");
+			RunUntilCalled("addUnitXP");
+
+			Assert.Contains("Not enough cash", Do("show"));
+			Assert.NotNull(Live<XPLevelUpPopup>());
+			Assert.Equal(2, Managers.Deck.GetCardFromID(302).Level);
+		}
+
+		[Fact]
 		public void TheXPPanelsMinusButtonStepsTheTargetOneLevelDown() {
 			OpenHero("Tide");
 			Do("CardDetail.OnXPItemsTapped");
