@@ -159,8 +159,11 @@ public class VehicleYardPopup : MonoBehaviour
 
       ShipList.Populate(slotData);
 
-      // The first row is always selected after a rebuild, so ShipList needs at least one element.
-      OnShipSelected(ShipList.Elements[0] as UserVehicleElement);
+      // The first row, if there is one, is always selected after a rebuild.
+      if (ShipList.Elements.Count > 0)
+      {
+         OnShipSelected(ShipList.Elements[0] as UserVehicleElement);
+      }
    }
 
 

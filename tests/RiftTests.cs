@@ -279,6 +279,24 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void APlayerWithNoShipsNorYardGetsAnEmptyYardFromAnOutpostsLaunch() {
+			Server.SetReply("getRiftMap", MapWithShips());
+			BootToHideout(init => {
+				init["user_vehicle_data"] = new JArray();
+				init["user_buildings"] = new JArray(init["user_buildings"].Where(b => (int)b["building_id"] != 301));
+				init["current_shipyard_data"]["vehicles_buildable"] = 0;
+			});
+			OpenRiftMap();
+			Do("RiftMapNodeLabel:Timber.OnTapped");
+			Do("RiftNodePopup.OnButtonTapped");
+			Run(0.5f);
+
+			Assert.NotNull(Live<VehicleYardPopup>());
+			Assert.Empty(Object.FindObjectsOfType<UserVehicleElement>());
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void ALaunchWithNoChargeIsRefusedAndSendsNothing() {
 			BootToHideout();
 			OpenRiftMap();
