@@ -155,19 +155,19 @@ public class XPLevelUpPanel : MonoBehaviour
 			Managers.Card.LoadCardPortrait(CardData.UnitID, (x) => heroPortrait.sprite = x, CardsManager.CardPortraitStyle.Standard);
 			
 			SelectedLevel = CardData.Level;
-			// With items queued, SelectedXP holds a running total across all completed levels
-			// rather than XP within the current level.
-			SelectedXP = SelectedXPItems.IsNullOrEmpty() ? cardData.XP : GetCurrentXPTotalPlusListValue(SelectedXPItems);
+			SelectedXP = cardData.XP;
+			// Queued items roll their XP over from the card's level, as selecting them did.
+			GetAddedValues(ref SelectedLevel, ref SelectedXP, GetTotalXPValueFromItemsInList(SelectedXPItems));
 			
-			var totalXP = SelectedXP + GetTotalXPValueFromItemsInList(XPItems);
+			var totalXP = cardData.XP + GetTotalXPValueFromItemsInList(SelectedXPItems) + GetTotalXPValueFromItemsInList(XPItems);
 			// The slider's upper bound is the highest level reachable if every available item were
 			// spent.
 			var maxXPLevel = Managers.Card.GetMaxXPLevelBasedOnCurrentXPItems(CardData.Level, totalXP);
 			
-			desiredLevelSlider.minValue = SelectedLevel;
+			desiredLevelSlider.minValue = CardData.Level;
 			desiredLevelSlider.maxValue = maxXPLevel;
 
-			sliderCurrentLevelLabel.text = "" + SelectedLevel;
+			sliderCurrentLevelLabel.text = "" + CardData.Level;
 			sliderMaxLevelLabel.text = "" + maxXPLevel;
 			sliderLabel.text = ""+desiredLevelSlider.value;
 			

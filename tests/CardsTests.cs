@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DorvaDex.Data;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -162,6 +163,13 @@ namespace Tests {
 				Run(1f);
 			}
 			Assert.Equal("5", Text(popup, "sliderLabel"));
+			string xpShown = Text(popup, "levelXPLabel");
+			JToken tide = Server.Reply("init")["user_units"].First(u => (int)u["unit_id"] == 302);
+			AbstractManagers.DispatchAPIResponse(new JSONObject(new JObject { ["user_units"] = new JArray(tide) }.ToString()));
+			Run(0.5f);
+			Assert.Equal("5", Text(popup, "levelNumberLabel"));
+			Assert.Equal(xpShown, Text(popup, "levelXPLabel"));
+			Assert.Equal("2", Text(popup, "sliderCurrentLevelLabel"));
 
 			Do("XPLevelUpPanel.OnMinusButtonPressed");
 			Run(2f);
