@@ -304,7 +304,7 @@ public class VehicleCombatController : MonoBehaviour
     }
 
     public void SwapCamera() {
-        // Picks a different camera; with a single camera the loop below never ends.
+        // Picks a different camera; with a single camera it stays on that one.
         int newcam = UnityEngine.Random.Range(0, cameras.Count);
 
         foreach(Camera cam in cameras) {
@@ -313,7 +313,7 @@ public class VehicleCombatController : MonoBehaviour
             }
             cam.gameObject.SetActive(false);
         }
-        while(newcam == CurrentCam) {
+        while(cameras.Count > 1 && newcam == CurrentCam) {
             newcam = UnityEngine.Random.Range(0, cameras.Count);
         }
         cameras[newcam].gameObject.SetActive(true);
@@ -331,7 +331,7 @@ public class VehicleCombatController : MonoBehaviour
         Vector2 viewportPosition = cameras[CurrentCam].WorldToViewportPoint(target.position);
         // Maps viewport 0..1 onto a canvas centred on zero; e.g. width 1000 and x 0.75 gives 250.
         Vector2 proportionalPosition = new Vector2(viewportPosition.x * CanvasRect.sizeDelta.x - CanvasRect.sizeDelta.x * 0.5f, viewportPosition.y * CanvasRect.sizeDelta.y - CanvasRect.sizeDelta.y * 0.5f);
-        textTransform.position = proportionalPosition;
+        textTransform.localPosition = proportionalPosition;
         // Lifts the text 600 world units above the mapped point.
         textTransform.position = new Vector3(textTransform.transform.position.x, textTransform.transform.position.y + 600, textTransform.transform.position.z);
         return textTransform.GetComponent<FloatingCombatText>();
