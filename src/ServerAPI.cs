@@ -561,8 +561,7 @@ public class ServerAPI : SynapseBehaviourSingleton<ServerAPI>
 	public static IEnumerator BuildVehicleImmediate(string name, int hullID, APICallback callback = null)
 	{
 		Hashtable args = new Hashtable();
-		// The hull is sent as the string "1" whatever hullID is passed.
-		args.Add("hull_id", "1");
+		args.Add("hull_id", hullID);
 		args.Add("vehicle_name", name);
 		return ServerAPI.callAPI("buildUserVehicleImmediate", args, callback);
 	}
