@@ -1008,14 +1008,14 @@ public class BattleController : MonoBehaviour, IEscapeButtonHandler {
                     {
                         // A projectile waits for the actor's animation event, for at most 2s of
                         // level time, before the hit effect plays.
-                        aniEvent.onSomethingHappened += AnimationTriggered;
+                        if (aniEvent) aniEvent.onSomethingHappened += AnimationTriggered;
                         animationTriggered = false;
                         float bounceTime = Time.timeSinceLevelLoad + 2f;
                         while (!animationTriggered && bounceTime > Time.timeSinceLevelLoad)
                         {
                             yield return null;
                         }
-                        aniEvent.onSomethingHappened -= AnimationTriggered;
+                        if (aniEvent) aniEvent.onSomethingHappened -= AnimationTriggered;
                     }
 
                     yield return StartCoroutine(CombatUtils.PlayEffect(targetEffect.Target, targetVFX.effect, ed));
