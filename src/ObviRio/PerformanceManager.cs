@@ -189,7 +189,9 @@ public class PerformanceManager : AbstractManager {
 		BeginReporting("full_session");
 
 		// Initialize memory monitoring for Android
+#if UNITY_ANDROID && !UNITY_EDITOR
 		AndroidPerformanceUtility.CallStatic("BeginMemoryMonitoring", 1000L);
+#endif
 
 #if UNITY_ANDROID || UNITY_EDITOR
 #pragma warning disable 0168 // warning #0168: the variable 'e' is declared but never used
