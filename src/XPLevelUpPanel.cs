@@ -157,9 +157,10 @@ public class XPLevelUpPanel : MonoBehaviour
 			SelectedLevel = CardData.Level;
 			SelectedXP = cardData.XP;
 			// Queued items roll their XP over from the card's level, as selecting them did.
-			GetAddedValues(ref SelectedLevel, ref SelectedXP, GetTotalXPValueFromItemsInList(SelectedXPItems));
+			var queuedXP = GetTotalXPValueFromItemsInList(SelectedXPItems);
+			GetAddedValues(ref SelectedLevel, ref SelectedXP, queuedXP);
 			
-			var totalXP = cardData.XP + GetTotalXPValueFromItemsInList(SelectedXPItems) + GetTotalXPValueFromItemsInList(XPItems);
+			var totalXP = cardData.XP + queuedXP + GetTotalXPValueFromItemsInList(XPItems);
 			// The slider's upper bound is the highest level reachable if every available item were
 			// spent.
 			var maxXPLevel = Managers.Card.GetMaxXPLevelBasedOnCurrentXPItems(CardData.Level, totalXP);
